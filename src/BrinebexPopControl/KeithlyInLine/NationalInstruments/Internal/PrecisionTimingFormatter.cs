@@ -1,0 +1,692 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
+using NationalInstruments.Restricted;
+namespace NationalInstruments.Internal
+{
+  internal class PrecisionTimingFormatter
+  {
+    private const string _isoRoundTripFormat = "{0:D4}-{1:D2}-{2:D2}T{3:D2}:{4:D2}:{5:D2}{6}{7}";
+    private const string _durationSeparatorPattern = "^(.+)(\\{0}\\d{1})$";
+    private const string _numberOfDigitsBeforeIntegerOverflow = "{8,}";
+    private const string _stripDecimalPointPattern = "({0}\\d+)$";
+    private const string _specialRegExpChars = ".$^{[(|)*+?\\";
+    private static readonly PrecisionTimingFormatter.PreciseFloat _femptosecondsPerWholeSecond = new PrecisionTimingFormatter.PreciseFloat("0.0000000000000000000542101086242752217003726400434970855712890625", (IFormatProvider) CultureInfo.InvariantCulture);
+    private static readonly PrecisionTimingFormatter.PreciseFloat _minSecondsToFemptoSecondsRatio = new PrecisionTimingFormatter.PreciseFloat("18446744073709551616", (IFormatProvider) CultureInfo.InvariantCulture);
+    private static readonly Regex _pdtRoundTripRegex = new Regex("^(\\d{4}\\-\\d{2}\\-\\d{2}T\\d{2}:\\d{2}:\\d{2})(\\.\\d{8,})(Z|(?:(?:\\+|\\-)\\d{2}:\\d{2}))?$");
+    private static readonly Regex _formatStringSuperfluousMatchRegex = new Regex("[^%](f{8,})", RegexOptions.IgnoreCase);
+
+    public static PrecisionDateTime ParseDateTime(
+      string dateTimeString,
+      IFormatProvider formatProvider)
+    {
+      return PrecisionTimingFormatter.ParseDateTime(dateTimeString, formatProvider, DateTimeStyles.AllowWhiteSpaces);
+    }
+
+    public static PrecisionDateTime ParseDateTime(
+      string dateTimeString,
+      IFormatProvider formatProvider,
+      DateTimeStyles dateTimeStyles)
+    {
+      string str;
+      ulong largeFractionalSecondTicks;
+      PrecisionTimingFormatter.ExtractFractionalSecondsFromDateTimeString(dateTimeString, out str, out largeFractionalSecondTicks);
+      PrecisionDateTime precisionDateTime = new PrecisionDateTime(DateTime.Parse(str, formatProvider, dateTimeStyles));
+      return (long) largeFractionalSecondTicks == 0L ? precisionDateTime : new PrecisionDateTime(precisionDateTime.WholeSeconds, largeFractionalSecondTicks, precisionDateTime.Kind);
+    }
+
+    public static bool TryParseDateTime(string dateTimeString, out PrecisionDateTime precisionDateTime)
+    {
+      return PrecisionTimingFormatter.TryParseDateTime(dateTimeString, (IFormatProvider) CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces, out precisionDateTime);
+    }
+
+    public static bool TryParseDateTime(
+      string dateTimeString,
+      IFormatProvider formatProvider,
+      DateTimeStyles dateTimeStyles,
+      out PrecisionDateTime precisionDateTime)
+    {
+      precisionDateTime = PrecisionDateTime.MinValue;
+      string str;
+      ulong largeFractionalSecondTicks;
+      PrecisionTimingFormatter.ExtractFractionalSecondsFromDateTimeString(dateTimeString, out str, out largeFractionalSecondTicks);
+      DateTime result;
+      bool parsed = DateTime.TryParse(str, formatProvider, dateTimeStyles, out result);
+      if (parsed)
+      {
+        precisionDateTime = new PrecisionDateTime(result);
+        if (largeFractionalSecondTicks > 0UL)
+          precisionDateTime = new PrecisionDateTime(precisionDateTime.WholeSeconds, largeFractionalSecondTicks, result.Kind);
+      }
+      return parsed;
+    }
+
+    private static void ExtractFractionalSecondsFromDateTimeString(
+      string dateTimeString,
+      out string noFractionalSeconds,
+      out ulong largeFractionalSecondTicks)
+    {
+      largeFractionalSecondTicks = 0UL;
+      Match match = PrecisionTimingFormatter._pdtRoundTripRegex.Match(dateTimeString);
+      if (match.Success)
+      {
+        noFractionalSeconds = match.Groups[1].Value + match.Groups[3].Value;
+        string value = match.Groups[2].Value;
+        if (string.IsNullOrEmpty(value))
+          return;
+        largeFractionalSecondTicks = PrecisionTimingFormatter.femptosecondsStringToTicks(value, (IFormatProvider) CultureInfo.InvariantCulture);
+      }
+      else
+        noFractionalSeconds = dateTimeString;
+    }
+
+    public static string FormatDateTimeRoundTrip(PrecisionDateTime precisionDateTime)
+    {
+      string str = string.Empty;
+      if (precisionDateTime.Kind == DateTimeKind.Utc)
+        str = "Z";
+      else if (precisionDateTime.Kind == DateTimeKind.Local)
+      {
+        TimeSpan utcOffset = TimeZoneInfo.Local.GetUtcOffset(precisionDateTime.ToDateTime());
+        str = utcOffset.Hours.ToString("00", (IFormatProvider) CultureInfo.InvariantCulture) + ":" + Math.Abs(utcOffset.Minutes).ToString("00", (IFormatProvider) CultureInfo.InvariantCulture);
+        if (utcOffset >= TimeSpan.Zero)
+          str = "+" + str;
+      }
+      return string.Format((IFormatProvider) CultureInfo.InvariantCulture, "{0:D4}-{1:D2}-{2:D2}T{3:D2}:{4:D2}:{5:D2}{6}{7}", (object) precisionDateTime.Year, (object) precisionDateTime.Month, (object) precisionDateTime.Day, (object) precisionDateTime.Hour, (object) precisionDateTime.Minute, (object) precisionDateTime.Second, (object) PrecisionTimingFormatter.femptosecondsTicksToString(precisionDateTime.FractionalSecondTicks, (IFormatProvider) CultureInfo.InvariantCulture, int.MaxValue), (object) str);
+    }
+
+    public static string FormatTimeSpan(
+      PrecisionTimeSpan precisionTimeSpan,
+      string format,
+      IFormatProvider formatProvider)
+    {
+      if (string.IsNullOrEmpty(format) || "t".OrdinalEqual(format))
+        format = "c";
+      formatProvider = PrecisionTimingFormatter.generateDefaultFormatProviderIfNecessary(formatProvider);
+      string empty = string.Empty;
+      string decimalSeparator = PrecisionTimingFormatter.getDecimalSeparator(formatProvider);
+      if (PrecisionTimingFormatter._specialRegExpChars.Contains(decimalSeparator))
+        decimalSeparator = "\\" + decimalSeparator;
+      Regex regex = new Regex(string.Format(formatProvider, "({0}\\d+)$", new object[1]
+      {
+        (object) decimalSeparator
+      }));
+      MatchCollection matchCollection = PrecisionTimingFormatter._formatStringSuperfluousMatchRegex.Matches(format);
+      if (matchCollection.Count > 0)
+      {
+        List<string> stringList = new List<string>();
+        string str1 = format;
+        for (int index = 0; index < matchCollection.Count; ++index)
+        {
+          string str2 = matchCollection[index].Groups[1].Value;
+          int num = str1.IndexOf(str2, StringComparison.OrdinalIgnoreCase);
+          if (num > 0)
+          {
+            stringList.Add(str1.Substring(0, num));
+            str1 = str1.Substring(num);
+          }
+          stringList.Add(str2);
+          str1 = str1.Substring(str2.Length);
+          if (index == matchCollection.Count - 1 && str1.Length > 0)
+            stringList.Add(str1);
+        }
+        using (List<string>.Enumerator enumerator = stringList.GetEnumerator())
+        {
+          while (enumerator.MoveNext())
+          {
+            string s = enumerator.Current;
+            if (s.IndexOf("f", StringComparison.OrdinalIgnoreCase) == 0 && s.Length > "fffffff".Length)
+            {
+              string str2 = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, s.Length);
+              if (str2.Contains("."))
+                str2 = str2.Substring(str2.IndexOf(".", StringComparison.OrdinalIgnoreCase) + 1);
+              if (str2.Length < s.Length)
+                str2 = str2.PadRight(s.Length, '0');
+              empty += str2;
+            }
+            else
+              empty += precisionTimeSpan.ToTimeSpan().ToString(s, formatProvider);
+          }
+        }
+      }
+      else
+      {
+        empty = precisionTimeSpan.ToTimeSpan().ToString(format, formatProvider);
+        Match match = regex.Match(empty);
+        if (format == "c")
+        {
+          string str = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, (IFormatProvider) CultureInfo.InvariantCulture, int.MaxValue);
+          if (match.Success)
+          {
+            if (str.Length < 8)
+              str = str.PadRight(8, '0');
+            empty = empty.Replace(match.Groups[1].Value, str);
+          }
+          else if (precisionTimeSpan.FractionalSecondTicks > 0UL)
+            empty += str;
+        }
+        else if (format == "g")
+        {
+          if (match.Success)
+            empty = empty.Replace(match.Groups[1].Value, PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, int.MaxValue));
+          else if (precisionTimeSpan.FractionalSecondTicks > 0UL)
+            empty += PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, int.MaxValue);
+        }
+        else if (format == "G")
+        {
+          string str = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, int.MaxValue);
+          if (str.Length < 8)
+            str = str.PadRight(8, '0');
+          if (match.Success)
+            empty = empty.Replace(match.Value, str);
+          else if (precisionTimeSpan.FractionalSecondTicks > 0UL)
+            empty += str;
+        }
+      }
+      return empty;
+    }
+
+    public static PrecisionTimeSpan ParseTimeSpan(string timeSpanString, IFormatProvider formatProvider)
+    {
+      formatProvider = PrecisionTimingFormatter.generateDefaultFormatProviderIfNecessary(formatProvider);
+      string str;
+      ulong largeFractionalSecondTicks;
+      PrecisionTimingFormatter.ExtractFractionalSecondsFromTimeSpanString(timeSpanString, formatProvider, out str, out largeFractionalSecondTicks);
+      PrecisionTimeSpan precisionTimeSpan = new PrecisionTimeSpan(TimeSpan.Parse(str, formatProvider));
+      return (long) largeFractionalSecondTicks == 0L ? precisionTimeSpan : new PrecisionTimeSpan(precisionTimeSpan.WholeSeconds, largeFractionalSecondTicks);
+    }
+
+    public static bool TryParseTimeSpan(string timeSpanString, out PrecisionTimeSpan precisionTimeSpan)
+    {
+      return PrecisionTimingFormatter.TryParseTimeSpan(timeSpanString, (IFormatProvider) CultureInfo.CurrentCulture, out precisionTimeSpan);
+    }
+
+    public static bool TryParseTimeSpan(
+      string timeSpanString,
+      IFormatProvider formatProvider,
+      out PrecisionTimeSpan precisionTimeSpan)
+    {
+      formatProvider = PrecisionTimingFormatter.generateDefaultFormatProviderIfNecessary(formatProvider);
+      precisionTimeSpan = PrecisionTimeSpan.Zero;
+      string str;
+      ulong largeFractionalSecondTicks;
+      PrecisionTimingFormatter.ExtractFractionalSecondsFromTimeSpanString(timeSpanString, formatProvider, out str, out largeFractionalSecondTicks);
+      TimeSpan result;
+      bool parsed = TimeSpan.TryParse(str, formatProvider, out result);
+      if (parsed)
+      {
+        precisionTimeSpan = new PrecisionTimeSpan(result);
+        if (largeFractionalSecondTicks > 0UL)
+          precisionTimeSpan = new PrecisionTimeSpan(precisionTimeSpan.WholeSeconds, largeFractionalSecondTicks);
+      }
+      return parsed;
+    }
+
+    private static void ExtractFractionalSecondsFromTimeSpanString(
+      string timeSpanString,
+      IFormatProvider formatProvider,
+      out string noFractionalSeconds,
+      out ulong largeFractionalSecondTicks)
+    {
+      largeFractionalSecondTicks = 0UL;
+      Regex regex = new Regex(string.Format(formatProvider, "^(.+)(\\{0}\\d{1})$", new object[2]
+      {
+        (object) PrecisionTimingFormatter.getDecimalSeparator(formatProvider),
+        (object) "{8,}"
+      }));
+      Match match = regex.Match(timeSpanString);
+      if (!match.Success)
+      {
+        formatProvider = (IFormatProvider) CultureInfo.InvariantCulture;
+        regex = new Regex(string.Format(formatProvider, "^(.+)(\\{0}\\d{1})$", new object[2]
+        {
+          (object) PrecisionTimingFormatter.getDecimalSeparator(formatProvider),
+          (object) "{8,}"
+        }));
+        match = regex.Match(timeSpanString);
+      }
+      string str;
+      if (match.Success)
+      {
+        noFractionalSeconds = match.Groups[1].Value;
+        str = match.Groups[2].Value;
+      }
+      else
+      {
+        noFractionalSeconds = timeSpanString;
+        str = string.Empty;
+      }
+      if (string.IsNullOrEmpty(str))
+        return;
+      largeFractionalSecondTicks = PrecisionTimingFormatter.femptosecondsStringToTicks(str, formatProvider);
+    }
+
+    private static string femptosecondsTicksToString(
+      ulong ticksToStringify,
+      IFormatProvider formatProvider,
+      int maxDecimalPlaces)
+    {
+      if ((long) ticksToStringify == 0L)
+        return PrecisionTimingFormatter.getDecimalSeparator(formatProvider) + "0";
+      PrecisionTimingFormatter.PreciseFloat preciseFloat1 = new PrecisionTimingFormatter.PreciseFloat(ticksToStringify.ToString(formatProvider), formatProvider);
+      PrecisionTimingFormatter.PreciseFloat preciseFloat2 = preciseFloat1.Multiply(PrecisionTimingFormatter._femptosecondsPerWholeSecond);
+      return preciseFloat2.ToString(maxDecimalPlaces);
+    }
+
+    private static string getDecimalSeparator(IFormatProvider formatProvider)
+    {
+      NumberFormatInfo numberFormat = PrecisionTimingFormatter.generateDefaultFormatProviderIfNecessary(formatProvider).NumberFormat;
+      return numberFormat.NumberDecimalSeparator;
+    }
+
+    private static CultureInfo generateDefaultFormatProviderIfNecessary(IFormatProvider formatProvider)
+    {
+      CultureInfo cultureInfo = formatProvider as CultureInfo ?? CultureInfo.CurrentCulture;
+      return new CultureInfo(cultureInfo.Name, false);
+    }
+
+    private static ulong femptosecondsStringToTicks(
+      string femptosecondsAsString,
+      IFormatProvider formatProvider)
+    {
+      if (femptosecondsAsString.Length <= 16)
+        return (ulong) (double.Parse(femptosecondsAsString, formatProvider) / 5.421010862427522E-20);
+      PrecisionTimingFormatter.PreciseFloat preciseFloat1 = new PrecisionTimingFormatter.PreciseFloat(femptosecondsAsString, formatProvider);
+      PrecisionTimingFormatter.PreciseFloat preciseFloat2 = preciseFloat1.Multiply(PrecisionTimingFormatter._minSecondsToFemptoSecondsRatio);
+      string str = preciseFloat2.ToString();
+      string decimalSeparator = PrecisionTimingFormatter.getDecimalSeparator(formatProvider);
+      if (str.Contains(decimalSeparator))
+        str = str.Substring(0, str.IndexOf(decimalSeparator, StringComparison.OrdinalIgnoreCase));
+      return string.IsNullOrEmpty(str) ? 0UL : ulong.Parse(str, formatProvider);
+    }
+
+    private class PreciseFloat
+    {
+      private readonly List<sbyte> _digits;
+      private bool _isPositive;
+      private int _decimalPointIndex;
+      private IFormatProvider _formatProvider;
+      private NumberFormatInfo numberFormat;
+
+      public PreciseFloat(IFormatProvider formatProvider)
+      {
+        this._digits = new List<sbyte>();
+        this._isPositive = true;
+        this._formatProvider = formatProvider;
+        CultureInfo cultureInfo = formatProvider as CultureInfo ?? CultureInfo.CurrentCulture;
+        this.numberFormat = cultureInfo.NumberFormat;
+      }
+
+      public PreciseFloat(string value, IFormatProvider formatProvider)
+        : this(formatProvider)
+      {
+        this.fromString(value);
+      }
+
+      private void fromString(string value)
+      {
+        this._digits.Clear();
+        value = value.Trim();
+        for (int index = value.Length - 1; index >= 0; --index)
+        {
+          if (value[index].ToString() == this.numberFormat.NumberDecimalSeparator)
+            this._digits.Add((sbyte) -1);
+          else if (value[index].ToString() == this.numberFormat.PositiveSign)
+            this._isPositive = true;
+          else if (value[index].ToString() == this.numberFormat.NegativeSign)
+            this._isPositive = false;
+          else
+            this._digits.Add(sbyte.Parse(value[index].ToString(), this._formatProvider));
+        }
+        int index1 = this._digits.IndexOf((sbyte) -1);
+        if (index1 != -1)
+        {
+          this._digits.RemoveAt(index1);
+          this._decimalPointIndex -= index1;
+        }
+        this.normalize();
+      }
+
+      private int Length
+      {
+        get
+        {
+          return this._digits.Count;
+        }
+      }
+
+      private sbyte this[int index]
+      {
+        get
+        {
+          return this._digits[index];
+        }
+      }
+
+      public bool Sign
+      {
+        get
+        {
+          return this._isPositive;
+        }
+      }
+
+      public PrecisionTimingFormatter.PreciseFloat Clone()
+      {
+        PrecisionTimingFormatter.PreciseFloat clone = new PrecisionTimingFormatter.PreciseFloat(this._formatProvider);
+        clone._isPositive = this._isPositive;
+        clone._decimalPointIndex = this._decimalPointIndex;
+        clone._digits.AddRange((IEnumerable<sbyte>) this._digits);
+        clone.numberFormat = this.numberFormat;
+        return clone;
+      }
+
+      private void normalize()
+      {
+        for (int index = this.Length - 1; index >= 0 && (int) this._digits[index] == 0; --index)
+          this._digits.RemoveAt(index);
+        while (this._decimalPointIndex < 0 && this.Length > 0 && (int) this._digits[0] == 0)
+        {
+          this._digits.RemoveAt(0);
+          ++this._decimalPointIndex;
+        }
+        if (this.Length != 0)
+          return;
+        this._isPositive = true;
+      }
+
+      private void normalizeIndices(PrecisionTimingFormatter.PreciseFloat other)
+      {
+        while (this._decimalPointIndex > other._decimalPointIndex)
+        {
+          --this._decimalPointIndex;
+          this._digits.Insert(0, (sbyte) 0);
+        }
+      }
+
+      private void changeSign()
+      {
+        this._isPositive = !this._isPositive;
+      }
+
+      private PrecisionTimingFormatter.PreciseFloat flipSign()
+      {
+        PrecisionTimingFormatter.PreciseFloat preciseFloat = this.Clone();
+        preciseFloat._isPositive = true;
+        return preciseFloat;
+      }
+
+      public PrecisionTimingFormatter.PreciseFloat Multiply(PrecisionTimingFormatter.PreciseFloat value)
+      {
+        return PrecisionTimingFormatter.PreciseFloat.Multiply(this, value);
+      }
+
+      public static PrecisionTimingFormatter.PreciseFloat Multiply(
+        PrecisionTimingFormatter.PreciseFloat a,
+        PrecisionTimingFormatter.PreciseFloat b)
+      {
+        a = a.Clone();
+        b = b.Clone();
+        IFormatProvider formatProvider = a._formatProvider;
+        if (b.Length > a.Length)
+        {
+          PrecisionTimingFormatter.PreciseFloat preciseFloat = a;
+          a = b;
+          b = preciseFloat;
+        }
+        PrecisionTimingFormatter.PreciseFloat value1 = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
+        List<PrecisionTimingFormatter.PreciseFloat> floatList = new List<PrecisionTimingFormatter.PreciseFloat>();
+        value1._isPositive = a.Sign == b.Sign;
+        value1._decimalPointIndex = a._decimalPointIndex + b._decimalPointIndex;
+        for (int index = 0; index < b.Length; ++index)
+        {
+          PrecisionTimingFormatter.PreciseFloat preciseFloat = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
+          preciseFloat._decimalPointIndex = value1._decimalPointIndex;
+          int num1 = 0;
+          for (int index1 = 0; index1 < index; ++index1)
+            preciseFloat._digits.Add((sbyte) 0);
+          for (int index1 = 0; index1 < a.Length; ++index1)
+          {
+            int num2 = (int) a[index1] * (int) b[index] + num1;
+            num1 = num2 / 10;
+            int num3 = num2 % 10;
+            preciseFloat._digits.Add((sbyte) num3);
+          }
+          while (num1 > 0)
+          {
+            int num2 = num1 % 10;
+            num1 /= 10;
+            preciseFloat._digits.Add((sbyte) num2);
+          }
+          floatList.Add(preciseFloat);
+        }
+        foreach (PrecisionTimingFormatter.PreciseFloat preciseFloat in floatList)
+          value1 = value1.Add(preciseFloat);
+        value1.normalize();
+        return value1;
+      }
+
+      public PrecisionTimingFormatter.PreciseFloat Add(PrecisionTimingFormatter.PreciseFloat value)
+      {
+        return PrecisionTimingFormatter.PreciseFloat.Add(this, value);
+      }
+
+      public static PrecisionTimingFormatter.PreciseFloat Add(
+        PrecisionTimingFormatter.PreciseFloat a,
+        PrecisionTimingFormatter.PreciseFloat b)
+      {
+        a.normalize();
+        b.normalize();
+        a = a.Clone();
+        b = b.Clone();
+        IFormatProvider formatProvider = a._formatProvider;
+        if (a.Sign && !b.Sign)
+        {
+          b.changeSign();
+          return PrecisionTimingFormatter.PreciseFloat.Subtract(a, b);
+        }
+        if (!a.Sign && b.Sign)
+        {
+          a.changeSign();
+          return PrecisionTimingFormatter.PreciseFloat.Subtract(b, a);
+        }
+        a.normalizeIndices(b);
+        b.normalizeIndices(a);
+        PrecisionTimingFormatter.PreciseFloat preciseFloat1 = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
+        preciseFloat1._decimalPointIndex = a._decimalPointIndex;
+        if (b.Length > a.Length)
+        {
+          PrecisionTimingFormatter.PreciseFloat preciseFloat2 = a;
+          a = b;
+          b = preciseFloat2;
+        }
+        sbyte num1 = 0;
+        int index;
+        for (index = 0; index < b.Length; ++index)
+        {
+          sbyte num2 = (sbyte) (((int) a[index] + (int) b[index] + (int) num1) % 10);
+          num1 = (sbyte) (((int) a[index] + (int) b[index] + (int) num1) / 10);
+          preciseFloat1._digits.Add(num2);
+        }
+        for (int index1 = b.Length; index1 < a.Length; ++index1)
+        {
+          sbyte num2 = (sbyte) (((int) a[index1] + (int) num1) % 10);
+          num1 = (sbyte) (((int) a[index1] + (int) num1) / 10);
+          preciseFloat1._digits.Add(num2);
+        }
+        if ((int) num1 > 0)
+          preciseFloat1._digits.Add(num1);
+        preciseFloat1._isPositive = a.Sign && b.Sign;
+        preciseFloat1.normalize();
+        return preciseFloat1;
+      }
+
+      public static PrecisionTimingFormatter.PreciseFloat Subtract(
+        PrecisionTimingFormatter.PreciseFloat a,
+        PrecisionTimingFormatter.PreciseFloat b)
+      {
+        a.normalize();
+        b.normalize();
+        a = a.Clone();
+        b = b.Clone();
+        IFormatProvider formatProvider = a._formatProvider;
+        if (a.Sign && !b.Sign)
+        {
+          b.changeSign();
+          return PrecisionTimingFormatter.PreciseFloat.Add(a, b);
+        }
+        if (!a.Sign && b.Sign)
+        {
+          a.changeSign();
+          PrecisionTimingFormatter.PreciseFloat preciseFloat1 = PrecisionTimingFormatter.PreciseFloat.Add(a, b);
+          preciseFloat1.changeSign();
+          return preciseFloat1;
+        }
+        PrecisionTimingFormatter.PreciseFloat preciseFloat2 = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
+        a.normalizeIndices(b);
+        b.normalizeIndices(a);
+        preciseFloat2._decimalPointIndex = a._decimalPointIndex;
+        bool flag = false;
+        if (b.Length > a.Length)
+        {
+          PrecisionTimingFormatter.PreciseFloat preciseFloat3 = a;
+          a = b;
+          b = preciseFloat3;
+          flag = true;
+        }
+        else
+        {
+          PrecisionTimingFormatter.PreciseFloat preciseFloat3 = a.flipSign();
+          PrecisionTimingFormatter.PreciseFloat preciseFloat4 = b.flipSign();
+          if (preciseFloat3 < preciseFloat4)
+          {
+            PrecisionTimingFormatter.PreciseFloat preciseFloat5 = a;
+            a = b;
+            b = preciseFloat5;
+            flag = true;
+          }
+          else if (!(preciseFloat3 > preciseFloat4))
+            return new PrecisionTimingFormatter.PreciseFloat(formatProvider);
+        }
+        sbyte num1 = 0;
+        int index;
+        for (index = 0; index < b.Length; ++index)
+        {
+          sbyte num2 = (sbyte) ((int) a[index] - (int) b[index] - (int) num1);
+          if ((int) num2 < 0)
+          {
+            num1 = (sbyte) 1;
+            num2 = (sbyte) (10 + (int) num2);
+          }
+          else
+            num1 = (sbyte) 0;
+          preciseFloat2._digits.Add(num2);
+        }
+        for (int index1 = b.Length; index1 < a.Length; ++index1)
+        {
+          sbyte num2 = (sbyte) ((int) a[index1] - (int) num1);
+          if ((int) num2 < 0)
+          {
+            num1 = (sbyte) 1;
+            num2 = (sbyte) (10 + (int) num2);
+          }
+          else
+            num1 = (sbyte) 0;
+          preciseFloat2._digits.Add(num2);
+        }
+        preciseFloat2._isPositive = a.Sign && b.Sign ? !flag : flag;
+        return preciseFloat2;
+      }
+
+      public int CompareTo(PrecisionTimingFormatter.PreciseFloat preciseFloat)
+      {
+        if (this.Equals((object) preciseFloat))
+          return 0;
+        if (this.Sign && !preciseFloat.Sign)
+          return 1;
+        if (!this.Sign && !preciseFloat.Sign)
+          return -1;
+        this.normalizeIndices(preciseFloat);
+        preciseFloat.normalizeIndices(this);
+        int num1 = this._decimalPointIndex + this._digits.Count - (preciseFloat._decimalPointIndex + preciseFloat._digits.Count);
+        if (num1 > 0)
+          return 1;
+        if (num1 < 0)
+          return -1;
+        for (int index = this.Length - 1; index >= 0; --index)
+        {
+          if ((int) this[index] > (int) preciseFloat[index])
+            return 1;
+          if ((int) this[index] < (int) preciseFloat[index])
+            return -1;
+        }
+        return 0;
+      }
+
+      public static bool operator <(
+        PrecisionTimingFormatter.PreciseFloat a,
+        PrecisionTimingFormatter.PreciseFloat b)
+      {
+        if (a == null && b == null)
+          return false;
+        if (a == null)
+          return true;
+        return b != null && a.CompareTo(b) == -1;
+      }
+
+      public static bool operator >(
+        PrecisionTimingFormatter.PreciseFloat a,
+        PrecisionTimingFormatter.PreciseFloat b)
+      {
+        if (a == null && b == null)
+          return false;
+        if (a == null)
+          return true;
+        return b != null && b.CompareTo(a) == -1;
+      }
+
+      public override string ToString()
+      {
+        return this.ToString(int.MaxValue);
+      }
+
+      public string ToString(int maxDecimalPlaces)
+      {
+        StringBuilder stringBuilder = new StringBuilder(this._digits.Count);
+        if (!this.Sign)
+          stringBuilder.Append(this.numberFormat.NegativeSign);
+        int index = this.Length - 1;
+        bool flag = false;
+        if (index + this._decimalPointIndex + 1 < 0)
+        {
+          flag = true;
+          stringBuilder.Append(this.numberFormat.NumberDecimalSeparator);
+          while (index + this._decimalPointIndex + 1 < 0 && maxDecimalPlaces > 0)
+          {
+            if (maxDecimalPlaces == 1 && index + this._decimalPointIndex + 1 == 0 && (int) this._digits[index] >= 5)
+              stringBuilder.Append('1');
+            else
+              stringBuilder.Append('0');
+            ++index;
+            --maxDecimalPlaces;
+          }
+        }
+        for (int index1 = this.Length - 1; index1 >= 0; --index1)
+        {
+          if (!flag && index1 + this._decimalPointIndex + 1 == 0)
+          {
+            stringBuilder.Append(this.numberFormat.NumberDecimalSeparator);
+            flag = true;
+          }
+          stringBuilder.Append(this._digits[index1].ToString((IFormatProvider) CultureInfo.InvariantCulture));
+          --maxDecimalPlaces;
+        }
+        if (this.Length == 0)
+          stringBuilder.Append('0');
+        return stringBuilder.ToString();
+      }
+    }
+  }
+}

@@ -1,0 +1,3 @@
+namespace Net.Core.Communication.Scoket
+{
+}

@@ -1,0 +1,4 @@
+namespace Net.Core.Communication.Scoket
+{
+    using System.Net.Sockets;
+}

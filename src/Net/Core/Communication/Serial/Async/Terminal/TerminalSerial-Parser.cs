@@ -1,0 +1,2 @@
+namespace Net.Core.Communication.Serial.Async.Terminal{
+}

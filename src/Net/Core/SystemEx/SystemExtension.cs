@@ -1,0 +1,4 @@
+namespace Net.Core.SystemEx
+{
+    public delegate void ExceptionThrownEventHandler(object sender, string message);
+}

@@ -1,0 +1,58 @@
+using System;
+using System.Globalization;
+using System.Security.Permissions;
+
+using NationalInstruments.VisaNS.Internal;
+
+namespace NationalInstruments.VisaNS
+{
+    /// <summary>
+    /// Provides data for a VISA event notifying a VXI session about device events.
+    /// </summary>
+    [Serializable]
+    public class VxiSessionEventArgs : VisaEventArgs
+    {
+        #region Constructors
+
+        internal VxiSessionEventArgs(VisaHandle eventHandle, EventType eventType, bool closeEventContext)
+            : base(eventHandle, eventType, closeEventContext)
+        { }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// Gets the event type.
+        /// </summary>
+        /// <value>The type of VXI event that occurred.</value>
+        public VxiSessionEventType EventType
+        {
+            get { return (VxiSessionEventType)GetEventType(typeof(VxiSessionEventType)); }
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Returns a string that represents the current object.
+        /// </summary>
+        /// <returns>
+        /// A string that represents the current object.
+        /// </returns>
+        public override string ToString()
+        {
+            return String.Format(CultureInfo.InvariantCulture, ToStringText, GetType().Name, EventType);
+        }
+
+        #endregion
+
+        #region Fields
+
+        private static readonly string ToStringText = "{0}: EventType={1}";
+
+        #endregion
+
+    }
+}

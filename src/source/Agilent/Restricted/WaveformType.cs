@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+namespace NationalInstruments.Restricted
+{
+	[EditorBrowsable(EditorBrowsableState.Never)]
+	public enum WaveformType
+	{
+		Analog,
+		Complex
+	}
+}

@@ -1,0 +1,10 @@
+namespace NationalInstruments.Logging
+{
+	public enum NILogMessageLevel
+	{
+		Verbose,
+		Info,
+		Warning,
+		Error
+	}
+}

@@ -1,0 +1,10 @@
+namespace NationalInstruments.VisaNS
+{
+	public enum AtnMode : short
+	{
+		Deassert,
+		Assert,
+		DeassertHandshake,
+		AssertImmediate
+	}
+}

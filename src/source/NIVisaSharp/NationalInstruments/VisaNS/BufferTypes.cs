@@ -1,0 +1,11 @@
+using System;
+
+namespace NationalInstruments.VisaNS
+{
+	[Flags]
+	public enum BufferTypes : short
+	{
+		InBuffer = 16,
+		OutBuffer = 32
+	}
+}

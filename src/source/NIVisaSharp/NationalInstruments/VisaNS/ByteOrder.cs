@@ -1,0 +1,8 @@
+namespace NationalInstruments.VisaNS
+{
+	public enum ByteOrder
+	{
+		BigEndian,
+		LittleEndian
+	}
+}

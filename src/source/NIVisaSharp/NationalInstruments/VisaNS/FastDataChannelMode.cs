@@ -1,0 +1,8 @@
+namespace NationalInstruments.VisaNS
+{
+	public enum FastDataChannelMode : short
+	{
+		Normal = 1,
+		Stream
+	}
+}

@@ -1,0 +1,12 @@
+namespace NationalInstruments.VisaNS
+{
+	public enum GpibControlREN
+	{
+		Deassert,
+		Assert,
+		DeassertAddress,
+		AssertAddress,
+		AssertLockout,
+		AssertAddressLockout
+	}
+}

@@ -1,0 +1,4 @@
+namespace NationalInstruments.VisaNS
+{
+	public delegate void GpibInterfaceControllerInChargeEventHandler(object sender, GpibInterfaceControllerInChargeEventArgs e);
+}

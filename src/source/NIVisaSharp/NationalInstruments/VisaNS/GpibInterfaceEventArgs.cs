@@ -1,0 +1,4 @@
+namespace NationalInstruments.VisaNS
+{
+	public delegate void GpibInterfaceEventHandler(object sender, GpibInterfaceEventArgs e);
+}

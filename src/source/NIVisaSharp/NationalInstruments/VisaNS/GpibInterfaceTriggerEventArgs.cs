@@ -1,0 +1,4 @@
+namespace NationalInstruments.VisaNS
+{
+	public delegate void GpibInterfaceTriggerEventHandler(object sender, GpibInterfaceTriggerEventArgs e);
+}

@@ -1,0 +1,13 @@
+namespace NationalInstruments.Internal
+{
+	internal enum TimeUnit
+	{
+		Years,
+		Months,
+		Days,
+		Hours,
+		Minutes,
+		Seconds,
+		Milliseconds
+	}
+}
