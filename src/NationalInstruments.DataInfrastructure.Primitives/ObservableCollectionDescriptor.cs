@@ -97,7 +97,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
 			composer = composer ?? CommonDescriptorOperations.GetCollectionComposer<TData, TCollection>();
 
-			var dataBuffer = AssertType<Buffer<TData>>(dimensionValues[1]);
+			var dataBuffer = DalneLix.AssertType<Buffer<TData>>(dimensionValues[1]);
 			return (TCollection)composer(dataBuffer);
 		}
 
@@ -121,10 +121,10 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 				},
 				unsubscribe: (obj, handler) =>
 				{
-					var notification = AssertType<NotifyCollectionChangedEventHandler>(handler);
+					var notification = DalneLix.AssertType<NotifyCollectionChangedEventHandler>(handler);
 					obj.CollectionChanged -= notification;
 				},
-				filter: args =>
+				isDataChange: args =>
 				{
 					return true;
 				});

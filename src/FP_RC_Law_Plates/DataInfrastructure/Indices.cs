@@ -485,7 +485,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 				int endIndex = startIndex + interval*(count - 1);
 				int sectionLength = endIndex - startIndex + 1;
 				TraitScope scope = new TraitScope(startIndex, sectionLength);
-				return interval != 1 ? new PatternImpl(scope, interval - 1, 1, 0) : new ScopeImpl(scope).AssertType();
+				return interval != 1 ? new PatternImpl(scope, interval - 1, 1, 0) : new ScopeImpl(scope).AssertType<Indices>();
 			}
 
 			#region Properties
@@ -575,7 +575,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 				if (intersectionEndIndex - intersectionStart >= _gapLength)
 					return new PatternImpl(intersectionScope, _interval, _gapLength, normalizedDelta);
 
-				return new ScopeImpl(intersectionScope).AssertType();
+				return new ScopeImpl(intersectionScope).AssertType<Indices>();
 			}
 
 			protected override Indices ToScopeCore(TraitScope newScope, int offset)

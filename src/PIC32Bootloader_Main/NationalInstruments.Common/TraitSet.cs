@@ -275,7 +275,7 @@ namespace NationalInstruments.DataInfrastructure
 			if (createMissingTraits)
 			{
 				var state =
-					new AnonymousStruct<IBuffer, Type, TraitScope, ScopeComparison, IEnumerable<Trait>[]>(_buffer, queryType, queryScope, queryComparison, new IEnumerable<Trait>[1]);
+					new { _buffer, queryType, queryScope, queryComparison, traits = new IEnumerable<Trait>[1] };
 
 				// Atomic update of the immutable trait set.
 				CommonExtensions.AtomicUpdate(ref _set, state, (set, s) => set.CreateTraits(s._buffer, s.queryType, s.queryScope, s.queryComparison, out s.traits[0]));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using NationalInstruments.Restricted;
+using NationalInstruments.DataInfrastructure.Internal;
 
 namespace NationalInstruments.DataInfrastructure.Primitives
 {

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using NationalInstruments.Restricted;
-using JetBrains.Annotations;
+using NationalInstruments.DataInfrastructure.Descriptors;
+using NationalInstruments.DataInfrastructure.Internal;
 
 namespace NationalInstruments.DataInfrastructure.Primitives
 {
@@ -47,11 +48,11 @@ namespace NationalInstruments.DataInfrastructure.Primitives
             var data = value.ToArray();
 
             // sizes
-            var sizes = SequenceBufferPool.CreateIntervalBuffer(data.Length);
+            var sizes = SequenceBufferPool.CreateIntervalBuffer(data.Length, Unit.None, 0, 1);
             sizes.Traits.Add(IndexBufferTrait.Instance);
 
             // values
-            var values = BufferPool.Default.GetBuffer(data);
+            var values = BufferPool.Default.GetBuffer(data, Unit.None);
             return new IBuffer[] { sizes, values };
         }
 

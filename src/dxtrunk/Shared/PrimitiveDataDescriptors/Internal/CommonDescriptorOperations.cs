@@ -32,7 +32,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <param name="value">The divident.</param>
         /// <param name="operand">The divisor.</param>
         /// <returns>Zero if operand is zero, value / operand if operand is not zero.</returns>
-        public static double Ratio(double value, double operand)
+        public static double Ratio(this double value, double operand)
         {
             return operand.Equals(0.0) ? 0.0 : value / operand;
         }
@@ -47,7 +47,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <param name="format">The format in which to format the value.</param>
         /// <param name="formatProvider">The formatting provider.</param>
         /// <returns>"-0" if the value is negative zero, otherwise null.</returns>
-        public static string TryFormatNegativeZero(double value, string format, IFormatProvider formatProvider)
+        public static string TryFormatNegativeZero(this double value, string format, IFormatProvider formatProvider)
         {
             if (!value.IsNegativeZero())
                 return null;
@@ -61,7 +61,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// </summary>
         /// <param name="value">Value to get a largest digit position on.</param>
         /// <returns>integer power of ten that the digit is in.</returns>
-        public static int GetLargestIntegralDigitPosition(double value)
+        public static int GetLargestIntegralDigitPosition(this double value)
         {
             var sign = double.IsNaN(value) ? 0 : Math.Sign(value);
 
@@ -80,7 +80,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// </summary>
         /// <param name="value">Value to get a largest digit position on.</param>
         /// <returns>integer power of ten that the digit is in to the right of the one's digit.</returns>
-        public static int GetLargestFractionalDigitPosition(double value)
+        public static int GetLargestFractionalDigitPosition(this double value)
         {
             // get the decimal places of value
             double decimalPlaces = Math.Abs(value) - Truncate(Math.Abs(value));
@@ -99,7 +99,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// </summary>
         /// <param name="value">The value to truncate</param>
         /// <returns>The truncated value.</returns>
-        public static double Truncate(double value)
+        public static double Truncate(this double value)
         {
             return Math.Truncate(value);
         }

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using NationalInstruments;
+using NationalInstruments.Internal;
 using NationalInstruments.Restricted;
 using NationalInstruments.DataInfrastructure.Internal;
 using NationalInstruments.DataInfrastructure.Primitives;
