@@ -53,7 +53,7 @@ namespace System.Reflection
 
         #region Desktop platform
 
-        public static System.Type GetTypeInfo(this System.Type type)
+        public static System.Type GetTypeInfo(System.Type type)
         {
             return type;
         }

@@ -46,7 +46,7 @@ namespace NationalInstruments.Restricted
         /// <summary>
         /// Returns all of the custom attributes of the specified type on this member.
         /// </summary>
-        public static TAttribute[] GetCustomAttributes<TAttribute>(this MemberInfo member, bool inherit) where TAttribute : Attribute
+        public static TAttribute[] GetCustomAttributes<TAttribute>(MemberInfo member, bool inherit) where TAttribute : Attribute
         {
             // This cast is safe because we're retrieving based on the attribute type.
             return (TAttribute[])member.GetCustomAttributes(typeof(TAttribute), inherit);
@@ -55,7 +55,7 @@ namespace NationalInstruments.Restricted
         /// <summary>
         /// Returns all of the custom attributes of the specified type on this assembly.
         /// </summary>
-        public static TAttribute[] GetCustomAttributes<TAttribute>(this Assembly assembly) where TAttribute : Attribute
+        public static TAttribute[] GetCustomAttributes<TAttribute>(Assembly assembly) where TAttribute : Attribute
         {
             // This cast is safe because we're retrieving based on the attribute type.
             return (TAttribute[])assembly.GetCustomAttributes(typeof(TAttribute), false);
@@ -227,7 +227,7 @@ namespace NationalInstruments.Restricted
             return sb.ToString();
         }
         
-        internal static StringBuilder AppendTypeName(StringBuilder sb, Type type, IList<Type> typeArguments)
+        internal static StringBuilder AppendTypeName(this StringBuilder sb, Type type, IList<Type> typeArguments = null)
         {
             if (type.IsArray)
             {

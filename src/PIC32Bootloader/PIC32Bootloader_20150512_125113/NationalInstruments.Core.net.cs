@@ -115,7 +115,7 @@ namespace NationalInstruments.Restricted {
                 yield return current;
             }
         }
-        public static System.Collections.Generic.IEnumerable<T> GenerateUntilNull<T>(T initial, System.Func<T, T> iterate) where T : class { return Generate(initial, iterate, item => !object.ReferenceEquals(item, null)); }
+        public static System.Collections.Generic.IEnumerable<T> GenerateUntilNull<T>(this T initial, System.Func<T, T> iterate) where T : class { return Generate(initial, iterate, item => !object.ReferenceEquals(item, null)); }
         public static System.Collections.Generic.IEnumerable<T> MakeEnumerable<T>(this T item) {
             yield return item;
         }

@@ -374,7 +374,7 @@ namespace NationalInstruments
                 List<ParameterlessMember> parameterlessMembers =
                     new List<ParameterlessMember>();
 
-                PropertyInfo[] properties =
+                IEnumerable<PropertyInfo> properties =
                     ReflectionCompatibility.GetProperties(
                         type,
                         Accessibility.Public,
@@ -401,7 +401,7 @@ namespace NationalInstruments
                     }
                 }
                 
-                FieldInfo[] fields =
+                IEnumerable<FieldInfo> fields =
                     ReflectionCompatibility.GetFields(
                         type,
                         Accessibility.Public,
@@ -441,7 +441,7 @@ namespace NationalInstruments
                 List<ParameterizedMember> parameterizedMembers =
                     new List<ParameterizedMember>();
 
-                MethodInfo[] methods =
+                IEnumerable<MethodInfo> methods =
                     ReflectionCompatibility.GetMethods(
                         type,
                         Accessibility.Public,

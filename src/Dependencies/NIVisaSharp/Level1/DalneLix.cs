@@ -163,7 +163,7 @@ namespace NationalInstruments.Restricted
         public static void DebugNoNullElements<T>(this IEnumerable<T> value, params string[] info) where T : class
         {
             DoCheckReferenceNonNull(value, info);
-            int invalidIndex = value.IndexOf(null);
+            int invalidIndex = value.IndexOf((T)null);
             DoAssert(invalidIndex < 0, "Collection contained unexpected null element at index {0}.", new object[] { invalidIndex }, info);
         }
 

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Text;
 using Microsoft.Win32;
-using NationalInstruments.NiLmClientDLL.Internal;
+using NationalInstruments.Internal;
 
 namespace NationalInstruments.Restricted
 {
