@@ -25,7 +25,7 @@ namespace NationalInstruments.Restricted
         /// </summary>
         public DigitalWaveformChangedEventArgs(DigitalWaveform waveform, int sampleIndex, int signalIndex, DigitalChangeType changeType)
         {
-            if ((changeType & ~DigitalChangeType.Everything) != 0)
+            if ((changeType & ~DigitalChangeType.All) != 0)
                 throw ExceptionBuilderBase.InvalidEnumArgument("changeType", (int)changeType, typeof(DigitalChangeType));
 
             if (waveform == null)

@@ -115,7 +115,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         public override string ToString() => GetType().GetDisplayName();
 
         private static bool DecomposedWaveformWithInterval(AnalogWaveform<TData> value, Trait decomposeOption) =>
-            decomposeOption.Contains(IndexBufferTrait.Instance) ||
+            TraitGroup.Contains(decomposeOption, IndexBufferTrait.Instance) ||
             (value.IsPrecisionTimingInitialized
                 ? !WaveformUtility.HasTimeStamps(value.PrecisionTiming)
                 : !WaveformUtility.HasTimeStamps(value.Timing));

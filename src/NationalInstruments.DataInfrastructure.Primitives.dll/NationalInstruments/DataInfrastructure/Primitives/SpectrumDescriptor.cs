@@ -91,7 +91,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                 value.StartFrequency = xAxis[0];
             }
 
-            var xAxisInterval = (double?)xAxis.Traits.GetNamedValue(TraitScope.BufferScope, "Interval");
+            var xAxisInterval = (double?)NamedValueTrait.GetNamedValue(xAxis.Traits, TraitScope.BufferScope, "Interval");
             if(xAxisInterval != null)
             {
                 value.FrequencyIncrement = xAxisInterval.Value;
