@@ -91,9 +91,21 @@ namespace NationalInstruments.Internal
             }
         }
 
-        public static T ConvertToType<T>(string value)
+        /// <summary>Converts <paramref name="value"/> (a <typeparamref name="T"/>, a string or another convertible value) to <typeparamref name="T"/>; throws <see cref="FormatException"/> when it can't.</summary>
+        public static T ConvertToType<T>(object value)
         {
-            return (T)ConvertToType(value, typeof(T));
+            if (value is T typed)
+                return typed;
+            if (value is string text)
+                return (T)ConvertToType(text, typeof(T));
+            try
+            {
+                return (T)Convert.ChangeType(value, typeof(T), CultureInfo.InvariantCulture);
+            }
+            catch (Exception e) when (e is InvalidCastException || e is OverflowException)
+            {
+                throw new FormatException(string.Format(CultureInfo.InvariantCulture, "'{0}' can't be converted to {1}.", value, typeof(T).Name), e);
+            }
         }
 
         /// <summary>Gets the hash code of <paramref name="item"/>, 0 for null.</summary>

@@ -71,7 +71,7 @@ namespace NationalInstruments.Internal
 
 			object[] values = new object[] {
 				DateTime.WholeSeconds,
-				DateTime.FractionalSeconds,
+				DateTime.FractionalSecondTicks,
 			};
 
 			ConstructorInfo ctor = System.Reflection.ReflectionCompatibility.GetConstructor(typeof(PrecisionDateTime), types, Accessibility.Public);
