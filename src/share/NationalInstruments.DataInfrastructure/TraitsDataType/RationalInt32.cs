@@ -4,6 +4,7 @@ using System.Globalization;
 using NationalInstruments.Internal;
 using NationalInstruments.Restricted;
 using static System.Math;
+using Log = NationalInstruments.Internal.Log;
 
 namespace NationalInstruments.DataInfrastructure
 {
