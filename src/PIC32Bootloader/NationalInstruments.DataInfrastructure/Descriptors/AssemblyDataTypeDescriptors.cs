@@ -23,4 +23,9 @@ using NationalInstruments.DataInfrastructure.Primitives;
     typeof(Array1DDescriptor<>),
     typeof(Array2DDescriptor<>),
     typeof(EnumerableDescriptor<,>),
-    typeof(ObservableCollectionDescriptor<,>))]
+    typeof(ObservableCollectionDescriptor<,>),
+    typeof(DigitalSampleDescriptor),
+    typeof(AnalogWaveformDescriptor<>),
+    typeof(ComplexWaveformDescriptor<>),
+    typeof(DigitalWaveformDescriptor),
+    typeof(SpectrumDescriptor<>))]
