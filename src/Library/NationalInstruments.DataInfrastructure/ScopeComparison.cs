@@ -8,10 +8,10 @@ namespace NationalInstruments.DataInfrastructure
         /// <summary>The scopes are equal.</summary>
         Equals,
 
-        /// <summary>The trait's scope contains the query's scope.</summary>
+        /// <summary>The query's scope contains the trait's scope.</summary>
         Contains,
 
-        /// <summary>The trait's scope is contained by the query's scope.</summary>
+        /// <summary>The query's scope is contained by the trait's scope.</summary>
         ContainedBy,
 
         /// <summary>The scopes overlap.</summary>
