@@ -212,10 +212,18 @@ namespace NationalInstruments.Internal
 					}
 					else if (parameters.Length == 2)
 					{
-						PrecisionDateTime timestamp =
-							ParsePrecisionDateTime(strictDateTimeConverter, dateTimeConverter, context, culture,
-												   parameters[1]);
-						timing = PrecisionWaveformTiming.CreateWithRegularInterval(interval, timestamp);
+						try
+						{
+							PrecisionTimeSpan offset = ParsePrecisionTimeSpan(strictTimeSpanConverter, timeSpanConverter, context, culture, parameters[1]);
+							timing = PrecisionWaveformTiming.CreateWithRegularInterval(interval, offset);
+						}
+						catch (FormatException)
+						{
+							PrecisionDateTime timestamp =
+								ParsePrecisionDateTime(strictDateTimeConverter, dateTimeConverter, context, culture,
+													   parameters[1]);
+							timing = PrecisionWaveformTiming.CreateWithRegularInterval(interval, timestamp);
+						}
 					}
 					else if (parameters.Length == 1)
 						timing = PrecisionWaveformTiming.CreateWithRegularInterval(interval);
@@ -241,6 +249,11 @@ namespace NationalInstruments.Internal
 							timing = PrecisionWaveformTiming.CreateWithNoInterval(timestamp);
 						}
 						catch (ArgumentException)
+						{
+							PrecisionDateTime timestamp = ParsePrecisionDateTime(strictDateTimeConverter, dateTimeConverter, context, culture, parameters[0]);
+							timing = PrecisionWaveformTiming.CreateWithNoInterval(timestamp);
+						}
+						catch (FormatException)
 						{
 							PrecisionDateTime timestamp = ParsePrecisionDateTime(strictDateTimeConverter, dateTimeConverter, context, culture, parameters[0]);
 							timing = PrecisionWaveformTiming.CreateWithNoInterval(timestamp);
