@@ -1,70 +1,15 @@
-using System;
-using System.Collections;
-using System.Collections.Generic;
-using NationalInstruments.Internal;
-
 namespace NationalInstruments
 {
-	/// <summary>
-	/// The samples of an <see cref="ComplexWaveform{TData}"/>, read and written by sample index.
-	/// </summary>
-	/// <typeparam name="TData">The type of data the waveform manages.</typeparam>
-	public class ComplexWaveformSampleCollection<TData> : ICollection, IEnumerable<TData>
-	{
-		private readonly ComplexWaveform<TData> waveform;
-
-		internal ComplexWaveformSampleCollection(ComplexWaveform<TData> waveform)
-		{
-			this.waveform = waveform;
-		}
-
-		public TData this[int sampleIndex]
-		{
-			get
-			{
-				if (sampleIndex >= Count || sampleIndex < 0)
-				{
-					throw ExceptionBuilder.WaveformSampleOutOfRange("sampleIndex");
-				}
-				return waveform.ComplexData[sampleIndex];
-			}
-			set
-			{
-				if (sampleIndex >= Count || sampleIndex < 0)
-				{
-					throw ExceptionBuilder.WaveformSampleOutOfRange("sampleIndex");
-				}
-				waveform.ComplexData[sampleIndex] = value;
-			}
-		}
-
-		public int Count => waveform.SampleCount;
-
-		bool ICollection.IsSynchronized => false;
-
-		object ICollection.SyncRoot => waveform.ComplexData.GetData().SyncRoot;
-
-		public void CopyTo(TData[] array, int index)
-		{
-			waveform.GetRawData(0, Count, array, index);
-		}
-
-		void ICollection.CopyTo(Array array, int index)
-		{
-			CopyTo((TData[])array, index);
-		}
-
-		public IEnumerator<TData> GetEnumerator()
-		{
-			for (int i = 0; i < Count; i++)
-			{
-				yield return this[i];
-			}
-		}
-
-		IEnumerator IEnumerable.GetEnumerator()
-		{
-			return GetEnumerator();
-		}
-	}
+    /// <summary>
+    /// The samples of a <see cref="ComplexWaveform{TData}"/>, read and written by sample index. A complex waveform
+    /// stores its samples as an analog one does, so the collection is the analog one over the complex data.
+    /// </summary>
+    /// <typeparam name="TData">The type of data the waveform manages.</typeparam>
+    public sealed class ComplexWaveformSampleCollection<TData> : AnalogWaveformSampleCollection<TData>
+    {
+        internal ComplexWaveformSampleCollection(ComplexWaveform<TData> waveform)
+            : base(() => waveform.ComplexData)
+        {
+        }
+    }
 }

@@ -11,11 +11,17 @@ namespace NationalInstruments
 	/// <typeparam name="TData">The type of data the waveform manages.</typeparam>
 	public class AnalogWaveformSampleCollection<TData> : ICollection, IEnumerable<TData>
 	{
-		private readonly AnalogWaveform<TData> waveform;
+		private readonly Func<AnalogData<TData>> data;
 
 		internal AnalogWaveformSampleCollection(AnalogWaveform<TData> waveform)
+			: this(() => waveform.AnalogData)
 		{
-			this.waveform = waveform;
+		}
+
+		/// <param name="data">Gets the current storage of the waveform.</param>
+		internal AnalogWaveformSampleCollection(Func<AnalogData<TData>> data)
+		{
+			this.data = data;
 		}
 
 		public TData this[int sampleIndex]
@@ -26,7 +32,7 @@ namespace NationalInstruments
 				{
 					throw ExceptionBuilder.WaveformSampleOutOfRange("sampleIndex");
 				}
-				return waveform.AnalogData[sampleIndex];
+				return data()[sampleIndex];
 			}
 			set
 			{
@@ -34,19 +40,23 @@ namespace NationalInstruments
 				{
 					throw ExceptionBuilder.WaveformSampleOutOfRange("sampleIndex");
 				}
-				waveform.AnalogData[sampleIndex] = value;
+				data()[sampleIndex] = value;
 			}
 		}
 
-		public int Count => waveform.SampleCount;
+		public int Count => data().SampleCount;
 
 		bool ICollection.IsSynchronized => false;
 
-		object ICollection.SyncRoot => waveform.AnalogData.GetData().SyncRoot;
+		object ICollection.SyncRoot => data().GetData().SyncRoot;
 
 		public void CopyTo(TData[] array, int index)
 		{
-			waveform.GetRawData(0, Count, array, index);
+			if (array == null)
+			{
+				throw Restricted.ExceptionBuilderBase.ArgumentNull("array");
+			}
+			AnalogData<TData>.Copy(data(), 0, new AnalogData<TData>(array, 0, array.Length), index, Count);
 		}
 
 		void ICollection.CopyTo(Array array, int index)
