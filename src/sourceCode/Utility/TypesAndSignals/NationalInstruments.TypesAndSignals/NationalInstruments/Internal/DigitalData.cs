@@ -171,7 +171,7 @@ namespace NationalInstruments.Internal
             return _data;
         }
 
-        public new DigitalData Clone()
+        public DigitalData Clone()
         {
             DigitalData result = new DigitalData(SampleCount, SignalCount);
             Copy(this, 0, 0, result, 0, 0, SampleCount, SignalCount);
@@ -183,7 +183,7 @@ namespace NationalInstruments.Internal
             return Clone();
         }
 
-        public new void OnChanged()
+        public void OnChanged()
         {
             Invalidate();
         }
