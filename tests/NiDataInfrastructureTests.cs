@@ -62,6 +62,9 @@ namespace Tests
             Assert.Equal(new[] { 2, 3 }, buffer.Slice(1, 2).ToArray());
             var joined = buffer.Join(BufferPool.Default.GetBuffer(new[] { 5 }, Unit.None), Unit.None);
             Assert.Equal(new[] { 1, 2, 3, 4, 5 }, joined.ToArray());
+            Assert.Equal(new[] { 4, 5 }, joined.Slice(3, 2).ToArray());
+            var three = BufferPool.Join(new[] { buffer, buffer.Slice(0, 1), buffer }, Unit.None);
+            Assert.Equal(new[] { 4, 1, 1, 2 }, three.Slice(3, 4).ToArray());
             Assert.Equal(new[] { 2.0, 4, 6, 8 }, buffer.Transform(x => x * 2.0, Unit.None, Enumerable.Empty<Trait>()).ToArray());
             var copy = new int[4];
             buffer.CopyTo(copy, 0);
