@@ -4,7 +4,6 @@ using System.Threading;
 using System.Collections.Generic;
 using System.Linq;
 using Net.Core.Communication;
-using Net.Core.Communication.Serial.Io;
 using Net.Core.Communication.Serial.Sync;
 using MELSAVEL.Bootloader.RS485.DSP.IntelHex;
 using MELSAVEL.Bootloader.RS485.DSP.Procedure;
@@ -402,7 +401,7 @@ namespace MELSAVEL.Bootloader.RS485.DSP
 
             IsProcedureRunning = false;
             this.currScriptType = ScriptType.Idle;
-            CompleteRunWorkCallback(ProcedureType.CheckDevice, recoveryState ? BootloadResult.DeviceCorrecrt : BootloadResult.UpgradeFailed);
+            CompleteRunWorkCallback(ProcedureType.CheckDevice, recoveryState ? BootloadResult.DetectDevice : BootloadResult.DetectFailed);
         }
 
         /// <summary>
@@ -845,7 +844,7 @@ namespace MELSAVEL.Bootloader.RS485.DSP
             this.currScriptType = ScriptType.Idle;
             ChangeProcedureProgressCallback(ProcedureType.Upload, 0); // Clear progress
             ChangeUploadInformationCallback(0, 0); // Clear progress
-            CompleteRunWorkCallback(ProcedureType.Upload, recoveryState ? BootloadResult.UploadSuccess : BootloadResult.UploadFailed);
+            CompleteRunWorkCallback(ProcedureType.Upload, recoveryState ? BootloadResult.Uploaded : BootloadResult.UploadFailed);
         }
 
         private bool SerachMemoryBlock(Dictionary<long, MemoryBlockContent> memDict, long address, ref int dictIndex, out MemoryBlockContent memBlock)
