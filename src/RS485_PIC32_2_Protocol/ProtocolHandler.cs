@@ -5,11 +5,11 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2.Protocol
 {
     using Command.AppCode;
     using Command.BootCode;
-    using MELSAVEL.Bootloader.RS485.Communication;
+    using Net.Core.Communication.Serial.Sync;
 
     internal class ProtocolHandler
     {
-        private SerialPortHandler comPort;
+        private ISyncCommunicationPlus comPort;
         private Stopwatch recvStopwatch;
 
         public long RxPacketErrorCount { get; internal set; }
@@ -23,7 +23,7 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2.Protocol
         }
 
         // assign the communication to use
-        public bool AssignComPort(SerialPortHandler comPort)
+        public bool AssignComPort(ISyncCommunicationPlus comPort)
         {
             this.comPort = comPort;
             if (comPort == null)
