@@ -92,6 +92,18 @@ public class Pic32BootloaderTests
     }
 
     [Fact]
+    public void AppCodeByBootCodeNeedsBootCodeRunning()
+    {
+        bootloader.ImageType = UpgradeImageType.AppCodeByBootCode;
+        bootloader.ParseHexToMemory(DeviceInformation.C1P1, Data + "PSU_app.hex");
+        Assert.Equal(BootloadResult.UploadFailed, Wait(bootloader.Upload(DeviceInformation.C1P1)));
+        Assert.Equal(UpgradeStatusType.TriggerNoResponse, statuses[statuses.Count - 1]);
+        device.HasAppCode = false;
+        Assert.False(bootloader.CheckAppCode(DeviceInformation.C1P1));
+        Assert.Equal(BootloadResult.Uploaded, Wait(bootloader.Upload(DeviceInformation.C1P1)));
+    }
+
+    [Fact]
     public void AbortStopsUpgrade()
     {
         bootloader.ParseHexToMemory(DeviceInformation.C1P1, Data + "PSU_app.hex");

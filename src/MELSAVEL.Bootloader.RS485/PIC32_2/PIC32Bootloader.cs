@@ -71,7 +71,7 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
 
         public bool CheckDevice(DeviceInformation device)
         {
-            if (CheckSerialPort() == false || CheckOthersProcessRunning(ProcedureType.CheckDevice))
+            if (CheckSerialPort() == false || BeginProcedure(ProcedureType.CheckDevice) == false)
             {
                 return false;
             }
@@ -124,7 +124,7 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
                 return false;
             }
 
-            if (CheckOthersProcessRunning(ProcedureType.Upload))
+            if (BeginProcedure(ProcedureType.Upload) == false)
             {
                 return false;
             }
@@ -296,12 +296,10 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
 
             if (cmd.Page != EraseCmd.ERASE_DONE)
             {
-                CompleteRunWorkCallback(ProcedureType.Upload, BootloadResult.EraseFlashFailed);
                 return ChangeUpgradeStatusCallback(UpgradeStatusType.EraseFlashFailed, false);
             }
 
             ChangeUpgradeProgressCallback(UpgradeProgressType.EraseFlash, 100);
-            CompleteRunWorkCallback(ProcedureType.Upload, BootloadResult.FlashErased);
             return ChangeUpgradeStatusCallback(UpgradeStatusType.EraseFlashFinished, true);
         }
 
@@ -353,12 +351,12 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
                             : result == UpgradeBlockResult.NoResponse ? UpgradeStatusType.UpgradeNoResponse
                             : result == UpgradeBlockResult.Fail ? UpgradeStatusType.UpgradeFailed : UpgradeStatusType.UpgradeResponseUndefine, false);
                     }
-                }
 
-                long current = Math.Min(index + blockSize - indexMin, total);
-                ChangeUpgradeProgressCallback(UpgradeProgressType.Upgrade, (int)(current * 100 / total));
-                ChangeProcedureProgressCallback(ProcedureType.Upload, (int)(current * 100 / total));
-                ChangeUploadInformationCallback(current, total);
+                    long current = Math.Min(index + blockSize - indexMin, total);
+                    ChangeUpgradeProgressCallback(UpgradeProgressType.Upgrade, (int)(current * 100 / total));
+                    ChangeProcedureProgressCallback(ProcedureType.Upload, (int)(current * 100 / total));
+                    ChangeUploadInformationCallback(current, total);
+                }
             }
 
             return ChangeUpgradeStatusCallback(UpgradeStatusType.UpgradeFinished, true);
@@ -452,18 +450,18 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
             return this.isComReady;
         }
 
-        private bool CheckOthersProcessRunning(ProcedureType procType)
+        private bool BeginProcedure(ProcedureType procType)
         {
             if (IsProcedureRunning)
             {
                 ChangeUpgradeStatusCallback(UpgradeStatusType.HasOthersProcessRunning);
                 CompleteRunWorkCallback(procType, BootloadResult.HasOthersProcessRunning);
-                return true;
+                return false;
             }
 
             this.isAbort = false;
             IsProcedureRunning = true;
-            return false;
+            return true;
         }
 
         private void ShowMessageCallback(string message)
