@@ -9,10 +9,11 @@ using MELSAVEL.Bootloader.RS485.PIC32_2.Protocol;
 using MELSAVEL.Bootloader.RS485.StandIn;
 using Xunit;
 
+[Collection("Console")]
 public class Pic32BootloaderTests
 {
     static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../data/pic32/");
-    readonly Pic32DeviceStandIn device = new Pic32DeviceStandIn(0xE0, 1, 5); // C1-P1 (PSU 0)
+    readonly Pic32StandIn device = new Pic32StandIn(DeviceInformation.C1P1);
     readonly PIC32Bootloader bootloader = new PIC32Bootloader();
     readonly List<UpgradeStatusType> statuses = new List<UpgradeStatusType>();
     readonly List<BootloadResult> results = new List<BootloadResult>();
@@ -21,7 +22,6 @@ public class Pic32BootloaderTests
 
     public Pic32BootloaderTests()
     {
-        device.Open("stand-in", 115200);
         bootloader.AssignComPort(device);
         bootloader.MessageShown += (s, m) => messages += m;
         bootloader.UpgradeStatusChanged += (s, t) => statuses.Add(t);
@@ -42,11 +42,12 @@ public class Pic32BootloaderTests
     [Fact]
     public void ReadsVersionAndResets()
     {
+        Assert.Equal(0, Program.Start(new[] { "stand-in", "115200", "C1-P1 (PSU 0)", "--pic32", "--check-app" }, device));
         Assert.Equal(BootloadResult.DetectDevice, Wait(bootloader.CheckDevice(DeviceInformation.C1P1)));
         Assert.Contains("Version: 1.05", messages);
         Assert.Equal(BootloadResult.DetectFailed, Wait(bootloader.CheckDevice(DeviceInformation.C1P2)));
         Assert.True(bootloader.CheckAppCode(DeviceInformation.C1P1));
-        device.HasAppCode = false;
+        device.HasValidAppCode = false;
         Assert.False(bootloader.CheckAppCode(DeviceInformation.C1P1)); // the boot code stays after the reset
     }
 
@@ -66,16 +67,11 @@ public class Pic32BootloaderTests
     }
 
     [Theory]
-    [InlineData("PSU_app.hex", UpgradeImageType.AppCode)]
-    [InlineData("PSU_boot.hex", UpgradeImageType.BootCode)]
-    public void UpgradesDeviceFlash(string file, UpgradeImageType imageType)
+    [InlineData("PSU_app.hex", "--pic32")]
+    [InlineData("PSU_boot.hex", "--pic32=BootCode")]
+    public void UpgradesDeviceFlash(string file, string chip)
     {
-        bootloader.ImageType = imageType;
-        bootloader.ParseHexToMemory(DeviceInformation.C1P1, Data + file);
-        Assert.Equal(BootloadResult.Uploaded, Wait(bootloader.Upload(DeviceInformation.C1P1)));
-        Assert.Equal(new[] { UpgradeStatusType.TriggerFinished, UpgradeStatusType.FlashErasing, UpgradeStatusType.EraseFlashFinished, UpgradeStatusType.Upgrading,
-            UpgradeStatusType.UpgradeFinished, UpgradeStatusType.MemoryCopying, UpgradeStatusType.MemoryCopyFinished, UpgradeStatusType.VerifyFinished },
-            statuses.GetRange(statuses.Count - 8, 8).ToArray());
+        Assert.Equal(0, Program.Start(new[] { "stand-in", "115200", "C1-P1 (PSU 0)", Data + file, chip }, device));
         IntelHexRecord[] records;
         new IntelHexParser().Parse(Data + file, out records);
         long upper = 0;
@@ -85,7 +81,7 @@ public class Pic32BootloaderTests
             for (int i = 0; record.Type == IntelHexRecordType.DataRecord && i < record.DataLength; i++)
             {
                 long address = upper + record.Address + i;
-                Assert.Equal(record.Data[i], address >= Pic32DeviceStandIn.BOOT_FLASH ? device.BootFlash[address - Pic32DeviceStandIn.BOOT_FLASH] : device.ProgramFlash[address - Pic32DeviceStandIn.PROGRAM_FLASH]);
+                Assert.Equal(record.Data[i], address >= Pic32StandIn.BOOT_FLASH ? device.BootFlash[address - Pic32StandIn.BOOT_FLASH] : device.ProgramFlash[address - Pic32StandIn.PROGRAM_FLASH]);
             }
         }
         Assert.True(bootloader.CheckAppCode(DeviceInformation.C1P1));
@@ -98,9 +94,12 @@ public class Pic32BootloaderTests
         bootloader.ParseHexToMemory(DeviceInformation.C1P1, Data + "PSU_app.hex");
         Assert.Equal(BootloadResult.UploadFailed, Wait(bootloader.Upload(DeviceInformation.C1P1)));
         Assert.Equal(UpgradeStatusType.TriggerNoResponse, statuses[statuses.Count - 1]);
-        device.HasAppCode = false;
+        device.HasValidAppCode = false;
         Assert.False(bootloader.CheckAppCode(DeviceInformation.C1P1));
         Assert.Equal(BootloadResult.Uploaded, Wait(bootloader.Upload(DeviceInformation.C1P1)));
+        Assert.Equal(new[] { UpgradeStatusType.TriggerFinished, UpgradeStatusType.FlashErasing, UpgradeStatusType.EraseFlashFinished, UpgradeStatusType.Upgrading,
+            UpgradeStatusType.UpgradeFinished, UpgradeStatusType.MemoryCopying, UpgradeStatusType.MemoryCopyFinished, UpgradeStatusType.VerifyFinished },
+            statuses.GetRange(statuses.Count - 8, 8).ToArray());
     }
 
     [Fact]

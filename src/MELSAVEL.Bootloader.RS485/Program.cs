@@ -3,13 +3,15 @@ using System.Globalization;
 using System.Threading;
 using Net.Core.Communication.Serial.Sync;
 using MELSAVEL.Bootloader.RS485.DSP;
+using MELSAVEL.Bootloader.RS485.PIC32_2;
+using MELSAVEL.Bootloader.RS485.PIC32_2.Protocol;
 
 namespace MELSAVEL.Bootloader.RS485
 {
     /// <summary>The program's start: bootloads a MELSAVEL power module over RS485.</summary>
     public static class Program
     {
-        const string USAGE = "usage: MELSAVEL.Bootloader <port> <baud> <device name | 0xRS485ID | index> [image.hex] [--can-agent] [--check-app]";
+        const string USAGE = "usage: MELSAVEL.Bootloader <port> <baud> <device name | 0xRS485ID | index> [image.hex] [--can-agent] [--check-app] [--pic32[=AppCode|AppCodeByBootCode|BootCode]]";
 
         public static int Main(string[] args)
         {
@@ -49,11 +51,18 @@ namespace MELSAVEL.Bootloader.RS485
             string imagePath = null;
             bool isCanAgent = false;
             bool isCheckApp = false;
+            bool isPic32 = false;
+            UpgradeImageType imageType = UpgradeImageType.AppCode;
 
             for (int i = 3; i < args.Length; i++)
             {
                 if (args[i] == "--can-agent") { isCanAgent = true; }
                 else if (args[i] == "--check-app") { isCheckApp = true; }
+                else if (args[i].StartsWith("--pic32"))
+                {
+                    isPic32 = args[i] == "--pic32" || (args[i].StartsWith("--pic32=") && Enum.TryParse(args[i].Substring(8), true, out imageType));
+                    if (isPic32 == false) { Console.WriteLine("Unknown PIC32 image type: {0}", args[i]); return 1; }
+                }
                 else { imagePath = args[i]; }
             }
 
@@ -67,7 +76,7 @@ namespace MELSAVEL.Bootloader.RS485
                 port = handler;
             }
 
-            IBootloader bootloader = CreateDspBootloader(isCanAgent);
+            IBootloader bootloader = isPic32 ? new PIC32Bootloader { Name = "PIC32", ImageType = imageType } : CreateDspBootloader(isCanAgent);
             BootloadResult result = Run(port, bootloader, device, imagePath, isCheckApp);
 
             if (handler != null)

@@ -34,6 +34,14 @@ namespace MELSAVEL.Bootloader.RS485.StandIn
                 return Program.Start(programArgs.ToArray(), new DspStandIn(DeviceInformation.C1P1)); // the usage or the unknown device is reported
             }
 
+            if (programArgs.Any(arg => arg.StartsWith("--pic32")))
+            {
+                Pic32StandIn pic32 = new Pic32StandIn(played);
+                int pic32ExitCode = Program.Start(programArgs.ToArray(), pic32);
+                Console.WriteLine("Stand-in {0} (PIC32): {1} blocks written, app code valid: {2}", played.Name, pic32.BlockCount, pic32.HasValidAppCode);
+                return pic32ExitCode;
+            }
+
             DspStandIn standIn = new DspStandIn(played);
             int exitCode = Program.Start(programArgs.ToArray(), standIn);
 
