@@ -1,6 +1,7 @@
 // Stand-in launcher: starts the bootloader program's own start on a device stand-in instead of a real RS485 port
 // (no RS485 adapter or device is attached here). Arguments: the program's, the port name is not used;
 // [--stand-in-as <device>]: the device the stand-in plays (default: the device named), so another device named doesn't answer.
+// With --pic32 the stand-in plays the device's PIC32 (Pic32StandIn), else its DSP (DspStandIn).
 using System;
 using System.Collections.Generic;
 using System.Linq;
