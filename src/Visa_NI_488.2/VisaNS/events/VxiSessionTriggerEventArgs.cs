@@ -14,7 +14,7 @@ namespace NationalInstruments.VisaNS
     {
         #region Constructors
         internal VxiSessionTriggerEventArgs(VisaHandle eventHandle, bool closeEventContext)
-            : base(eventHandle, EventType.Trigger, closeEventContext)
+            : base(eventHandle, Internal.EventType.Trigger, closeEventContext)
         { }
         #endregion
 

@@ -11,7 +11,7 @@ namespace NationalInstruments.VisaNS {
 	public class GpibInterfaceControllerInChargeEventArgs : GpibInterfaceEventArgs {
 		private static readonly string ToStringText = "{0}, IsControllerInCharge={1}";
 		
-		internal GpibInterfaceControllerInChargeEventArgs(VisaHandle eventHandle, bool closeEventContext) : base(eventHandle, EventType.GpibControllerInCharge, closeEventContext) {}
+		internal GpibInterfaceControllerInChargeEventArgs(VisaHandle eventHandle, bool closeEventContext) : base(eventHandle, Internal.EventType.GpibControllerInCharge, closeEventContext) {}
 
 		/// <include file='Doc/en-US/GpibInterfaceControllerInChargeEventArgs.cs.xml' path='docs/doc[@for="GpibInterfaceControllerInChargeEventArgs.IsControllerInCharge"]/*' />
 		public bool IsControllerInCharge {

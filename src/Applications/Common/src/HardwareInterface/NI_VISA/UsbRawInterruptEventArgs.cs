@@ -11,7 +11,7 @@ namespace NationalInstruments.VisaNS {
 	public class UsbRawInterruptEventArgs : UsbRawEventArgs {
 		private static readonly string ToStringText = "{0}, InterruptSize={1}";
 
-		internal UsbRawInterruptEventArgs(VisaHandle eventHandle, bool closeEventContext) : base(eventHandle, EventType.UsbInterrupt, closeEventContext) {}
+		internal UsbRawInterruptEventArgs(VisaHandle eventHandle, bool closeEventContext) : base(eventHandle, Internal.EventType.UsbInterrupt, closeEventContext) {}
 		
 		/// <include file='Doc/en-US/UsbRawInterruptEventArgs.cs.xml' path='docs/doc[@for="UsbRawInterruptEventArgs.DataBuffer"]/*' />
 		public byte[] DataBuffer {
