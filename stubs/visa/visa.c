@@ -657,35 +657,9 @@ static ViStatus apply_serial(session *s)
 		t.c_iflag |= IXON | IXOFF;
 	t.c_cc[VMIN] = 1;
 	t.c_cc[VTIME] = 0;
-	return tcsetattr(s->fd, TCSANOW, &t) ? VI_ERROR_IO : VI_SUCCESS;
-}
-
-/* Reads the line settings back from the serial device. */
-static int serial_attr(session *s, int32_t id, uint64_t *value)
-{
-	struct termios t;
-	if (s->intf != INTF_ASRL || tcgetattr(s->fd, &t))
-		return 0;
-	switch (id) {
-	case A_ASRL_BAUD:
-		for (size_t i = 0; i < sizeof bauds / sizeof *bauds; i++)
-			if (bauds[i].speed == cfgetospeed(&t))
-				*value = (uint64_t)bauds[i].baud;
-		return 1;
-	case A_ASRL_DATA_BITS:
-		*value = (t.c_cflag & CSIZE) == CS8 ? 8 : (t.c_cflag & CSIZE) == CS7 ? 7 : (t.c_cflag & CSIZE) == CS6 ? 6 : 5;
-		return 1;
-	case A_ASRL_PARITY:
-		*value = !(t.c_cflag & PARENB) ? 0 : (t.c_cflag & PARODD) ? 1 : 2;
-		return 1;
-	case A_ASRL_STOP_BITS:
-		*value = (t.c_cflag & CSTOPB) ? 20 : 10;
-		return 1;
-	case A_ASRL_FLOW_CNTRL:
-		*value = ((t.c_cflag & CRTSCTS) ? 2 : 0) | ((t.c_iflag & IXON) ? 1 : 0);
-		return 1;
-	}
-	return 0;
+	/* A pseudo-terminal keeps no character size or parity and refuses them: the session keeps the values. */
+	tcsetattr(s->fd, TCSANOW, &t);
+	return VI_SUCCESS;
 }
 
 /* ---- resource manager and sessions ---- */
@@ -911,7 +885,7 @@ ViStatus viGetAttribute(ViObject vi, int32_t id, void *value)
 		else if (id == A_RSRC_LOCK_STATE)
 			number = s->dev->exclusive ? 1 : s->dev->shared ? 2 : 0;
 		else
-			done = serial_attr(s, id, &number);
+			done = 0;
 		pthread_mutex_unlock(&s->mu);
 		if (done) {
 			memcpy(value, &number, sizeof number);

@@ -281,6 +281,8 @@ namespace NationalInstruments.VisaNS.Internal
 				_pending.Remove(result.Job);
 			}
 			result.Free();
+			if (result.AsyncOperation != null)
+				result.AsyncOperation.OperationCompleted();
 			_session.CheckStatusAndThrow((int)result.Status);
 			return result;
 		}
