@@ -715,6 +715,7 @@ static ViStatus connect_socket(const rsrc *r, uint32_t timeout, int *fd)
 }
 
 ViStatus viLock(ViObject vi, int32_t lockType, int32_t timeout, const char *requestedKey, char *accessKey);
+ViStatus viClose(ViObject vi);
 
 ViStatus viOpen(ViObject rm, const char *name, int32_t accessMode, int32_t openTimeout, ViObject *vi)
 {
@@ -814,7 +815,6 @@ ViStatus viOpen(ViObject rm, const char *name, int32_t accessMode, int32_t openT
 		char key[256];
 		status = viLock(s->handle, accessMode & 3, openTimeout, NULL, key);
 		if (status < 0) {
-			extern ViStatus viClose(ViObject);
 			viClose(s->handle);
 			*vi = 0;
 			return status;
@@ -902,7 +902,7 @@ ViStatus viGetAttribute(ViObject vi, int32_t id, void *value)
 	return VI_SUCCESS;
 }
 
-ViStatus viSetAttribute(ViObject vi, int32_t id, uint64_t value)
+ViStatus viSetAttribute(ViObject vi, int32_t id, uintptr_t value)
 {
 	session *s = get_session(vi);
 	if (!s)
