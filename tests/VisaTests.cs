@@ -197,7 +197,6 @@ public class VisaTests
                 serial.WaitOnEvent(SerialSessionEventType.TerminationCharacterReceived, 2000).EventType);
 
             ManualResetEvent handled = new ManualResetEvent(false);
-            serial.SynchronizeCallbacks = false;
             serial.AnyCharacterReceived += (sender, e) => handled.Set();
             serial.EnableEvent(SerialSessionEventType.AnyCharacterReceived, EventMechanism.Handler);
             terminal.Send("y");
