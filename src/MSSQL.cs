@@ -119,7 +119,7 @@ namespace Net.Core.Database
             SqlCommand myCommand = new SqlCommand(strSql);
             myCommand.CommandType = CommandType.Text;
             myCommand.Connection = connection;
-            if (transaction != null) myCommand.Transaction = transaction;
+            if (transaction != null && transaction.Connection != null) myCommand.Transaction = transaction;
             return myCommand.ExecuteNonQuery();
         }
 
@@ -129,7 +129,7 @@ namespace Net.Core.Database
             try
             {
                 myCommand = new SqlCommand(strSql, connection);
-                if (transaction != null) myCommand.Transaction = transaction;
+                if (transaction != null && transaction.Connection != null) myCommand.Transaction = transaction;
                 foreach (SqlParameter parameter in parameters)
                     myCommand.Parameters.Add(parameter);
                 return myCommand.ExecuteNonQuery();
@@ -161,7 +161,7 @@ namespace Net.Core.Database
         private DataSet GetDataSet(string strSql)
         {
             SqlCommand myCommand = new SqlCommand(strSql, connection);
-            if (transaction != null) myCommand.Transaction = transaction;
+            if (transaction != null && transaction.Connection != null) myCommand.Transaction = transaction;
             SqlDataAdapter adapter = new SqlDataAdapter(myCommand);
             DataSet myDataSet = new DataSet();
             adapter.Fill(myDataSet, "table");
@@ -174,7 +174,7 @@ namespace Net.Core.Database
             try
             {
                 myCommand = new SqlCommand(strSql, connection);
-                if (transaction != null) myCommand.Transaction = transaction;
+                if (transaction != null && transaction.Connection != null) myCommand.Transaction = transaction;
                 foreach (SqlParameter parameter in parameters)
                     myCommand.Parameters.Add(parameter);
                 SqlDataAdapter adapter = new SqlDataAdapter(myCommand);

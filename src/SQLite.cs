@@ -72,7 +72,7 @@ namespace Net.Core.Database
             myCommand.CommandType = CommandType.Text;
             myCommand.Connection = sqliteConnection;
 
-            if (sqliteTransaction != null)
+            if (sqliteTransaction != null && sqliteTransaction.Connection != null)
             {
                 myCommand.Transaction = sqliteTransaction;
             }
@@ -86,7 +86,7 @@ namespace Net.Core.Database
             try
             {
                 myCommand = new SQLiteCommand(strSql, sqliteConnection);
-                if (sqliteTransaction != null)
+                if (sqliteTransaction != null && sqliteTransaction.Connection != null)
                 {
                     myCommand.Transaction = sqliteTransaction;
                 }
@@ -124,7 +124,7 @@ namespace Net.Core.Database
         private DataSet GetDataSet(string strSql)
         {
             SQLiteCommand myCommand = new SQLiteCommand(strSql, sqliteConnection);
-            if (sqliteTransaction != null) myCommand.Transaction = sqliteTransaction;
+            if (sqliteTransaction != null && sqliteTransaction.Connection != null) myCommand.Transaction = sqliteTransaction;
             SQLiteDataAdapter adapter = new SQLiteDataAdapter(myCommand);
             DataSet myDataSet = new DataSet();
             adapter.Fill(myDataSet, "table");
@@ -137,7 +137,7 @@ namespace Net.Core.Database
             try
             {
                 myCommand = new SQLiteCommand(strSql, sqliteConnection);
-                if (sqliteTransaction != null)
+                if (sqliteTransaction != null && sqliteTransaction.Connection != null)
                 {
                     myCommand.Transaction = sqliteTransaction;
                 }
