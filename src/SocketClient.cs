@@ -61,7 +61,7 @@ namespace Net.Core.Communication.Scoket
 
             if (ConnectionStatusNotifid != null)
             {
-                ConnectionStatusNotifid(this, IsConnecting ? NotificationType.Connected : NotificationType.CanNotConnect);
+                ConnectionStatusNotifid(this, IsConnecting ? NotificationType.Connect : NotificationType.ConnectFail);
             }
 
             return IsConnecting;
