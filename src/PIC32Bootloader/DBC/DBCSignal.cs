@@ -11,7 +11,7 @@ namespace CANTools.DBC
         public readonly string Unit;
         public readonly string Comment;
         public readonly double Offset;
-        public readonly double Factor;
+        public readonly double Factor = 1;
 
         public readonly decimal Min;
         public readonly decimal Max;
