@@ -39,7 +39,7 @@ namespace Net.Core.Communication.Scoket
                     socketClient = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                     socketClient.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.DontLinger, false);
                     IAsyncResult result = socketClient.BeginConnect(IPAddress.Parse(socketConfiguration.LocalHost), socketConfiguration.ListeningPort, null, null);
-                    bool success = result.AsyncWaitHandle.WaitOne(200, true);
+                    bool success = result.AsyncWaitHandle.WaitOne(200, true) && socketClient.Connected;
 
                     if (success)
                     {
