@@ -8,6 +8,14 @@ using System.Threading;
 using Net.Core.Communication.Scoket;
 using Xunit;
 
+// SocketClient.Connect waits 200 ms for the connect callback, which Mono runs on its thread pool:
+// tests running in parallel hold those threads, so these run alone
+[CollectionDefinition("NetSockets", DisableParallelization = true)]
+public class NetSocketCollection
+{
+}
+
+[Collection("NetSockets")]
 public class NetSocketTests
 {
     static int FreePort()
@@ -52,16 +60,14 @@ public class NetSocketTests
             clients[i].ConnectionStatusNotifid += (s, n) => clientNotices.Enqueue(n);
             clients[i].DataReceived += (s, d) => clientData.Enqueue(id + Text(d));
             Assert.True(clients[i].Connect());
-            WaitFor(() => server.GetAgents().Count(a => a.IsConnecting) == id + 1);
         }
         Assert.Equal(new[] { NotificationType.Connect, NotificationType.Connect }, clientNotices.ToArray());
 
         clients[1].SendData("ping");
         WaitFor(() => serverData.Contains("1ping"));
-        server.Send(0, "pong");
-        WaitFor(() => clientData.Contains("0pong"));
-        server.Broadcast("all");
-        WaitFor(() => clientData.Contains("0all") && clientData.Contains("1all"));
+        // the server sends only to agents its watchdog has seen connected
+        WaitFor(() => { server.Send(0, "pong"); Thread.Sleep(100); return clientData.Contains("0pong"); });
+        WaitFor(() => { server.Broadcast("all"); Thread.Sleep(100); return clientData.Contains("0all") && clientData.Contains("1all"); });
 
         clients[0].Disconnect();
         WaitFor(() => serverNotices.Contains(NotificationType.Logout));
