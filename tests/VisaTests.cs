@@ -165,6 +165,23 @@ public class VisaTests
     }
 
     [Fact]
+    public void FormattedQueriesReadEachAnswerComingInItsOwnRead()
+    {
+        using (TcpInstrument instrument = new TcpInstrument())
+        using (TcpipSocket socket = new TcpipSocket(instrument.Resource))
+        {
+            MessageBasedSessionWriter writer = new MessageBasedSessionWriter(socket);
+            MessageBasedSessionReader reader = new MessageBasedSessionReader(socket);
+            for (int i = 1; i <= 3; i++)
+            {
+                writer.WriteLine(100 + i);
+                writer.Flush();
+                Assert.Equal(100 + i, reader.ReadInt32());
+            }
+        }
+    }
+
+    [Fact]
     public void AsynchronousReadAndWriteCompleteAndTerminate()
     {
         using (TcpInstrument instrument = new TcpInstrument())

@@ -1640,7 +1640,10 @@ ViStatus viScanf(ViObject vi, const char *format, ...)
 	if (!s)
 		return VI_ERROR_INV_OBJECT;
 	scanner sc = { s, flush_write_buffer(s) };
-	if (s->rpos >= s->rlen)
+	size_t rest = s->rpos;
+	while (rest < s->rlen && isspace(s->rbuf[rest]))
+		rest++;
+	if (rest >= s->rlen)
 		s->rend = 0;
 	va_list ap;
 	va_start(ap, format);
