@@ -182,6 +182,19 @@ public class VisaTests
     }
 
     [Fact]
+    public void FormattedWriteFormatsAPlainIntegerItem()
+    {
+        using (TcpInstrument instrument = new TcpInstrument())
+        using (TcpipSocket socket = new TcpipSocket(instrument.Resource))
+        {
+            MessageBasedSessionWriter writer = new MessageBasedSessionWriter(socket);
+            writer.WriteLine("NEG {0}", 77);
+            writer.Flush();
+            Assert.Equal("NEG 77\n", socket.ReadString());
+        }
+    }
+
+    [Fact]
     public void AsynchronousReadAndWriteCompleteAndTerminate()
     {
         using (TcpInstrument instrument = new TcpInstrument())

@@ -62,6 +62,7 @@ namespace NationalInstruments.VisaNS
             #region VisaCustomFormatter - ICustomFormatter
             string ICustomFormatter.Format(string format, object arg, IFormatProvider formatProvider)
             {
+                format = format ?? String.Empty;
                 Type argType = arg.GetType();
                 if (argType == typeof(Byte))
                     return FormatByte(format, (byte)arg, formatProvider);
