@@ -144,6 +144,18 @@ public class VisaTests
     }
 
     [Fact]
+    public void SerialQueryEndsItsWriteWithTheTerminationCharacter()
+    {
+        using (PseudoTerminal terminal = new PseudoTerminal())
+        using (SerialSession serial = new SerialSession(terminal.Resource))
+        {
+            serial.WriteTermination = SerialTerminationMethod.TerminationCharacter;
+            new Thread(() => terminal.Send(terminal.ReceiveLine() + " = 21.5\n")) { IsBackground = true }.Start();
+            Assert.Equal("TEMP? 9 = 21.5\n", serial.Query("TEMP? 9"));
+        }
+    }
+
+    [Fact]
     public void FormattedIOWritesAndReadsNumbersStringsAndBinaryBlocks()
     {
         using (TcpInstrument instrument = new TcpInstrument())

@@ -619,6 +619,10 @@ static ViStatus device_write(session *s, const unsigned char *buf, uint32_t coun
 			return s->socket ? VI_ERROR_CONN_LOST : VI_ERROR_IO;
 		*ret += (uint32_t)n;
 	}
+	unsigned char termchar = (unsigned char)attr_value(s, A_TERMCHAR);
+	if (s->intf == INTF_ASRL && attr_value(s, 0x3FFF0016 /* SendEndEn */) && attr_value(s, 0x3FFF00B4 /* AsrlEndOut */) == 2
+		&& write(s->fd, &termchar, 1) != 1)
+		return VI_ERROR_IO;
 	return VI_SUCCESS;
 }
 
