@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -297,5 +298,60 @@ public class VisaTests
             usb.ControlOut(0x40, 1, 0, 0, new byte[] { 1, 2, 3 });
             Assert.Equal(new byte[] { 1, 2, 3 }, usb.ControlIn(0xC0, 1, 0, 0, 8));
         }
+    }
+
+    [Fact]
+    public void DriverCallsActOnTheirResources()
+    {
+        using (GpibSession gpib = new GpibSession("GPIB0::7::INSTR"))
+        {
+            Assert.Equal((StatusByteFlags)0, gpib.ReadStatusByte());
+            gpib.Write("*IDN?\n");
+            Assert.Equal(StatusByteFlags.MessageAvailable, gpib.ReadStatusByte());
+        }
+        using (GpibInterface board = new GpibInterface("GPIB0::INTFC"))
+        {
+            board.SendInterfaceClear();
+            Assert.True(board.IsControllerInCharge);
+            board.ControlAtn(AtnMode.Assert);
+            Assert.Equal(LineState.Asserted, board.AtnState);
+            board.SendCommand(new byte[] { 0x3F, 0x40, 0x27 });   // UNL, its own talk address, listen address 7
+            Assert.Equal(AddressState.Talker, board.AddressState);
+            board.PassControl(7);
+            Assert.False(board.IsControllerInCharge);
+        }
+        using (VxiBackplane backplane = new VxiBackplane("VXI0::0::BACKPLANE"))
+        {
+            backplane.MapTrigger(TriggerLine.Ttl0, TriggerLine.Ttl3);
+            Assert.Equal(TriggerLineFlags.Ttl0 | TriggerLineFlags.Ttl3, backplane.TriggerStatus);
+            backplane.UnmapTrigger(TriggerLine.Ttl0);
+            Assert.Equal((TriggerLineFlags)0, backplane.TriggerStatus);
+            Assert.Equal(VisaStatusCode.ErrorTriggerNotMapped, Assert.Throws<VisaException>(() => backplane.UnmapTrigger(TriggerLine.Ttl1)).ErrorCode);
+            backplane.AssertUtilitySignal(VxiUtilitySignal.AssertSystemFailure);
+            Assert.Equal(LineState.Asserted, backplane.VmeSystemFailureState);
+            backplane.AssertInterrupt(VxiInterrupt.Irq3, 0x42);
+        }
+        using (VxiSession vxi = new VxiSession("VXI0::3::INSTR"))
+        {
+            vxi.CommandQuery(VxiCommandMode.Command16Bit, 0x1234);
+            Assert.Equal(0x1234, vxi.CommandQuery(VxiCommandMode.Response16Bit, 0));
+            int first = vxi.MemoryAllocate(16);
+            long second = vxi.MemoryAllocate64BitBusAddress(16);
+            Assert.NotEqual(first, second);
+            vxi.MemoryFree(first);
+            vxi.MemoryFree(second);
+            Assert.Throws<ArgumentException>(() => vxi.MemoryFree(second));
+        }
+        string file = Path.GetTempFileName();
+        using (TcpInstrument instrument = new TcpInstrument())
+        using (TcpipSocket socket = new TcpipSocket(instrument.Resource))
+        {
+            socket.SetBufferSize(BufferTypes.InBuffer | BufferTypes.OutBuffer, 4096);
+            File.WriteAllText(file, "*IDN?\n");
+            socket.WriteFromFile(file);
+            socket.ReadToFile(file);
+            Assert.Equal(Idn, File.ReadAllText(file));
+        }
+        File.Delete(file);
     }
 }

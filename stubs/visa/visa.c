@@ -6,8 +6,11 @@
  * pointer-sized, numeric attributes are passed as 8 bytes).  It does real I/O where this machine
  * has it: TCPIP::host::port::SOCKET over TCP and ASRL<path or number>::INSTR over a serial device
  * (a pseudo-terminal works).  GPIB, USB, VXI, PXI, FireWire and TCPIP INSTR resources have no
- * hardware here: they get a plain memory-backed device (written messages are read back, register
- * space for in/out/move, control transfers kept by request, trigger and REN calls accepted).
+ * hardware here: they get a plain memory-backed device (written messages are read back and set the
+ * status byte's message-available bit, register space for in/out/move and shared-memory blocks,
+ * control transfers kept by request, trigger and REN calls accepted, word-serial queries answered
+ * with the last command; a GPIB INTFC keeps its controller-in-charge, ATN and address states, a VXI
+ * BACKPLANE its trigger mappings and SYSFAIL state).
  * Built by Bootloader.csproj with gcc; Mono finds it through the dllmap in App.config.
  */
 #define _GNU_SOURCE
@@ -60,6 +63,8 @@ typedef ViStatus (*ViHndlr)(ViObject vi, int32_t eventType, ViObject context, vo
 #define VI_ERROR_INV_HNDLR_REF E(0x29)
 #define VI_ERROR_NENABLED E(0x2F)
 #define VI_ERROR_ABORT E(0x30)
+#define VI_ERROR_ALLOC E(0x3C)
+#define VI_ERROR_INV_MASK E(0x3D)
 #define VI_ERROR_IO E(0x3E)
 #define VI_ERROR_INV_FMT E(0x3F)
 #define VI_ERROR_INV_SPACE E(0x4E)
@@ -67,7 +72,14 @@ typedef ViStatus (*ViHndlr)(ViObject vi, int32_t eventType, ViObject context, vo
 #define VI_ERROR_NSUP_OPER E(0x67)
 #define VI_ERROR_NSUP_VAR_WIDTH E(0x55)
 #define VI_ERROR_INV_WIDTH E(0x52)
+#define VI_ERROR_NCIC E(0x60)
+#define VI_ERROR_TRIG_NMAPPED E(0x6E)
+#define VI_ERROR_INV_SIZE E(0x7B)
+#define VI_ERROR_INV_MODE E(0x91)
 #define VI_ERROR_SESN_NLOCKED E(0x9C)
+#define VI_ERROR_INV_LINE E(0xA0)
+#define VI_ERROR_FILE_ACCESS E(0xA1)
+#define VI_ERROR_FILE_IO E(0xA2)
 #define VI_ERROR_CONN_LOST E(0xA6)
 
 /* Attributes (the values of AttributeType) and event types (the values of EventType). */
@@ -84,6 +96,11 @@ typedef ViStatus (*ViHndlr)(ViObject vi, int32_t eventType, ViObject context, vo
 #define A_ASRL_FLOW_CNTRL 0x3FFF0025
 #define A_WR_BUF_OPER_MODE 0x3FFF002D
 #define A_TERMCHAR_EN 0x3FFF0038
+#define A_GPIB_ATN_STATE 0x3FFF0057
+#define A_GPIB_ADDR_STATE 0x3FFF005C
+#define A_GPIB_CIC_STATE 0x3FFF005E
+#define A_VXI_TRIG_STATUS 0x3FFF008D
+#define A_VXI_VME_SYSFAIL_STATE 0x3FFF0094
 #define A_ASRL_AVAIL_NUM 0x3FFF00AC
 #define A_ASRL_END_IN 0x3FFF00B3
 #define A_MANF_NAME ((int32_t)0xBFFF0072)
@@ -129,6 +146,8 @@ typedef ViStatus (*ViHndlr)(ViObject vi, int32_t eventType, ViObject context, vo
 #define NHANDLERS 16
 #define MEM_SIZE 0x10000
 #define NSPACES 17
+#define NALLOCS 64
+#define TRIGGER_LINE(line) ((line) >= 0 && (line) < 32 && (0x180003FFu >> (line) & 1))  /* TTL0-7, ECL0-1, panel in/out */
 
 enum kind { K_FREE, K_RM, K_SESSION, K_EVENT };
 
@@ -151,6 +170,9 @@ typedef struct device {
 	unsigned char *mem[NSPACES];
 	unsigned char control[256][256];
 	int control_len[256];
+	uint32_t trig_map[32];              /* the destination lines mapped from each source line */
+	int32_t command;                    /* the last word-serial command */
+	uint32_t alloc_at[NALLOCS], alloc_size[NALLOCS];
 	struct session *exclusive;
 	int shared;
 	char key[256];
@@ -267,7 +289,8 @@ static int is_string_attr(int32_t id) { return id < 0; }
 static const int32_t read_only[] = { A_RSRC_CLASS, A_RSRC_NAME, A_RSRC_LOCK_STATE, A_RSRC_SPEC_VERSION, A_INTF_TYPE,
 	A_INTF_NUM, A_RSRC_MANF_NAME, A_INTF_INST_NAME, A_TCPIP_ADDR, A_TCPIP_HOSTNAME, A_TCPIP_PORT, A_MANF_ID,
 	A_MODEL_CODE, A_MANF_NAME, A_MODEL_NAME, A_USB_SERIAL_NUM, A_GPIB_PRIMARY_ADDR, A_GPIB_SECONDARY_ADDR,
-	A_VXI_LA, A_GPIB_REN_STATE, A_ASRL_AVAIL_NUM };
+	A_VXI_LA, A_GPIB_REN_STATE, A_ASRL_AVAIL_NUM, A_GPIB_ATN_STATE, A_GPIB_ADDR_STATE, A_GPIB_CIC_STATE, A_VXI_TRIG_STATUS,
+	A_VXI_VME_SYSFAIL_STATE };
 
 /* ---- resource names ---- */
 
@@ -790,6 +813,11 @@ ViStatus viOpen(ViObject rm, const char *name, int32_t accessMode, int32_t openT
 		set_attr(o, A_GPIB_REN_STATE, 0, NULL);
 		set_attr(o, 0x3FFF001B /* GpibReaddrEn */, 1, NULL);
 		set_attr(o, 0x3FFF0184 /* GpibUnaddrEn */, 0, NULL);
+		if (!strcmp(r.cls, "INTFC")) {
+			set_attr(o, A_GPIB_ATN_STATE, 0, NULL);
+			set_attr(o, A_GPIB_ADDR_STATE, 0, NULL);
+			set_attr(o, A_GPIB_CIC_STATE, 0, NULL);
+		}
 		break;
 	case INTF_USB:
 		set_attr(o, A_MANF_ID, (uint64_t)r.a, NULL);
@@ -806,6 +834,10 @@ ViStatus viOpen(ViObject rm, const char *name, int32_t accessMode, int32_t openT
 	case INTF_VXI:
 	case INTF_GPIB_VXI:
 		set_attr(o, A_VXI_LA, (uint64_t)r.a, NULL);
+		if (!strcmp(r.cls, "BACKPLANE")) {
+			set_attr(o, A_VXI_TRIG_STATUS, 0, NULL);
+			set_attr(o, A_VXI_VME_SYSFAIL_STATE, 0, NULL);
+		}
 		break;
 	}
 	pthread_mutex_lock(&g_mu);
@@ -992,6 +1024,41 @@ ViStatus viWrite(ViObject vi, const unsigned char *buf, int32_t count, int32_t *
 	return device_write(s, buf, (uint32_t)count, (uint32_t *)retCount);
 }
 
+ViStatus viReadToFile(ViObject vi, const char *fileName, int32_t count, int32_t *retCount)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	*retCount = 0;
+	FILE *f = fopen(fileName, attr_value(s, 0x3FFF0192 /* FileAppendEn */) ? "ab" : "wb");
+	if (!f)
+		return VI_ERROR_FILE_ACCESS;
+	unsigned char *buf = malloc((size_t)count);
+	ViStatus status = device_read(s, buf, (uint32_t)count, (uint32_t *)retCount, NULL);
+	if (fwrite(buf, 1, (size_t)*retCount, f) != (size_t)*retCount)
+		status = VI_ERROR_FILE_IO;
+	free(buf);
+	fclose(f);
+	return status;
+}
+
+ViStatus viWriteFromFile(ViObject vi, const char *fileName, int32_t count, int32_t *retCount)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	*retCount = 0;
+	FILE *f = fopen(fileName, "rb");
+	if (!f)
+		return VI_ERROR_FILE_ACCESS;
+	unsigned char *buf = malloc((size_t)count);
+	size_t n = fread(buf, 1, (size_t)count, f);
+	ViStatus status = ferror(f) ? VI_ERROR_FILE_IO : device_write(s, buf, (uint32_t)n, (uint32_t *)retCount);
+	free(buf);
+	fclose(f);
+	return status;
+}
+
 static ViStatus flush_write_buffer(session *s)
 {
 	uint32_t n;
@@ -1036,6 +1103,27 @@ ViStatus viClear(ViObject vi)
 	return viFlush(vi, 1 | 8 | 64 | 128);
 }
 
+ViStatus viSetBuf(ViObject vi, int16_t mask, int32_t size)
+{
+	if (!get_session(vi))
+		return VI_ERROR_INV_OBJECT;
+	if (!mask || (mask & ~(1 | 2 | 16 | 32)))
+		return VI_ERROR_INV_MASK;
+	return size < 0 ? VI_ERROR_ALLOC : VI_SUCCESS;
+}
+
+/* A message waits while a written message has not been read back from a memory-backed device. */
+ViStatus viReadSTB(ViObject vi, int16_t *status)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	pthread_mutex_lock(&s->mu);
+	*status = s->fd < 0 && s->inlen ? 0x10 : 0;
+	pthread_mutex_unlock(&s->mu);
+	return VI_SUCCESS;
+}
+
 ViStatus viAssertTrigger(ViObject vi, int16_t protocol)
 {
 	return get_session(vi) ? VI_SUCCESS : VI_ERROR_INV_OBJECT;
@@ -1050,6 +1138,70 @@ ViStatus viGpibControlREN(ViObject vi, int16_t mode)
 		return VI_ERROR_NSUP_OPER;
 	if (mode != 6)                    /* AddressAndGtl leaves REN as it is */
 		set_attr(&s->obj, A_GPIB_REN_STATE, mode == 0 || mode == 2 ? 0 : 1, NULL);
+	return VI_SUCCESS;
+}
+
+/* GPIB INTFC sessions: the interface keeps its controller-in-charge, ATN and address states. */
+ViStatus viGpibSendIFC(ViObject vi)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	if (!find_attr(&s->obj, A_GPIB_CIC_STATE))
+		return VI_ERROR_NSUP_OPER;
+	set_attr(&s->obj, A_GPIB_CIC_STATE, 1, NULL);
+	set_attr(&s->obj, A_GPIB_ADDR_STATE, 0, NULL);
+	return VI_SUCCESS;
+}
+
+ViStatus viGpibControlATN(ViObject vi, int16_t mode)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	if (!find_attr(&s->obj, A_GPIB_CIC_STATE))
+		return VI_ERROR_NSUP_OPER;
+	if (mode < 0 || mode > 3)
+		return VI_ERROR_INV_MODE;
+	if (!attr_value(s, A_GPIB_CIC_STATE))
+		return VI_ERROR_NCIC;
+	set_attr(&s->obj, A_GPIB_ATN_STATE, (uint64_t)(mode & 1), NULL);
+	return VI_SUCCESS;
+}
+
+ViStatus viGpibPassControl(ViObject vi, int16_t primAddr, int16_t secAddr)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	if (!find_attr(&s->obj, A_GPIB_CIC_STATE))
+		return VI_ERROR_NSUP_OPER;
+	if (!attr_value(s, A_GPIB_CIC_STATE))
+		return VI_ERROR_NCIC;
+	set_attr(&s->obj, A_GPIB_CIC_STATE, 0, NULL);
+	return VI_SUCCESS;
+}
+
+/* The interface's own talk and listen addresses address it; UNT and UNL unaddress it. */
+ViStatus viGpibCommand(ViObject vi, const unsigned char *buf, int32_t count, int32_t *retCount)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	attr *state = find_attr(&s->obj, A_GPIB_ADDR_STATE);
+	if (!state)
+		return VI_ERROR_NSUP_OPER;
+	if (!attr_value(s, A_GPIB_CIC_STATE))
+		return VI_ERROR_NCIC;
+	unsigned char pad = (unsigned char)attr_value(s, A_GPIB_PRIMARY_ADDR);
+	for (int32_t i = 0; i < count; i++) {
+		unsigned char c = buf[i] & 0x7F;
+		if (c == (0x40 | pad) || c == (0x20 | pad))
+			state->value = c & 0x40 ? 1 : 2;
+		else if ((c == 0x5F && state->value == 1) || (c == 0x3F && state->value == 2))
+			state->value = 0;
+	}
+	*retCount = count;
 	return VI_SUCCESS;
 }
 
@@ -1465,6 +1617,148 @@ ViStatus viMove(ViObject vi, int16_t srcSpace, uint64_t srcOffset, int16_t srcWi
 ViStatus viMoveEx(ViObject vi, int16_t srcSpace, int64_t srcOffset, int16_t srcWidth, int16_t destSpace, int64_t destOffset, int16_t destWidth, int32_t length)
 {
 	return viMove(vi, srcSpace, (uint64_t)srcOffset, srcWidth, destSpace, (uint64_t)destOffset, destWidth, length);
+}
+
+/* Shared memory: blocks of the register space handed out after the last block in use. */
+ViStatus viMemAlloc(ViObject vi, int32_t size, int32_t *offset)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	if (s->fd >= 0)
+		return VI_ERROR_NSUP_OPER;
+	if (size <= 0 || size > MEM_SIZE)
+		return VI_ERROR_INV_SIZE;
+	device *d = s->dev;
+	uint32_t at = 0;
+	int slot = -1;
+	pthread_mutex_lock(&g_mu);
+	for (int i = 0; i < NALLOCS; i++)
+		if (!d->alloc_size[i])
+			slot = slot < 0 ? i : slot;
+		else if (d->alloc_at[i] + d->alloc_size[i] > at)
+			at = d->alloc_at[i] + d->alloc_size[i];
+	ViStatus status = slot < 0 || at + (uint32_t)size > MEM_SIZE ? VI_ERROR_ALLOC : VI_SUCCESS;
+	if (status == VI_SUCCESS) {
+		d->alloc_at[slot] = at;
+		d->alloc_size[slot] = (uint32_t)size;
+		*offset = (int32_t)at;
+	}
+	pthread_mutex_unlock(&g_mu);
+	return status;
+}
+
+ViStatus viMemAllocEx(ViObject vi, int32_t size, int64_t *offset)
+{
+	int32_t at = 0;
+	ViStatus status = viMemAlloc(vi, size, &at);
+	*offset = at;
+	return status;
+}
+
+ViStatus viMemFree(ViObject vi, uintptr_t offset)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	ViStatus status = VI_ERROR_INV_OFFSET;
+	pthread_mutex_lock(&g_mu);
+	for (int i = 0; i < NALLOCS; i++)
+		if (s->dev->alloc_size[i] && s->dev->alloc_at[i] == offset) {
+			s->dev->alloc_size[i] = 0;
+			status = VI_SUCCESS;
+		}
+	pthread_mutex_unlock(&g_mu);
+	return status;
+}
+
+ViStatus viMemFreeEx(ViObject vi, int64_t offset)
+{
+	return viMemFree(vi, (uintptr_t)offset);
+}
+
+/* ---- VXI: word-serial commands, backplane triggers and signals ---- */
+
+/* A memory-backed device answers a word-serial query with the last command it was sent. */
+ViStatus viVxiCommandQuery(ViObject vi, int16_t mode, int32_t cmd, int32_t *response)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	if (s->intf != INTF_VXI && s->intf != INTF_GPIB_VXI)
+		return VI_ERROR_NSUP_OPER;
+	if (mode != 0x200 && mode != 0x202 && mode != 0x400 && mode != 0x402 && mode != 0x404 && mode != 2 && mode != 4)
+		return VI_ERROR_INV_MODE;
+	if (mode & 0x600)
+		s->dev->command = mode & 0x200 ? cmd & 0xFFFF : cmd;
+	*response = mode & 6 ? (mode & 2 ? s->dev->command & 0xFFFF : s->dev->command) : 0;
+	return VI_SUCCESS;
+}
+
+/* The trigger status of a backplane: the lines of its mappings. */
+static ViStatus trigger_status(session *s)
+{
+	uint32_t status = 0;
+	for (int i = 0; i < 32; i++)
+		status |= s->dev->trig_map[i] ? 1u << i | s->dev->trig_map[i] : 0;
+	set_attr(&s->obj, A_VXI_TRIG_STATUS, status, NULL);
+	return VI_SUCCESS;
+}
+
+ViStatus viMapTrigger(ViObject vi, int16_t trigSrc, int16_t trigDest, int16_t mode)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	if (!find_attr(&s->obj, A_VXI_TRIG_STATUS))
+		return VI_ERROR_NSUP_OPER;
+	if (!TRIGGER_LINE(trigSrc) || !TRIGGER_LINE(trigDest) || trigSrc == trigDest)
+		return VI_ERROR_INV_LINE;
+	if (mode)
+		return VI_ERROR_INV_MODE;
+	s->dev->trig_map[trigSrc] |= 1u << trigDest;
+	return trigger_status(s);
+}
+
+ViStatus viUnmapTrigger(ViObject vi, int16_t trigSrc, int16_t trigDest)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	if (!find_attr(&s->obj, A_VXI_TRIG_STATUS))
+		return VI_ERROR_NSUP_OPER;
+	if (!TRIGGER_LINE(trigSrc) || (!TRIGGER_LINE(trigDest) && trigDest != -2 /* all */))
+		return VI_ERROR_INV_LINE;
+	uint32_t lines = trigDest == -2 ? ~0u : 1u << trigDest;
+	if (!(s->dev->trig_map[trigSrc] & lines))
+		return VI_ERROR_TRIG_NMAPPED;
+	s->dev->trig_map[trigSrc] &= ~lines;
+	return trigger_status(s);
+}
+
+ViStatus viAssertIntrSignal(ViObject vi, int16_t mode, int32_t statusID)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	if (!find_attr(&s->obj, A_VXI_TRIG_STATUS))
+		return VI_ERROR_NSUP_OPER;
+	return mode < -1 || mode > 7 ? VI_ERROR_INV_MODE : VI_SUCCESS;
+}
+
+/* SYSRESET is accepted; SYSFAIL is asserted (2) and deasserted (3). */
+ViStatus viAssertUtilSignal(ViObject vi, int16_t line)
+{
+	session *s = get_session(vi);
+	if (!s)
+		return VI_ERROR_INV_OBJECT;
+	if (!find_attr(&s->obj, A_VXI_VME_SYSFAIL_STATE))
+		return VI_ERROR_NSUP_OPER;
+	if (line < 1 || line > 3)
+		return VI_ERROR_INV_LINE;
+	if (line > 1)
+		set_attr(&s->obj, A_VXI_VME_SYSFAIL_STATE, line == 2, NULL);
+	return VI_SUCCESS;
 }
 
 /* ---- formatted I/O: buffered writes, viPrintf and viScanf ---- */
