@@ -993,6 +993,15 @@ static const struct { ViStatus status; const char *text; } descriptions[] = {
 	{ VI_ERROR_NSUP_OPER, "The given session or object reference does not support this operation." },
 	{ VI_ERROR_SESN_NLOCKED, "The current session did not have any lock on the resource." },
 	{ VI_ERROR_CONN_LOST, "The connection for the given session has been lost." },
+	{ VI_ERROR_ALLOC, "Insufficient system resources to perform necessary memory allocation." },
+	{ VI_ERROR_INV_MASK, "Invalid buffer mask specified." },
+	{ VI_ERROR_NCIC, "The interface associated with this session is not currently the controller in charge." },
+	{ VI_ERROR_TRIG_NMAPPED, "The path from trigSrc to trigDest is not currently mapped." },
+	{ VI_ERROR_INV_SIZE, "Invalid size specified." },
+	{ VI_ERROR_INV_MODE, "Invalid mode specified." },
+	{ VI_ERROR_INV_LINE, "Invalid line specified." },
+	{ VI_ERROR_FILE_ACCESS, "An error occurred while trying to open the specified file." },
+	{ VI_ERROR_FILE_IO, "An error occurred while performing I/O on the specified file." },
 };
 
 ViStatus viStatusDesc(ViObject vi, ViStatus status, char *desc)
