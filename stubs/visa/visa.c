@@ -72,7 +72,6 @@ typedef ViStatus (*ViHndlr)(ViObject vi, int32_t eventType, ViObject context, vo
 #define VI_ERROR_NSUP_OPER E(0x67)
 #define VI_ERROR_NSUP_VAR_WIDTH E(0x55)
 #define VI_ERROR_INV_WIDTH E(0x52)
-#define VI_ERROR_NCIC E(0x60)
 #define VI_ERROR_TRIG_NMAPPED E(0x6E)
 #define VI_ERROR_INV_SIZE E(0x7B)
 #define VI_ERROR_INV_MODE E(0x91)
@@ -995,7 +994,6 @@ static const struct { ViStatus status; const char *text; } descriptions[] = {
 	{ VI_ERROR_CONN_LOST, "The connection for the given session has been lost." },
 	{ VI_ERROR_ALLOC, "Insufficient system resources to perform necessary memory allocation." },
 	{ VI_ERROR_INV_MASK, "Invalid buffer mask specified." },
-	{ VI_ERROR_NCIC, "The interface associated with this session is not currently the controller in charge." },
 	{ VI_ERROR_TRIG_NMAPPED, "The path from trigSrc to trigDest is not currently mapped." },
 	{ VI_ERROR_INV_SIZE, "Invalid size specified." },
 	{ VI_ERROR_INV_MODE, "Invalid mode specified." },
@@ -1172,8 +1170,6 @@ ViStatus viGpibControlATN(ViObject vi, int16_t mode)
 		return VI_ERROR_NSUP_OPER;
 	if (mode < 0 || mode > 3)
 		return VI_ERROR_INV_MODE;
-	if (!attr_value(s, A_GPIB_CIC_STATE))
-		return VI_ERROR_NCIC;
 	set_attr(&s->obj, A_GPIB_ATN_STATE, (uint64_t)(mode & 1), NULL);
 	return VI_SUCCESS;
 }
@@ -1185,8 +1181,6 @@ ViStatus viGpibPassControl(ViObject vi, int16_t primAddr, int16_t secAddr)
 		return VI_ERROR_INV_OBJECT;
 	if (!find_attr(&s->obj, A_GPIB_CIC_STATE))
 		return VI_ERROR_NSUP_OPER;
-	if (!attr_value(s, A_GPIB_CIC_STATE))
-		return VI_ERROR_NCIC;
 	set_attr(&s->obj, A_GPIB_CIC_STATE, 0, NULL);
 	return VI_SUCCESS;
 }
@@ -1200,8 +1194,6 @@ ViStatus viGpibCommand(ViObject vi, const unsigned char *buf, int32_t count, int
 	attr *state = find_attr(&s->obj, A_GPIB_ADDR_STATE);
 	if (!state)
 		return VI_ERROR_NSUP_OPER;
-	if (!attr_value(s, A_GPIB_CIC_STATE))
-		return VI_ERROR_NCIC;
 	unsigned char pad = (unsigned char)attr_value(s, A_GPIB_PRIMARY_ADDR);
 	for (int32_t i = 0; i < count; i++) {
 		unsigned char c = buf[i] & 0x7F;
