@@ -26,7 +26,7 @@ public class NiCoreTimeTests
         var parsed = PrecisionDateTime.Parse("2020-01-02T03:04:05.123456789012Z", Inv);
         Assert.StartsWith("2020-01-02T03:04:05.12345678901", parsed.ToUniversalTime().ToString("o"));
         var span = PrecisionTimeSpan.Parse("1.02:03:04.123456789", Inv);
-        Assert.StartsWith("02:03:04.123456788", span.ToString("hh\\:mm\\:ss\\.fffffffff", Inv));
+        Assert.Equal("02:03:04.123456788", span.ToString("hh\\:mm\\:ss\\.fffffffff", Inv));
 
         var converter = TypeDescriptor.GetConverter(typeof(PrecisionTimeSpan));
         Assert.Equal(span, converter.ConvertFromString(null, Inv, converter.ConvertToString(null, Inv, span)));

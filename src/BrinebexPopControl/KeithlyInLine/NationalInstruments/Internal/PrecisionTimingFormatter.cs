@@ -673,7 +673,7 @@ namespace NationalInstruments.Internal
             --maxDecimalPlaces;
           }
         }
-        for (int index1 = this.Length - 1; index1 >= 0; --index1)
+        for (int index1 = this.Length - 1; index1 >= 0 && maxDecimalPlaces > 0; --index1)
         {
           if (!flag && index1 + this._decimalPointIndex + 1 == 0)
           {
