@@ -33,6 +33,28 @@ public class NiCoreLogTests
         }
     }
 
+    [Fact]
+    public void LoggerRegisteredAfterAnotherLeftTakesItsPlace()
+    {
+        Recorder a = new Recorder("NiCoreSwap"), b = new Recorder("NiCoreSwap"), c = new Recorder("NiCoreSwap");
+        using (NILoggerBase.Register(a, NILogMessageLevel.Info))
+        {
+            using (NILoggerBase.Register(b, NILogMessageLevel.Info))
+            {
+                NILog.Message(NILogMessageLevel.Info, "NiCoreSwap", "first");
+                Assert.Equal("first", b.Next().Message);
+            }
+            NILog.Message(NILogMessageLevel.Info, "NiCoreSwap", "gone");
+            Assert.Equal(new[] { "first", "gone" }, new[] { a.Next().Message, a.Next().Message });
+            using (NILoggerBase.Register(c, NILogMessageLevel.Info))
+            {
+                NILog.Message(NILogMessageLevel.Info, "NiCoreSwap", "second");
+                Assert.Equal("second", c.Next()?.Message);
+            }
+            Assert.Empty(b.Messages);
+        }
+    }
+
     public sealed class EvalProvider : LicenseProviderBase
     {
         public override LicenseBase License { get; } = new EvalReleaseLicense(new[] { "Release" }, new[] { "Eval" }, "Analysis.lic", "15.0.0");

@@ -339,6 +339,7 @@ namespace NationalInstruments.Restricted
                     logger.RegistrationKey = null;
 
                     m_loggers.Remove(loggerRegistrationKey);
+                    m_currentLoggerKey++;
 
                     if (m_loggers.Count == 0)
                     {
@@ -441,7 +442,7 @@ namespace NationalInstruments.Restricted
                     m_currentLoggerKey++;
                 }
 
-                return m_currentLoggerKey;
+                return m_currentLoggerKey++;
             }
 
             /// <summary>
