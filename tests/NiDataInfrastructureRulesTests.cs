@@ -82,5 +82,13 @@ namespace Tests
             Assert.Equal(1, count(new TraitScope(2), ScopeComparison.ContainedBy));
             Assert.Equal(0, count(new TraitScope(4, 2), ScopeComparison.Overlaps));
         }
+
+        [Fact]
+        public void TraitEndingOnTheLastSampleStaysLocal()
+        {
+            var writable = BufferPool.Default.GetWritableBuffer<int>(8, Unit.None);
+            writable.Traits.Add(new NamedValueTrait(new TraitScope(5, 3), "Tail", 1));
+            Assert.Equal(1, NamedValueTrait.GetNamedTrait(writable.GetReadable().Traits, new TraitScope(5, 3), "Tail")?.Value);
+        }
     }
 }

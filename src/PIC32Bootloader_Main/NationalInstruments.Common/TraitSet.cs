@@ -564,7 +564,7 @@ namespace NationalInstruments.DataInfrastructure
 					var traitScope = trait.Scope;
 					var end = traitScope.EndIndex ?? targetEnd;
 
-					if (end == targetEnd)
+					if (end == targetEnd && traitScope.Contains(targetScope))
 					{
 						// Count this as a global trait.
 						globalCount++;
