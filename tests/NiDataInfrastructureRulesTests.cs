@@ -68,6 +68,13 @@ namespace Tests
         }
 
         [Fact]
+        public void PrefixedDerivedUnitKeepsItsScale()
+        {
+            Assert.True(ScientificUnit.Parse("kJ").TryConvert(ScientificUnit.Parse("J"), 1.0, out double joules));
+            Assert.Equal(1000.0, joules, 9);
+        }
+
+        [Fact]
         public void TraitQueriesCompareScopes()
         {
             var writable = BufferPool.Default.GetWritableBuffer<int>(6, Unit.None);

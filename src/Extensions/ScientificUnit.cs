@@ -917,7 +917,7 @@ namespace NationalInstruments.DataInfrastructure
                     var power = RationalInt32.Normalize(unit.Power/multiplierPower);
                     if (power == RationalInt32.One)
                     {
-                        unit = unit.ChangePrefix(prefix);
+                        unit = unit.ChangePrefix(newPrefix);
                         prefix = SIPrefix.None;
                     }
                     else if (power == RationalInt32.MinusOne)
