@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using NationalInstruments;
+using NationalInstruments.Restricted;
 using Xunit;
 
 public class NiWaveformAnalogTests
@@ -46,6 +48,19 @@ public class NiWaveformAnalogTests
         Assert.Equal("V", back.UnitDescription);
         Assert.Equal(wf.GetScaledData(), back.GetScaledData());
         Assert.Equal(wf.PrecisionTiming, back.PrecisionTiming);
+    }
+
+    [Fact]
+    public void SampleWrittenByIndexRaisesChanged()
+    {
+        var analog = AnalogWaveform<double>.FromArray1D(new[] { 1.0, 2.0 });
+        var complex = ComplexWaveform<ComplexDouble>.FromArray1D(new[] { new ComplexDouble(1, 2) });
+        var changed = new List<int>();
+        analog.GetService<IAnalogWaveformService2<double>>().Changed += (s, e) => changed.Add(e.SampleIndex);
+        complex.GetService<IComplexWaveformService2<ComplexDouble>>().Changed += (s, e) => changed.Add(e.SampleIndex);
+        analog.Samples[1] = 5.0;
+        complex.Samples[0] = new ComplexDouble(3, 4);
+        Assert.Equal(new[] { 1, 0 }, changed);
     }
 
     [Fact]

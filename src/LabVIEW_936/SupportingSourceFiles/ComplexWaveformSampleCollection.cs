@@ -8,7 +8,7 @@ namespace NationalInstruments
     public sealed class ComplexWaveformSampleCollection<TData> : AnalogWaveformSampleCollection<TData>
     {
         internal ComplexWaveformSampleCollection(ComplexWaveform<TData> waveform)
-            : base(() => waveform.ComplexData)
+            : base(() => waveform.ComplexData, sampleIndex => waveform.OnChanged(new Restricted.WaveformChangedEventArgs<TData>(waveform, sampleIndex)))
         {
         }
     }

@@ -12,16 +12,19 @@ namespace NationalInstruments
 	public class AnalogWaveformSampleCollection<TData> : ICollection, IEnumerable<TData>
 	{
 		private readonly Func<AnalogData<TData>> data;
+		private readonly Action<int> changed;
 
 		internal AnalogWaveformSampleCollection(AnalogWaveform<TData> waveform)
-			: this(() => waveform.AnalogData)
+			: this(() => waveform.AnalogData, sampleIndex => waveform.OnChanged(new Restricted.WaveformChangedEventArgs<TData>(waveform, sampleIndex)))
 		{
 		}
 
 		/// <param name="data">Gets the current storage of the waveform.</param>
-		internal AnalogWaveformSampleCollection(Func<AnalogData<TData>> data)
+		/// <param name="changed">Raises the waveform's Changed event for a written sample.</param>
+		internal AnalogWaveformSampleCollection(Func<AnalogData<TData>> data, Action<int> changed)
 		{
 			this.data = data;
+			this.changed = changed;
 		}
 
 		public TData this[int sampleIndex]
@@ -41,6 +44,7 @@ namespace NationalInstruments
 					throw ExceptionBuilder.WaveformSampleOutOfRange("sampleIndex");
 				}
 				data()[sampleIndex] = value;
+				changed(sampleIndex);
 			}
 		}
 
