@@ -41,6 +41,8 @@ public class NiWaveformTimingTests
         Assert.Equal(withOffset, RoundTrip(withOffset));
         var offsetOnly = PrecisionWaveformTiming.CreateWithNoInterval(PrecisionTimeSpan.FromSeconds(2));
         Assert.Equal(offsetOnly, RoundTrip(offsetOnly));
+        var stamped = PrecisionWaveformTiming.CreateWithRegularInterval(PrecisionTimeSpan.FromMilliseconds(1), new PrecisionDateTime(new DateTime(2021, 11, 5, 14, 7, 33, 125)));
+        Assert.Equal(stamped, RoundTrip(stamped));
         var parsed = (PrecisionWaveformTiming)TypeDescriptor.GetConverter(typeof(PrecisionWaveformTiming)).ConvertFromString(null, CultureInfo.InvariantCulture, "None: 01/02/2020");
         Assert.Equal(new DateTime(2020, 1, 2), parsed.TimeStamp.ToDateTime());
         Assert.Throws<NotSupportedException>(() => TypeDescriptor.GetConverter(typeof(WaveformTiming)).ConvertFromString("Sometimes: 1"));

@@ -97,7 +97,7 @@ namespace NationalInstruments.Internal
         // Converts the value to a string and cuts it off at the first space.
 		private static string ConvertValueToString(PrecisionDateTime value)
 		{
-			string retVal = value.ToString();            
+			string retVal = value.ToString("o", CultureInfo.InvariantCulture);            
             int i = retVal.IndexOf(' ');
             if ((i >= 0) && (i < retVal.Length))
             {

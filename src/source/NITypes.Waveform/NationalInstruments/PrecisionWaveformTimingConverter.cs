@@ -276,14 +276,21 @@ namespace NationalInstruments.Internal
 			CultureInfo culture,
 			string parameter)
 		{
-			// It's important to call the regular .net TimeSpan converter first, because it
+			// It's important to call the regular .net TimeSpan converter when the precision one fails, because it
 			// will throw an appropriate exception if the string can't be converted.
-			// If the conversion to PrecisionTimeSpan throws first, it will erroneously have
+			// If the exception of the conversion to PrecisionTimeSpan surfaced, it would erroneously have
 			// an InnerException telling us that we can't convert it to a regular TimeSpan, which
 			// is not the error we want to propagate up.
-			timeSpanConverter.ConvertFromString(context, culture, parameter);
-			object offsetObject = precisionTimeSpanConverter.ConvertFromString(context, culture, parameter);
-			return (PrecisionTimeSpan)offsetObject;
+			try
+			{
+				object offsetObject = precisionTimeSpanConverter.ConvertFromString(context, culture, parameter);
+				return (PrecisionTimeSpan)offsetObject;
+			}
+			catch (Exception)
+			{
+				timeSpanConverter.ConvertFromString(context, culture, parameter);
+				throw;
+			}
 		}
 
 		private static PrecisionDateTime ParsePrecisionDateTime(
@@ -293,10 +300,17 @@ namespace NationalInstruments.Internal
 			CultureInfo culture,
 			string parameter)
 		{
-			// See ParsePrecisionTimeSpan for why we call the regular converter first
-			dateTimeConverter.ConvertFromString(context, culture, parameter);
-			object timestampObject = precisionDateTimeConverter.ConvertFromString(context, culture, parameter);
-			return (PrecisionDateTime)timestampObject;
+			// See ParsePrecisionTimeSpan for why we call the regular converter when the precision one fails
+			try
+			{
+				object timestampObject = precisionDateTimeConverter.ConvertFromString(context, culture, parameter);
+				return (PrecisionDateTime)timestampObject;
+			}
+			catch (Exception)
+			{
+				dateTimeConverter.ConvertFromString(context, culture, parameter);
+				throw;
+			}
 		}
 		#endregion
 
