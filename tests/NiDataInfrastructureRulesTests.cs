@@ -68,6 +68,13 @@ namespace Tests
         }
 
         [Fact]
+        public void PrefixedDerivedUnitKeepsItsScale()
+        {
+            Assert.True(ScientificUnit.Parse("kJ").TryConvert(ScientificUnit.Parse("J"), 1.0, out double joules));
+            Assert.Equal(1000.0, joules, 9);
+        }
+
+        [Fact]
         public void TraitQueriesCompareScopes()
         {
             var writable = BufferPool.Default.GetWritableBuffer<int>(6, Unit.None);
@@ -81,6 +88,14 @@ namespace Tests
             Assert.Equal(1, count(new TraitScope(0, 5), ScopeComparison.Contains));
             Assert.Equal(1, count(new TraitScope(2), ScopeComparison.ContainedBy));
             Assert.Equal(0, count(new TraitScope(4, 2), ScopeComparison.Overlaps));
+        }
+
+        [Fact]
+        public void TraitEndingOnTheLastSampleStaysLocal()
+        {
+            var writable = BufferPool.Default.GetWritableBuffer<int>(8, Unit.None);
+            writable.Traits.Add(new NamedValueTrait(new TraitScope(5, 3), "Tail", 1));
+            Assert.Equal(1, NamedValueTrait.GetNamedTrait(writable.GetReadable().Traits, new TraitScope(5, 3), "Tail")?.Value);
         }
     }
 }
