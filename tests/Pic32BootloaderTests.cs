@@ -87,6 +87,21 @@ public class Pic32BootloaderTests
         Assert.True(bootloader.CheckAppCode(DeviceInformation.C1P1));
     }
 
+    // a port with a reader thread: the answer to a request sent alone is taken by the thread before the request reads it
+    class ReaderThreadPort : Pic32StandIn, Net.Core.Communication.Serial.Sync.ISyncCommunicationPlus
+    {
+        public ReaderThreadPort() : base(DeviceInformation.C1P1) { }
+        public new void Send(byte[] buffer, int length) { byte data; base.Send(buffer, length); while (ReadByte(out data)) { } }
+    }
+
+    [Fact]
+    public void SendsEachBlockWithItsAnswerInOneExchange()
+    {
+        ReaderThreadPort port = new ReaderThreadPort();
+        Assert.Equal(0, Program.Start(new[] { "stand-in", "115200", "C1-P1 (PSU 0)", Data + "PSU_app.hex", "--pic32" }, port));
+        Assert.Equal(4, port.BlockCount); // each block sent once
+    }
+
     [Fact]
     public void AppCodeByBootCodeNeedsBootCodeRunning()
     {

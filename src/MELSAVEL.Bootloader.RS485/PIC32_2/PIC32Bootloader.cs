@@ -365,22 +365,24 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
         private UpgradeBlockResult SendBlock(byte[] txPacket)
         {
             UpgradeBlockResult result = UpgradeBlockResult.Undefine;
+            this.commPort.SetSyncTime(BLOCK_TIMEOUT);
 
             for (int i = 0; i < UPGRADE_RETRY_COUNT && result != UpgradeBlockResult.Success && result != UpgradeBlockResult.InvalidAddress; i++)
             {
-                byte ack;
-                this.protocolHandler.Send(txPacket, txPacket.Length);
+                byte[] answer;
 
-                if (this.protocolHandler.ReadByteAtCertainTime(out ack, BLOCK_TIMEOUT) == false)
+                if (this.commPort.SendExpectedLengthReceive(txPacket, txPacket.Length, 1, out answer) == false)
                 {
                     result = UpgradeBlockResult.NoResponse;
                 }
                 else
                 {
+                    byte ack = answer[0];
                     result = (ack > (byte)UpgradeBlockResult.NoResponse && Enum.IsDefined(typeof(UpgradeBlockResult), ack)) ? (UpgradeBlockResult)ack : UpgradeBlockResult.Undefine;
                 }
             }
 
+            this.commPort.SetSyncTime(COMM_TIMEOUT);
             return result;
         }
 
