@@ -105,16 +105,10 @@ public class Pic32BootloaderTests
     [Fact]
     public void AppCodeByBootCodeNeedsBootCodeRunning()
     {
-        bootloader.ImageType = UpgradeImageType.AppCodeByBootCode;
-        bootloader.ParseHexToMemory(DeviceInformation.C1P1, Data + "PSU_app.hex");
-        Assert.Equal(BootloadResult.UploadFailed, Wait(bootloader.Upload(DeviceInformation.C1P1)));
-        Assert.Equal(UpgradeStatusType.TriggerNoResponse, statuses[statuses.Count - 1]);
+        Assert.Equal((int)BootloadResult.DetectFailed, Program.Start(new[] { "stand-in", "115200", "C1-P1 (PSU 0)", Data + "PSU_app.hex", "--pic32=AppCodeByBootCode" }, device));
         device.HasValidAppCode = false;
-        Assert.False(bootloader.CheckAppCode(DeviceInformation.C1P1));
-        Assert.Equal(BootloadResult.Uploaded, Wait(bootloader.Upload(DeviceInformation.C1P1)));
-        Assert.Equal(new[] { UpgradeStatusType.TriggerFinished, UpgradeStatusType.FlashErasing, UpgradeStatusType.EraseFlashFinished, UpgradeStatusType.Upgrading,
-            UpgradeStatusType.UpgradeFinished, UpgradeStatusType.MemoryCopying, UpgradeStatusType.MemoryCopyFinished, UpgradeStatusType.VerifyFinished },
-            statuses.GetRange(statuses.Count - 8, 8).ToArray());
+        Assert.False(bootloader.CheckAppCode(DeviceInformation.C1P1)); // only its boot code runs now
+        UpgradesDeviceFlash("PSU_app.hex", "--pic32=AppCodeByBootCode"); // found by its boot code from the start, then uploaded
     }
 
     [Fact]

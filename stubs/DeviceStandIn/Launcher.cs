@@ -1,7 +1,8 @@
 // Stand-in launcher: starts the bootloader program's own start on a device stand-in instead of a real RS485 port
 // (no RS485 adapter or device is attached here). Arguments: the program's, the port name is not used;
 // [--stand-in-as <device>]: the device the stand-in plays (default: the device named), so another device named doesn't answer.
-// With --pic32 the stand-in plays the device's PIC32 (Pic32StandIn), else its DSP (DspStandIn).
+// With --pic32 the stand-in plays the device's PIC32 (Pic32StandIn), running only its boot code with --pic32=AppCodeByBootCode;
+// else its DSP (DspStandIn).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +39,13 @@ namespace MELSAVEL.Bootloader.RS485.StandIn
             if (programArgs.Any(arg => arg.StartsWith("--pic32")))
             {
                 Pic32StandIn pic32 = new Pic32StandIn(played);
+
+                if (programArgs.Contains("--pic32=AppCodeByBootCode"))
+                {
+                    pic32.HasValidAppCode = false; // it runs only its boot code
+                    pic32.IsBootCodeRunning = true;
+                }
+
                 int pic32ExitCode = Program.Start(programArgs.ToArray(), pic32);
                 Console.WriteLine("Stand-in {0} (PIC32): {1} blocks written, app code valid: {2}", played.Name, pic32.BlockCount, pic32.HasValidAppCode);
                 return pic32ExitCode;

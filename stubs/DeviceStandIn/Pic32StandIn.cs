@@ -22,7 +22,7 @@ namespace MELSAVEL.Bootloader.RS485.StandIn
         /// <summary>0x1FC00000..0x1FC02FFF: boot code 2</summary>
         public byte[] BootFlash { get; private set; }
         public bool HasValidAppCode { get; set; }
-        public bool IsBootCodeRunning { get; private set; }
+        public bool IsBootCodeRunning { get; set; }
         public int BlockCount { get; private set; }
 
         public Pic32StandIn(DeviceInformation device)

@@ -141,8 +141,10 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
         private void CheckProcess(DeviceInformation device)
         {
             ShowMessageCallback("\r\nCheck device...");
-            string version;
-            bool found = ReadVersion(device, CHECK_RETRY_COUNT, out version);
+            string version = "boot code";
+            TriggerCmd cmd = new TriggerCmd(); // a device running only its boot code answers its trigger
+            bool found = (ImageType == UpgradeImageType.AppCodeByBootCode) ? ExecuteBootCodeCommand(cmd, COMM_TIMEOUT) && cmd.Ack1 == TriggerCmd.ACK1 && cmd.Ack2 == TriggerCmd.ACK2
+                : ReadVersion(device, CHECK_RETRY_COUNT, out version);
             ShowMessageCallback(found ? string.Format("\r\n           Version: {0}\r\n", version) : "\r\n           Fail!!\r\n");
 
             IsProcedureRunning = false;
