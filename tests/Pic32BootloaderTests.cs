@@ -87,19 +87,28 @@ public class Pic32BootloaderTests
         Assert.True(bootloader.CheckAppCode(DeviceInformation.C1P1));
     }
 
+    // a port with a reader thread: the answer to a request sent alone is taken by the thread before the request reads it
+    class ReaderThreadPort : Pic32StandIn, Net.Core.Communication.Serial.Sync.ISyncCommunicationPlus
+    {
+        public ReaderThreadPort() : base(DeviceInformation.C1P1) { }
+        public new void Send(byte[] buffer, int length) { byte data; base.Send(buffer, length); while (ReadByte(out data)) { } }
+    }
+
+    [Fact]
+    public void SendsEachBlockWithItsAnswerInOneExchange()
+    {
+        ReaderThreadPort port = new ReaderThreadPort();
+        Assert.Equal(0, Program.Start(new[] { "stand-in", "115200", "C1-P1 (PSU 0)", Data + "PSU_app.hex", "--pic32" }, port));
+        Assert.Equal(4, port.BlockCount); // each block sent once
+    }
+
     [Fact]
     public void AppCodeByBootCodeNeedsBootCodeRunning()
     {
-        bootloader.ImageType = UpgradeImageType.AppCodeByBootCode;
-        bootloader.ParseHexToMemory(DeviceInformation.C1P1, Data + "PSU_app.hex");
-        Assert.Equal(BootloadResult.UploadFailed, Wait(bootloader.Upload(DeviceInformation.C1P1)));
-        Assert.Equal(UpgradeStatusType.TriggerNoResponse, statuses[statuses.Count - 1]);
+        Assert.Equal((int)BootloadResult.DetectFailed, Program.Start(new[] { "stand-in", "115200", "C1-P1 (PSU 0)", Data + "PSU_app.hex", "--pic32=AppCodeByBootCode" }, device));
         device.HasValidAppCode = false;
-        Assert.False(bootloader.CheckAppCode(DeviceInformation.C1P1));
-        Assert.Equal(BootloadResult.Uploaded, Wait(bootloader.Upload(DeviceInformation.C1P1)));
-        Assert.Equal(new[] { UpgradeStatusType.TriggerFinished, UpgradeStatusType.FlashErasing, UpgradeStatusType.EraseFlashFinished, UpgradeStatusType.Upgrading,
-            UpgradeStatusType.UpgradeFinished, UpgradeStatusType.MemoryCopying, UpgradeStatusType.MemoryCopyFinished, UpgradeStatusType.VerifyFinished },
-            statuses.GetRange(statuses.Count - 8, 8).ToArray());
+        Assert.False(bootloader.CheckAppCode(DeviceInformation.C1P1)); // only its boot code runs now
+        UpgradesDeviceFlash("PSU_app.hex", "--pic32=AppCodeByBootCode"); // found by its boot code from the start, then uploaded
     }
 
     [Fact]

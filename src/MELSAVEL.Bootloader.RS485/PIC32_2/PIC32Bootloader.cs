@@ -141,8 +141,10 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
         private void CheckProcess(DeviceInformation device)
         {
             ShowMessageCallback("\r\nCheck device...");
-            string version;
-            bool found = ReadVersion(device, CHECK_RETRY_COUNT, out version);
+            string version = "boot code";
+            TriggerCmd cmd = new TriggerCmd(); // a device running only its boot code answers its trigger
+            bool found = (ImageType == UpgradeImageType.AppCodeByBootCode) ? ExecuteBootCodeCommand(cmd, COMM_TIMEOUT) && cmd.Ack1 == TriggerCmd.ACK1 && cmd.Ack2 == TriggerCmd.ACK2
+                : ReadVersion(device, CHECK_RETRY_COUNT, out version);
             ShowMessageCallback(found ? string.Format("\r\n           Version: {0}\r\n", version) : "\r\n           Fail!!\r\n");
 
             IsProcedureRunning = false;
@@ -365,22 +367,24 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
         private UpgradeBlockResult SendBlock(byte[] txPacket)
         {
             UpgradeBlockResult result = UpgradeBlockResult.Undefine;
+            this.commPort.SetSyncTime(BLOCK_TIMEOUT);
 
             for (int i = 0; i < UPGRADE_RETRY_COUNT && result != UpgradeBlockResult.Success && result != UpgradeBlockResult.InvalidAddress; i++)
             {
-                byte ack;
-                this.protocolHandler.Send(txPacket, txPacket.Length);
+                byte[] answer;
 
-                if (this.protocolHandler.ReadByteAtCertainTime(out ack, BLOCK_TIMEOUT) == false)
+                if (this.commPort.SendExpectedLengthReceive(txPacket, txPacket.Length, 1, out answer) == false)
                 {
                     result = UpgradeBlockResult.NoResponse;
                 }
                 else
                 {
+                    byte ack = answer[0];
                     result = (ack > (byte)UpgradeBlockResult.NoResponse && Enum.IsDefined(typeof(UpgradeBlockResult), ack)) ? (UpgradeBlockResult)ack : UpgradeBlockResult.Undefine;
                 }
             }
 
+            this.commPort.SetSyncTime(COMM_TIMEOUT);
             return result;
         }
 
