@@ -258,10 +258,10 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                     Log.Verbose(LogName, "Used {0} existing trait{1} over {2} in {3}.", sampleCount, Log.Plural(sampleCount), filterScope, buffer);
                 }
                 AddSingles(invalidTraitImpactedSamples, buffer.Size);
-                int scopeLength = 1 + maxEndIndex - minStartIndex;
+                long scopeLength = 1L + maxEndIndex - minStartIndex;
                 return scopeLength <= 0
                            ? null
-                           : new ExtremeSamplesTrait(new TraitScope(minStartIndex, scopeLength), minimums, maximums);
+                           : new ExtremeSamplesTrait(new TraitScope(minStartIndex, (int)scopeLength), minimums, maximums);
             }
 
             private static bool SkipRangeIfInvalidSample(int index, IList<int> invalidRanges, ref int rangeEntryIndex, ref int skipStartIndex, ref int currentEndIndex, IList<int> invalidSamples, ref int sampleEntryIndex, ref int sampleScopeIndex)
