@@ -812,7 +812,7 @@ namespace NationalInstruments {
     /// <param name="formatType">The format we want to get.</param>
     /// <returns>An object that corresponds to the format we requested, or null if there is no corresponding format.</returns>
     public object GetFormat(Type formatType) {
-      if (formatType == typeof(ICustomFormatter))
+      if (formatType == typeof(ICustomFormatter) || formatType == typeof(EngineeringFormatInfo))
         return this;
       else
         return CultureInfo.CurrentCulture.GetFormat(formatType);
@@ -837,7 +837,7 @@ namespace NationalInstruments {
     public bool TryParse(string format, string s, IFormatProvider formatProvider, out double value) {
       bool success = false;
       value = 0;
-      if (FormatDescriptor.IsSupportedFormat(format)) {
+      if (s != null && FormatDescriptor.IsSupportedFormat(format)) {
         FormatDescriptor descriptor = new FormatDescriptor(format);
         if (descriptor.IsEngineeringNotation()) {
           //Try parsing the engineering notation
