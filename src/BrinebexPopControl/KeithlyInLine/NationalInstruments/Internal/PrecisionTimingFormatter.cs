@@ -140,8 +140,8 @@ namespace NationalInstruments.Internal
             if (s.IndexOf("f", StringComparison.OrdinalIgnoreCase) == 0 && s.Length > "fffffff".Length)
             {
               string str2 = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, s.Length);
-              if (str2.Contains("."))
-                str2 = str2.Substring(str2.IndexOf(".", StringComparison.OrdinalIgnoreCase) + 1);
+              if (str2.Contains(PrecisionTimingFormatter.getDecimalSeparator(formatProvider)))
+                str2 = str2.Substring(str2.IndexOf(PrecisionTimingFormatter.getDecimalSeparator(formatProvider), StringComparison.OrdinalIgnoreCase) + PrecisionTimingFormatter.getDecimalSeparator(formatProvider).Length);
               if (str2.Length < s.Length)
                 str2 = str2.PadRight(s.Length, '0');
               empty += str2;
