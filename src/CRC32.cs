@@ -44,6 +44,7 @@ namespace Net.Core.Communication
 
         public static ulong Calculate(byte[] dataArray, int length)
         {
+            GetInatance();
             ulong Crc = 0xFFFFFFFF;
             for (int i = 0; i < length; i++)
             {
