@@ -581,7 +581,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
         public ConversionResult TryConvert(DateTime value, out string result)
         {
-            result = ToString(value, null, null);
+            result = ToString(value, "o", CultureInfo.InvariantCulture);
             return ConversionResult.Lossless;
         }
 
