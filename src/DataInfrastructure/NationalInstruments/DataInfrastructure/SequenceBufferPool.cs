@@ -366,7 +366,7 @@ namespace NationalInstruments.DataInfrastructure
                 else if (!transformer(m_value, out result))
                 {
                     // Mark all points as bad
-                    result = default(TResult);
+                    result = fallbackResult;
                     for (int i = 0; i < m_size; i++)
                     {
                         if (invalidSamples.Count <= i ||
