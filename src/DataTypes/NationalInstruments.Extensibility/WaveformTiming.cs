@@ -675,7 +675,7 @@ namespace NationalInstruments
         {
             var result = new DateTime[count];
 
-            var offsetTime = new DateTime(StartTime.Ticks + (SampleInterval.Ticks * sampleIndex));
+            var offsetTime = new DateTime(StartTime.Ticks + (SampleInterval.Ticks * sampleIndex), StartTime.Kind);
 
             for (int i = 0; i < count; i++)
             {
