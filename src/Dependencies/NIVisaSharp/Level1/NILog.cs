@@ -283,7 +283,7 @@ namespace NationalInstruments.Restricted
                         previousLevel = registration.MinimumLevel;
                         registration.MinimumLevel = loggerMinimumLevel;
 
-                        if (instance.m_levelFilter == previousLevel && previousLevel != null)
+                        if ((instance.m_levelFilter == previousLevel && previousLevel != null) || loggerMinimumLevel < instance.m_levelFilter)
                         {
                             instance.m_levelFilter = instance.AggregateMinimumLogLevel();
                         }
