@@ -69,6 +69,8 @@ namespace NationalInstruments.VisaNS
                 if (argType == typeof(SByte))
                 {
                     sbyte value = (sbyte)arg;
+                    if (!IsCustomFormat(format))
+                        return FormatDefault(format.ToUpper(CultureInfo.InvariantCulture), value, formatProvider);
                     return FormatByte(format, (byte)value, formatProvider);
                 }
                 if (argType == typeof(Int16))
@@ -76,6 +78,8 @@ namespace NationalInstruments.VisaNS
                 if (argType == typeof(UInt16))
                 {
                     ushort value = (ushort)arg;
+                    if (!IsCustomFormat(format))
+                        return FormatDefault(format.ToUpper(CultureInfo.InvariantCulture), value, formatProvider);
                     return FormatInt16(format, (short)value, formatProvider);
                 }
                 if (argType == typeof(Int32))
@@ -83,6 +87,8 @@ namespace NationalInstruments.VisaNS
                 if (argType == typeof(UInt32))
                 {
                     uint value = (uint)arg;
+                    if (!IsCustomFormat(format))
+                        return FormatDefault(format.ToUpper(CultureInfo.InvariantCulture), value, formatProvider);
                     return FormatInt32(format, (int)value, formatProvider);
                 }
                 if (argType == typeof(Byte[]) ||
@@ -95,6 +101,12 @@ namespace NationalInstruments.VisaNS
                     argType == typeof(Double[]))
                     return FormatNumericArray(format, (Array)arg, formatProvider);
                 return FormatDefault(format, arg, formatProvider);
+            }
+
+            private static bool IsCustomFormat(string format)
+            {
+                string upper = format.ToUpper(CultureInfo.InvariantCulture);
+                return upper.Equals(HexFormat) || upper.Equals(OctFormat) || upper.Equals(BinFormat);
             }
 
             private string FormatByte(string format, byte value, IFormatProvider formatProvider)
@@ -150,7 +162,7 @@ namespace NationalInstruments.VisaNS
                 {
                     if (firstElement == true)
                         builder.Append(_elementDelimiter);
-                    builder.Append(item.ToString(format, formatProvider));
+                    builder.Append(((ICustomFormatter)this).Format(format, item, formatProvider));
                     firstElement = true;
                 }
                 return builder.ToString();
