@@ -798,7 +798,7 @@ namespace NationalInstruments.DataInfrastructure
 
         protected override int GetHashCodeCore()
         {
-            int hashCode = _namedUnit.GetHashCode();
+            int hashCode = 0;
             var formula = GetFormula();
 
             foreach (var scientificUnit in formula)
@@ -1697,6 +1697,8 @@ namespace NationalInstruments.DataInfrastructure
                 switch (op)
                 {
                     case PostOperator.Divide:
+                        if (units.Count == 0)
+                            return false;
                         var operand = units.Pop();
                         var newOperand = operand.RaiseToPower(RationalInt32.MinusOne);
 
