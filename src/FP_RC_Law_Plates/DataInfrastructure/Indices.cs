@@ -358,7 +358,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 
 			protected override Indices InScopeCore(TraitScope intersection)
 			{
-				return new ScopeImpl(intersection);
+				return new ScopeImpl(TraitScope.Intersect(Scope, intersection));
 			}
 
 			protected override Indices ToScopeCore(TraitScope newScope, int offset)
@@ -539,6 +539,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 
 			protected override Indices InScopeCore(TraitScope intersection)
 			{
+				intersection = TraitScope.Intersect(Scope, intersection);
 				if (intersection.IsEmptyScope)
 					return Empty;
 
