@@ -25,7 +25,7 @@ namespace NationalInstruments.Restricted {
             try {
                 Monitor.Enter(lockTarget, ref lockTaken);
                 try {
-                    CloseHandle();
+                    if (_handle != IntPtr.Zero) CloseHandle();
                     GC.KeepAlive(this);
                 }
                 finally {
