@@ -446,6 +446,10 @@ namespace NationalInstruments
             }
 
             AnalogData<TData>.Copy(sourceWaveform._complexData, sourceSampleIndex, destinationWaveform._complexData, destinationSampleIndex, sampleCount);
+            if (sampleCount > 0)
+            {
+                destinationWaveform.OnChanged(new WaveformChangedEventArgs<TData>(destinationWaveform, destinationSampleIndex, sampleCount));
+            }
         }
 
         /// <summary>
