@@ -499,6 +499,11 @@ namespace MELSAVEL.Bootloader.RS485.DSP
                     }
                 }
 
+                if (_dataReady == false)
+                {
+                    return false;
+                }
+
                 outcome = new MetaBlockContent();
                 outcome.MetaBlockVersion = string.Format("V{0:X2}.{1:X2}", _tmpArray[1], _tmpArray[0]);
                 outcome.SoftwareVersion = string.Format("V{0:X2}.{1:X2}", _tmpArray[10], _tmpArray[9]);
@@ -844,7 +849,7 @@ namespace MELSAVEL.Bootloader.RS485.DSP
             this.currScriptType = ScriptType.Idle;
             ChangeProcedureProgressCallback(ProcedureType.Upload, 0); // Clear progress
             ChangeUploadInformationCallback(0, 0); // Clear progress
-            CompleteRunWorkCallback(ProcedureType.Upload, recoveryState ? BootloadResult.Uploaded : BootloadResult.UploadFailed);
+            CompleteRunWorkCallback(ProcedureType.Upload, (recoveryState && isWorkFinish) ? BootloadResult.Uploaded : BootloadResult.UploadFailed);
         }
 
         private bool SerachMemoryBlock(Dictionary<long, MemoryBlockContent> memDict, long address, ref int dictIndex, out MemoryBlockContent memBlock)
