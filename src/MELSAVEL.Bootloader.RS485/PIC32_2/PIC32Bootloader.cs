@@ -104,7 +104,11 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2{
         public void ParseHexToMemory(DeviceInformation device, string filePath)
         {
             ShowMessageCallback("\r\nParse image file...\r\n");
-            IsProcedureRunning = true;
+            if (BeginProcedure(ProcedureType.HexToMemory) == false)
+            {
+                return;
+            }
+
             BootloadResult result = LoadImage(device, filePath);
             IsProcedureRunning = false;
             CompleteRunWorkCallback(ProcedureType.HexToMemory, result);
