@@ -48,8 +48,13 @@ namespace Net.Core.Database
             this.user = user;
             this.password = password;
 
-            string _connStr = "Data Source={0},{1};Initial Catalog={2};Persist Security Info=True;User ID={3};Password={4};";
-            connection = new SqlConnection(string.Format(_connStr, ip, port, schema, user, password));
+            SqlConnectionStringBuilder _builder = new SqlConnectionStringBuilder();
+            _builder.DataSource = string.Format("{0},{1}", ip, port);
+            _builder.InitialCatalog = schema;
+            _builder.PersistSecurityInfo = true;
+            _builder.UserID = user;
+            _builder.Password = password;
+            connection = new SqlConnection(_builder.ConnectionString);
             connection.Open();
         }
 
@@ -60,8 +65,14 @@ namespace Net.Core.Database
             this.user = user;
             this.password = password;
 
-            string _connStr = "Data Source={0},{1};Initial Catalog={2};Persist Security Info=True;User ID={3};Password={4}; Connection Timeout={5}";
-            connection = new SqlConnection(string.Format(_connStr, ip, port, schema, user, password, timeout));
+            SqlConnectionStringBuilder _builder = new SqlConnectionStringBuilder();
+            _builder.DataSource = string.Format("{0},{1}", ip, port);
+            _builder.InitialCatalog = schema;
+            _builder.PersistSecurityInfo = true;
+            _builder.UserID = user;
+            _builder.Password = password;
+            _builder.ConnectTimeout = (int)timeout;
+            connection = new SqlConnection(_builder.ConnectionString);
             connection.Open();
         }
 
