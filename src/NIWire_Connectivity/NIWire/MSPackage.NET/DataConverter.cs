@@ -880,7 +880,7 @@ namespace NationalInstruments
             }
             if (targetType == typeof(string))
             {
-                return sourcePrecisionDateTime.ToString(CultureInfo.InvariantCulture);
+                return sourcePrecisionDateTime.ToString(CultureInfo.CurrentCulture);
             }
             if (targetType != typeof(double))
             {
