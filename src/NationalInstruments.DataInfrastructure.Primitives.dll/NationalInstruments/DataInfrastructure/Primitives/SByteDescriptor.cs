@@ -158,6 +158,11 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                 result = 0;
                 return false;
             }
+            catch (ArgumentException)
+            {
+                result = 0;
+                return false;
+            }
         }
         /// <summary>
         /// Parses a string in a given base to its SByte value.
