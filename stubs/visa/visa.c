@@ -1621,7 +1621,7 @@ ViStatus viMoveEx(ViObject vi, int16_t srcSpace, int64_t srcOffset, int16_t srcW
 }
 
 /* Shared memory: blocks of the register space handed out after the last block in use. */
-ViStatus viMemAlloc(ViObject vi, int32_t size, int32_t *offset)
+ViStatus viMemAlloc(ViObject vi, int32_t size, uintptr_t *offset)
 {
 	session *s = get_session(vi);
 	if (!s)
@@ -1643,7 +1643,7 @@ ViStatus viMemAlloc(ViObject vi, int32_t size, int32_t *offset)
 	if (status == VI_SUCCESS) {
 		d->alloc_at[slot] = at;
 		d->alloc_size[slot] = (uint32_t)size;
-		*offset = (int32_t)at;
+		*offset = at;
 	}
 	pthread_mutex_unlock(&g_mu);
 	return status;
@@ -1651,7 +1651,7 @@ ViStatus viMemAlloc(ViObject vi, int32_t size, int32_t *offset)
 
 ViStatus viMemAllocEx(ViObject vi, int32_t size, int64_t *offset)
 {
-	int32_t at = 0;
+	uintptr_t at = 0;
 	ViStatus status = viMemAlloc(vi, size, &at);
 	*offset = at;
 	return status;

@@ -2046,8 +2046,8 @@ namespace NationalInstruments.VisaNS.Internal
 	    [DllImport(VisaDriverFileName32, EntryPoint = "viMemAlloc", CallingConvention = CallingConvention.StdCall)]
 	    static extern int MemAlloc_32(IntPtr vi, Int32 size, out Int32 offset);
 	    [DllImport(VisaDriverFileName64, EntryPoint = "viMemAlloc", CallingConvention = CallingConvention.StdCall)]
-	    static extern int MemAlloc_64(IntPtr vi, Int32 size, out Int32 offset);
-        static int MemAlloc(IntPtr vi, int size, out int offset) { if (!Is64BitProcess) return MemAlloc_32(vi, size, out offset); else return MemAlloc_64(vi, size, out offset); }
+	    static extern int MemAlloc_64(IntPtr vi, Int32 size, out ulong offset);
+        static int MemAlloc(IntPtr vi, int size, out int offset) { if (!Is64BitProcess) return MemAlloc_32(vi, size, out offset); else { ulong offset64; int status = MemAlloc_64(vi, size, out offset64); offset = unchecked((int)offset64); return status; } }
 	    public static int viMemAlloc(IntPtr vi, int size, out int offset)
 	    {
 	        try
