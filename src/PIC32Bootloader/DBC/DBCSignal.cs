@@ -39,21 +39,38 @@ namespace CANTools.DBC
         public DBCSignal(DBCSignal signal)
         {
             Init(signal.Name, signal.Length);
+
+            _signal = signal._signal;
+
+            Name = signal.Name;
+            Unit = signal.Unit;
+            Comment = signal.Comment;
+            Offset = signal.Offset;
+            Factor = signal.Factor;
+
+            Min = signal.Min;
+            Max = signal.Max;
+
+            _startBit = signal._startBit;
+            _length = signal._length;
         }
 
         public DBCSignal(string name, int length)
         {
             Init(name, length);
+            Name = name;
         }
 
         public DBCSignal(string name, int length, int rawInitial)
         {
             Init(name, length);
+            Name = name;
         }
 
         public DBCSignal(string name, int length, DBCSignalType type)
         {
             Init(name, length);
+            Name = name;
 
             _signal.ValueType = type;
         }
@@ -112,7 +129,7 @@ namespace CANTools.DBC
 
         public long RawMask
         {
-            get { return (1L << _length) - 1; }
+            get { return _length >= 64 ? -1L : (1L << _length) - 1; }
         }
     }
 }
