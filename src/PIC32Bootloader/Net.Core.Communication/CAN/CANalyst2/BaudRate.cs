@@ -74,6 +74,7 @@ namespace Net.Core.Communication.CAN.CANalyst2
                 yield return BaudRate._10K;
                 yield return BaudRate._20K;
                 yield return BaudRate._40K;
+                yield return BaudRate._50K;
                 yield return BaudRate._80K;
                 yield return BaudRate._100K;
                 yield return BaudRate._125K;
@@ -97,6 +98,7 @@ namespace Net.Core.Communication.CAN.CANalyst2
                 yield return BaudRate._10K.Text;
                 yield return BaudRate._20K.Text;
                 yield return BaudRate._40K.Text;
+                yield return BaudRate._50K.Text;
                 yield return BaudRate._80K.Text;
                 yield return BaudRate._100K.Text;
                 yield return BaudRate._125K.Text;
