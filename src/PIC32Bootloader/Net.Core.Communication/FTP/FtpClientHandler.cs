@@ -350,12 +350,13 @@ namespace Net.Core.Communication.FTP
             {
                 FtpWebResponse ftpResponse = null;
                 Stream responseStream = null;
-                FileStream fileStream = new FileStream(localFilePath, FileMode.Create);
+                FileStream fileStream = null;
 
                 try
                 {
                     ftpResponse = (FtpWebResponse)ftpRequest.GetResponse();
                     responseStream = ftpResponse.GetResponseStream();
+                    fileStream = new FileStream(localFilePath, FileMode.Create);
                     Array.Clear(rxBuffer, 0, CONTENT_BUFFER_LENGTH);
                     Int32 readLength = responseStream.Read(rxBuffer, 0, CONTENT_BUFFER_LENGTH);
                     while (readLength > 0)
@@ -554,7 +555,7 @@ namespace Net.Core.Communication.FTP
                 catch (WebException webEx)
                 {
                     FtpWebResponse response = (FtpWebResponse)webEx.Response;
-                    return (response.StatusCode != FtpStatusCode.ActionNotTakenFileUnavailable);
+                    return (response != null) && (response.StatusCode != FtpStatusCode.ActionNotTakenFileUnavailable);
                 }
                 finally
                 {
