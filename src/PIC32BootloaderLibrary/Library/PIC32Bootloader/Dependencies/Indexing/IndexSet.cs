@@ -278,7 +278,9 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         }
         #endregion
 
+        [NonSerialized]
         IEnumerable<int> values;
+        [NonSerialized]
         IEnumerable<TraitScope> ranges;
 
         #region IEquatable implementation  
