@@ -39,7 +39,7 @@ namespace NationalInstruments.DataInfrastructure
 			DalneLix.NotNull(DalneLix.GuardParam(trait, "trait"));
 			var traits = new SafeArrayCopy(new[] { trait });
 
-			if (trait.Scope.Length.GetValueOrDefault() <= _buffer.Size)
+			if (trait.Scope.EndIndex.GetValueOrDefault() < _buffer.Size)
 			{
 				traits.Capped = true;
 				traits.Ordered = true;
@@ -569,7 +569,7 @@ namespace NationalInstruments.DataInfrastructure
 						// Count this as a global trait.
 						globalCount++;
 					}
-					else if (end > targetEnd)
+					else
 					{
 						// If we see globals at the beginning and then a non-global, there cannot be 
 						// any global traits left. Our work is done.
@@ -1005,7 +1005,7 @@ namespace NationalInstruments.DataInfrastructure
 
 				if (effectiveScope == targetScope
 					&& (queryComparison == ScopeComparison.Overlaps
-						|| queryComparison == ScopeComparison.ContainedBy))
+						|| queryComparison == ScopeComparison.Contains))
 				{
 					// The query covers the whole buffer, so all local traits are returned.
 					results = EnumerableExtensions.WrapEnumerable<Trait>(localTraits);
