@@ -129,7 +129,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 			Assembly collectionAssembly = collectionType.GetTypeInfo().Assembly;
 			if (collectionAssembly.Equals(typeof(object).GetTypeInfo().Assembly))
 			{
-				return collection is List<TData> || collection is Collection<TData> || collection is ArraySegment<TData>;
+				return collection is ReadOnlyCollection<TData>;
 			}
 
 			if (collectionAssembly.Equals(typeof(ArrayBufferPool).GetTypeInfo().Assembly))
