@@ -677,7 +677,10 @@ namespace NationalInstruments.DataInfrastructure.Descriptors
 
             public bool TryGetValue(Type resultType, out ConversionPath instance)
             {
-                return _candidates.TryGetValue(resultType, out instance);
+                lock (DescriptorsLock)
+                {
+                    return _candidates.TryGetValue(resultType, out instance);
+                }
             }
 
             public void Update(Type resultType, ConversionPath instance)
