@@ -826,7 +826,11 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         {
             result = ToSeconds(value);
             PrecisionDateTime roundTrip;
-            return ((IOpConversion<Double, PrecisionDateTime>)this).TryConvert(result, out roundTrip);
+            ConversionResult conversion = ((IOpConversion<Double, PrecisionDateTime>)this).TryConvert(result, out roundTrip);
+            if (ConversionResult.Lossless == conversion &&
+                (roundTrip.WholeSeconds != value.WholeSeconds || roundTrip.FractionalSecondTicks != value.FractionalSecondTicks))
+                conversion = ConversionResult.LossOfIdentity;
+            return conversion;
         }
 
         #endregion
