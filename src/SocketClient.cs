@@ -96,7 +96,9 @@ namespace Net.Core.Communication.Scoket
                 {
                     if (DataReceived != null)
                     {
-                        DataReceived(this, dataArray);
+                        byte[] receivedData = new byte[amount];
+                        Array.Copy(dataArray, receivedData, amount);
+                        DataReceived(this, receivedData);
                     }
                 }
                 else
