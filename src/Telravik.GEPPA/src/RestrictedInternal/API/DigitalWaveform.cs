@@ -253,6 +253,8 @@ namespace NationalInstruments
 			cloned._precisionTiming = this._precisionTiming;
 			cloned._isPrecisionTimingInitialized = this._isPrecisionTimingInitialized;
 			cloned._extendedProperties = this._extendedProperties.Clone();
+			cloned._signalsDirty = true;
+			cloned._extendedProperties.ValueChanged += cloned.OnExtendedPropertiesValueChanged;
 
 			return cloned;
 		}
