@@ -642,7 +642,7 @@ namespace NationalInstruments
         public static bool TryParse(string timeSpan, out PrecisionTimeSpan result)
         {
             if (timeSpan == null) throw ExceptionBuilderBase.ArgumentNull("timeSpan");
-            if (timeSpan.Length == 0) throw ExceptionBuilder.TimeSpanInvalidFormat("timeSpan");
+            if (timeSpan.Length == 0) { result = default(PrecisionTimeSpan); return false; }
 
 			return PrecisionTimingFormatter.TryParseTimeSpan(timeSpan, out result);
         }
@@ -659,7 +659,7 @@ namespace NationalInstruments
         public static bool TryParse(string timeSpan, IFormatProvider formatProvider, out PrecisionTimeSpan result)
         {
             if (timeSpan == null) throw ExceptionBuilderBase.ArgumentNull("timeSpan");
-            if (timeSpan.Length == 0) throw ExceptionBuilder.TimeSpanInvalidFormat("timeSpan");
+            if (timeSpan.Length == 0) { result = default(PrecisionTimeSpan); return false; }
 
 			return PrecisionTimingFormatter.TryParseTimeSpan(timeSpan, formatProvider, out result);
         }
