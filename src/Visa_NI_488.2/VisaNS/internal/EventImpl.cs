@@ -88,6 +88,8 @@ namespace NationalInstruments.VisaNS.Internal
 			};
 			lock (_syncRoot)
 			{
+				if (_customHandlers.Contains(new DictionaryEntry(customEventType, handler)))
+					return;
 				_session.CheckStatusAndThrow(VisaDll.viInstallHandler(_session.Handle, (EventType)customEventType, nativeHandler));
 				_customHandlers[new DictionaryEntry(customEventType, handler)] = nativeHandler;
 			}
