@@ -577,7 +577,7 @@ namespace NationalInstruments
                     EnumObject currentObject = member.GetValue(splitArguments);
                     
                     if(currentObject != null
-                        && string.Compare(name, currentObject.Name, comparison) == 0)
+                        && string.Compare(name, ConversionUtility.RemoveWhitespace(currentObject.Name), comparison) == 0)
                     {
                         result = currentObject;
                         break;
