@@ -106,6 +106,11 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                 result = 0;
                 return false;
             }
+            catch (ArgumentException)
+            {
+                result = 0;
+                return false;
+            }
         }
 
         public byte Parse(string input, int fromBase, IFormatProvider formatProvider)
