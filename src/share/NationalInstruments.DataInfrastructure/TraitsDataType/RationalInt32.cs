@@ -204,7 +204,7 @@ namespace NationalInstruments.DataInfrastructure
 
 #pragma warning disable 1716
 			// continued variables
-			double d, x = d = value;
+			double d, x = d = Abs(value);
 			long a;
 
 			// numerator terms
@@ -215,7 +215,7 @@ namespace NationalInstruments.DataInfrastructure
 
 			// iterate until infinity, storing off the values for each pass, and breaking when the
 			// next values would exceed the numerator bounds of the rational int32 type.
-			while (k * (a = (long)x) + k1 <= MaxNumerator)
+			while (k * (a = (long)x) + k1 <= MaxNumerator && (k == 0 || h * a + h1 <= MaxNumerator))
 			{
 				h2 = h1; h1 = h;
 				h = a * h1 + h2;
@@ -237,6 +237,7 @@ namespace NationalInstruments.DataInfrastructure
 
 			// determine how much the guess can be pushed until it would exceed the MaxNumerator
 			a = (MaxNumerator - k1) / k;
+			if (h != 0) { a = Min(a, (MaxNumerator - h1) / h); }
 
 			// recalculate what the value would be if we pushed the guess to the numeric limit
 			h = h * a + h1;
@@ -266,7 +267,7 @@ namespace NationalInstruments.DataInfrastructure
 				resultE = maxValueE;
 			}
 
-			var result = new RationalInt32(resultH, resultK);
+			var result = new RationalInt32(value < 0 ? -resultH : resultH, resultK);
 			Log.Verbose(LogCategory, "Approximated Double value {0} with RationalInt32 value {1} ({2}, e={3}).", value, result, (double)result, resultE);
 			return result;
 		}
