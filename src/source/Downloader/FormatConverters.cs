@@ -132,6 +132,10 @@ namespace NationalInstruments
 				long wholeSeconds = sampleInterval.WholeSeconds * sampleIndex;
 				PrecisionTimeSpan sampleInterval2 = owner.PrecisionTiming.SampleInterval;
 				ulong fractionalSecondTicks = sampleInterval2.FractionalSecondTicks * (ulong)sampleIndex;
+				ulong intervalFraction = sampleInterval2.FractionalSecondTicks;
+				ulong index = (ulong)sampleIndex;
+				ulong carriedSeconds = ((intervalFraction >> 32) * index + (((intervalFraction & 0xFFFFFFFFUL) * index) >> 32)) >> 32;
+				wholeSeconds += (long)carriedSeconds;
 				PrecisionTimeSpan t = new PrecisionTimeSpan(wholeSeconds, fractionalSecondTicks);
 				return owner.PrecisionTiming.StartTime + t;
 			}
