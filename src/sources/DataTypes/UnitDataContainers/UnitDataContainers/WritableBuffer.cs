@@ -398,7 +398,7 @@ namespace NationalInstruments.DataInfrastructure
             if (!dataStore.IsWritable)
                 AssignStore(CreateCopy());
 
-            _dataArray = dataStore.TryGetUnderlyingArrayForIndexer();
+            _dataArray = _dataStore.TryGetUnderlyingArrayForIndexer();
         }
 
         /// <summary>
@@ -446,6 +446,7 @@ namespace NationalInstruments.DataInfrastructure
             {
                 RawDataStore.Dispose(ref _dataStore, 0);
                 _dataStore = newStore;
+                _dataArray = _dataStore.TryGetUnderlyingArrayForIndexer();
             }
         }
     }
