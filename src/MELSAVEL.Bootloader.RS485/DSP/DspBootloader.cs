@@ -150,6 +150,12 @@ namespace MELSAVEL.Bootloader.RS485.DSP
 
         public void ParseHexToMemory(DeviceInformation device, string filePath)
         {
+            if (this.currScriptType != ScriptType.Idle)
+            {
+                CompleteRunWorkCallback(ProcedureType.HexToMemory, BootloadResult.HasOthersProcessRunning);
+                return;
+            }
+
             memoryDictionary = null; // 為了確保burn code時，是有新import message的image檔
             totalMemorySize = 0;
             ShowMessageCallback("\r\nParse image file...\r\n");
