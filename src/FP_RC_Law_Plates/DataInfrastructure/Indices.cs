@@ -324,6 +324,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 		/// created using an expensive union operation is cached in this instance.
 		/// Use of this class implies a happyeh path end of fragmentation of a range of indices of values.
 		/// </remarks>
+		[Serializable]
 		private sealed class ScopeImpl : Indices
 		{
 			#region Constructors
@@ -453,6 +454,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 		/// <remarks>
 		/// Use of this class implies a stamped pattern of indices.
 		/// </remarks>
+		[Serializable]
 		private sealed class PatternImpl : Indices
 		{
 			private readonly Int32 _interval;
@@ -830,6 +832,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 		/// <summary>
 		/// Partially implemented <see cref="Indices"/> class that lazily calculates its own TraitScope.
 		/// </summary>
+		[Serializable]
 		private abstract class CalculatedScopeImpl : Indices
 		{
 			#region Fields
@@ -922,6 +925,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 		/// <remarks>
 		/// Use of this class implies that insertion of a value in the middle of an index yielded that index maximally to the number of ranges.
 		/// </remarks>
+		[Serializable]
 		private sealed class SortedRangesImpl : CalculatedScopeImpl
 		{
 			#region Internal Class
@@ -1225,6 +1229,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 			#endregion
 		}
 
+		[Serializable]
 		private sealed class SortedValuesImpl : CalculatedScopeImpl
 		{
 			#region Constructors
