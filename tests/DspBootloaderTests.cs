@@ -171,6 +171,17 @@ public class DspBootloaderTests
     }
 
     [Fact]
+    public void AbortAfterTheLastBlockFailsTheUpload()
+    {
+        DspStandIn standIn = new DspStandIn(DeviceInformation.C1P1);
+        DspBootloader dsp = new DspBootloader();
+        dsp.ProcedureProgressChanged += (s, t, p) => { if (p == 100) { dsp.Abort(); } };
+
+        Assert.Equal(BootloadResult.UploadFailed, Program.Run(standIn, dsp, DeviceInformation.C1P1, Image, false));
+        Assert.False(standIn.HasValidAppCode);
+    }
+
+    [Fact]
     public void WithNoPortOpenTheResultIsSerialPortNotReady()
     {
         StringWriter output = new StringWriter();
