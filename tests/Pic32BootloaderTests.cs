@@ -112,6 +112,15 @@ public class Pic32BootloaderTests
     }
 
     [Fact]
+    public void ImageLoadedDuringUploadIsRefused()
+    {
+        bootloader.ParseHexToMemory(DeviceInformation.C1P1, Data + "PSU_app.hex");
+        bootloader.UploadInformationChanged += (s, current, total) => { if (total > 0) bootloader.ParseHexToMemory(DeviceInformation.C1P1, Data + "empty.hex"); };
+        Assert.Equal(BootloadResult.Uploaded, Wait(bootloader.Upload(DeviceInformation.C1P1)));
+        Assert.Equal(4, device.BlockCount); // the upload goes on with the image it started with
+    }
+
+    [Fact]
     public void AbortStopsUpgrade()
     {
         bootloader.ParseHexToMemory(DeviceInformation.C1P1, Data + "PSU_app.hex");
