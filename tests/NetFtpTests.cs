@@ -87,4 +87,17 @@ public class NetFtpTests : IDisposable
         Assert.NotEmpty(errors);
         File.Delete(local);
     }
+
+    [Fact]
+    public void FailedDownloadKeepsTheLocalFile()
+    {
+        FtpClientHandler ftp = new FtpClientHandler();
+        ftp.SetHost("127.0.0.1:" + port, "anonymous", "test@localhost");
+        string local = Path.Combine(root, "..", Guid.NewGuid() + ".txt");
+        File.WriteAllText(local, "kept");
+
+        Assert.False(ftp.Download("missing.txt", local));
+        Assert.Equal("kept", File.ReadAllText(local));
+        File.Delete(local);
+    }
 }
