@@ -79,6 +79,24 @@ public class NetSocketTests
     }
 
     [Fact]
+    public void ServerGetsOnlyTheBytesReceived()
+    {
+        int port = FreePort();
+        SocketServer server = new SocketServer("test");
+        var lengths = new ConcurrentQueue<int>();
+        server.DataReceived += (s, d) => lengths.Enqueue(d.Length);
+        Assert.True(server.Listen(new SocketServerEntry("127.0.0.1", port)));
+        SocketClient client = new SocketClient();
+        client.Set(new SocketServerEntry("127.0.0.1", port));
+        Assert.True(client.Connect());
+
+        client.SendData(new byte[] { 1, 0 });
+        WaitFor(() => lengths.Contains(2));
+        client.Disconnect();
+        server.Close();
+    }
+
+    [Fact]
     public void ClientToClosedPortReportsConnectFail()
     {
         SocketClient client = new SocketClient();
