@@ -208,6 +208,19 @@ public class VisaTests
     }
 
     [Fact]
+    public void FormattedWriteSendsUnsignedAndSignedBytesUnchanged()
+    {
+        using (TcpInstrument instrument = new TcpInstrument())
+        using (TcpipSocket socket = new TcpipSocket(instrument.Resource))
+        {
+            MessageBasedSessionWriter writer = new MessageBasedSessionWriter(socket);
+            writer.WriteLine("SET {0},{1}", (ushort)65535, (sbyte)-1);
+            writer.Flush();
+            Assert.Equal("SET 65535,-1\n", socket.ReadString());
+        }
+    }
+
+    [Fact]
     public void AsynchronousReadAndWriteCompleteAndTerminate()
     {
         using (TcpInstrument instrument = new TcpInstrument())
