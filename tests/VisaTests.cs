@@ -265,6 +265,26 @@ public class VisaTests
     }
 
     [Fact]
+    public void CustomHandlerInstalledTwiceIsGoneAfterItsUninstall()
+    {
+        using (PseudoTerminal terminal = new PseudoTerminal())
+        using (SerialSession serial = new SerialSession(terminal.Resource))
+        {
+            int anyCharacter = (int)SerialSessionEventType.AnyCharacterReceived, calls = 0;
+            VisaEventHandler handler = (sender, e) => calls++;
+            serial.InstallCustomEventHandler(anyCharacter, handler);
+            serial.InstallCustomEventHandler(anyCharacter, handler);
+            serial.UninstallCustomEventHandler(anyCharacter, handler);
+            ManualResetEvent handled = new ManualResetEvent(false);
+            serial.InstallCustomEventHandler(anyCharacter, (sender, e) => handled.Set());
+            serial.EnableEvent(SerialSessionEventType.AnyCharacterReceived, EventMechanism.Handler);
+            terminal.Send("y");
+            Assert.True(handled.WaitOne(2000));
+            Assert.Equal(0, calls);
+        }
+    }
+
+    [Fact]
     public void LockingKeepsOtherSessionsOut()
     {
         using (TcpInstrument instrument = new TcpInstrument())
