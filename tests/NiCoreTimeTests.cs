@@ -33,6 +33,13 @@ public class NiCoreTimeTests
     }
 
     [Fact]
+    public void FormatsFractionDigitsPastSevenInACommaCulture()
+    {
+        var span = PrecisionTimeSpan.Parse("02:03:04.123456789", Inv);
+        Assert.Equal("02:03:04.123456788", span.ToString("hh\\:mm\\:ss\\.fffffffff", new CultureInfo("de-DE")));
+    }
+
+    [Fact]
     public void DesignerCodeRecreatesTheSameTime()
     {
         var time = new PrecisionDateTime(1000, 1UL << 63, DateTimeKind.Unspecified);
