@@ -437,6 +437,7 @@ namespace NationalInstruments
 	        }
 
 	        AnalogData<TData>.Copy(sourceWaveform._analogData, sourceSampleIndex, destinationWaveform._analogData, destinationSampleIndex, sampleCount);
+	        if (sampleCount > 0) destinationWaveform.OnChanged(new WaveformChangedEventArgs<TData>(destinationWaveform, destinationSampleIndex, sampleCount));
 	    }
 
 	    /// <summary>
