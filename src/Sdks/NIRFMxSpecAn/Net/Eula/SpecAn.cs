@@ -343,6 +343,8 @@ namespace NationalInstruments
 
             AnalogData<TData>.Copy(source._analogData, sourceSampleIndex,
                                    destination._analogData, destinationSampleIndex, sampleCount);
+            if (sampleCount > 0)
+                destination.OnChanged(new SpectrumChangedEventArgs<TData>(destination, destinationSampleIndex, sampleCount));
         }
 
         /// <summary>
