@@ -45,4 +45,13 @@ public class NiWaveformDigitalTests
         Assert.ThrowsAny<ArgumentException>(() => wf.Test(new DigitalWaveform(3, 2)));
         Assert.ThrowsAny<ArgumentException>(() => DigitalWaveform.FromPorts(new byte[,] { { 1 }, { 2 } }, new byte[] { 0xFF }));
     }
+
+    [Fact]
+    public void PreciseSampleStampsCarryWholeSeconds()
+    {
+        var wf = new DigitalWaveform(3, 1);
+        var t0 = new PrecisionDateTime(100.0);
+        wf.PrecisionTiming = PrecisionWaveformTiming.CreateWithRegularInterval(PrecisionTimeSpan.FromSeconds(0.75), t0);
+        Assert.Equal(t0 + PrecisionTimeSpan.FromSeconds(1.5), wf.Samples[2].PrecisionTimeStamp);
+    }
 }
