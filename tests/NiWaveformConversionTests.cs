@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using NationalInstruments;
 using Xunit;
 
@@ -27,5 +28,21 @@ public class NiWaveformConversionTests
         Assert.False(DataConverter.CanConvert<DigitalWaveform>(new double[] { 1 }));
         Assert.ThrowsAny<InvalidCastException>(() => DataConverter.Convert<DigitalWaveform>(new double[] { 1 }));
         Assert.ThrowsAny<ArgumentException>(() => DataConverter.Convert<DateTime>(-1.0));
+    }
+
+    [Fact]
+    public void PreciseTimeTextRoundTripsInTheCurrentCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            var time = new PrecisionDateTime(new DateTime(2020, 1, 2, 3, 4, 5));
+            Assert.Equal(time, DataConverter.Convert<PrecisionDateTime>(DataConverter.Convert<string>(time)));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 }
