@@ -138,5 +138,13 @@ namespace Tests
             values.Add(9);
             Assert.Equal(new[] { 4, 9 }, ((Buffer<int>)changed[1]).ToArray());
         }
+
+        [Fact]
+        public void TraitsPastTheBufferEndAreCappedToIt()
+        {
+            var buffer = BufferPool.Default.GetBuffer(new double[5], Unit.None);
+            buffer.Traits.Add(new NamedValueTrait(new TraitScope(1, 5), "Note", "tail"));
+            Assert.Equal(new TraitScope(1, 4), buffer.Traits.Single().Scope);
+        }
     }
 }
