@@ -129,6 +129,11 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                 result = 0;
                 return false;
             }
+            catch (ArgumentException)
+            {
+                result = 0;
+                return false;
+            }
         }
 
 
