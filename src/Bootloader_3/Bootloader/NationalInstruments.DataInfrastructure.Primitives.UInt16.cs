@@ -181,6 +181,11 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                 result = 0;
                 return false;
             }
+            catch (ArgumentException)
+            {
+                result = 0;
+                return false;
+            }
         }
 
         /// <summary>
