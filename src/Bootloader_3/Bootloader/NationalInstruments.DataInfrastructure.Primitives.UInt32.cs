@@ -179,6 +179,11 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                 result = 0;
                 return false;
             }
+            catch (ArgumentException)
+            {
+                result = 0;
+                return false;
+            }
         }
 
         /// <summary>
