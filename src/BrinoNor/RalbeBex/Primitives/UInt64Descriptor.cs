@@ -110,6 +110,11 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                 result = 0;
                 return false;
             }
+            catch (ArgumentException)
+            {
+                result = 0;
+                return false;
+            }
         }
 
         /// <inheritdoc cref="ToString(UInt64,Int32,IFormatProvider)"/>
