@@ -734,7 +734,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
         public ConversionResult TryConvert(PrecisionDateTime value, out String result)
         {
-            result = ((IOpFormat<PrecisionDateTime>)this).ToString(value, null, null);
+            result = ((IOpFormat<PrecisionDateTime>)this).ToString(value, "o", CultureInfo.InvariantCulture);
             return ConversionResult.Lossless; //ToString never fails, never truncates
         }
 
