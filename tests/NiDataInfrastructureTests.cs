@@ -79,6 +79,14 @@ namespace Tests
         }
 
         [Fact]
+        public void ConstantBufferTakesFallbackWhereTransformFails()
+        {
+            var constant = SequenceBufferPool.CreateConstantBuffer(3, Unit.None, 7);
+            var failed = constant.Transform((int v, out int r) => { r = v; return false; }, -1, Unit.None, Enumerable.Empty<Trait>());
+            Assert.Equal(new[] { -1, -1, -1 }, failed.ToArray());
+        }
+
+        [Fact]
         public void FindsTraitsByTypeScopeAndExtremes()
         {
             var writable = BufferPool.Default.GetWritableBuffer<double>(5, Unit.None);
