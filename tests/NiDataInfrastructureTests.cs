@@ -87,6 +87,13 @@ namespace Tests
         }
 
         [Fact]
+        public void TryParseInBaseRefusesEmptyInput()
+        {
+            var int32 = (IOpFormatInBase<int>)DataTypeDescriptors.GetDescriptorInstance<int>();
+            Assert.False(int32.TryParse("", 16, CultureInfo.InvariantCulture, out _));
+        }
+
+        [Fact]
         public void FindsTraitsByTypeScopeAndExtremes()
         {
             var writable = BufferPool.Default.GetWritableBuffer<double>(5, Unit.None);
