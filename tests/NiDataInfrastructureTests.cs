@@ -94,6 +94,13 @@ namespace Tests
         }
 
         [Fact]
+        public void ApproximatesNegativeAndLargeDoublesAsRationals()
+        {
+            Assert.Equal(-Math.E, (double)(RationalInt32)(-Math.E), 12);
+            Assert.Equal(new RationalInt32(123456789, 1000), (RationalInt32)123456.789);
+        }
+
+        [Fact]
         public void FindsTraitsByTypeScopeAndExtremes()
         {
             var writable = BufferPool.Default.GetWritableBuffer<double>(5, Unit.None);
