@@ -79,6 +79,28 @@ namespace Tests
         }
 
         [Fact]
+        public void ConstantBufferTakesFallbackWhereTransformFails()
+        {
+            var constant = SequenceBufferPool.CreateConstantBuffer(3, Unit.None, 7);
+            var failed = constant.Transform((int v, out int r) => { r = v; return false; }, -1, Unit.None, Enumerable.Empty<Trait>());
+            Assert.Equal(new[] { -1, -1, -1 }, failed.ToArray());
+        }
+
+        [Fact]
+        public void TryParseInBaseRefusesEmptyInput()
+        {
+            var int32 = (IOpFormatInBase<int>)DataTypeDescriptors.GetDescriptorInstance<int>();
+            Assert.False(int32.TryParse("", 16, CultureInfo.InvariantCulture, out _));
+        }
+
+        [Fact]
+        public void ApproximatesNegativeAndLargeDoublesAsRationals()
+        {
+            Assert.Equal(-Math.E, (double)(RationalInt32)(-Math.E), 12);
+            Assert.Equal(new RationalInt32(123456789, 1000), (RationalInt32)123456.789);
+        }
+
+        [Fact]
         public void FindsTraitsByTypeScopeAndExtremes()
         {
             var writable = BufferPool.Default.GetWritableBuffer<double>(5, Unit.None);
@@ -137,6 +159,14 @@ namespace Tests
             observer.ObservedValueChanged += (s, e) => changed = e.Buffers;
             values.Add(9);
             Assert.Equal(new[] { 4, 9 }, ((Buffer<int>)changed[1]).ToArray());
+        }
+
+        [Fact]
+        public void TraitsPastTheBufferEndAreCappedToIt()
+        {
+            var buffer = BufferPool.Default.GetBuffer(new double[5], Unit.None);
+            buffer.Traits.Add(new NamedValueTrait(new TraitScope(1, 5), "Note", "tail"));
+            Assert.Equal(new TraitScope(1, 4), buffer.Traits.Single().Scope);
         }
     }
 }

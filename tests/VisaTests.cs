@@ -208,6 +208,19 @@ public class VisaTests
     }
 
     [Fact]
+    public void FormattedWriteSendsUnsignedAndSignedBytesUnchanged()
+    {
+        using (TcpInstrument instrument = new TcpInstrument())
+        using (TcpipSocket socket = new TcpipSocket(instrument.Resource))
+        {
+            MessageBasedSessionWriter writer = new MessageBasedSessionWriter(socket);
+            writer.WriteLine("SET {0},{1}", (ushort)65535, (sbyte)-1);
+            writer.Flush();
+            Assert.Equal("SET 65535,-1\n", socket.ReadString());
+        }
+    }
+
+    [Fact]
     public void AsynchronousReadAndWriteCompleteAndTerminate()
     {
         using (TcpInstrument instrument = new TcpInstrument())
@@ -248,6 +261,26 @@ public class VisaTests
             serial.DisableEvent(SerialSessionEventType.TerminationCharacterReceived, EventMechanism.Queue);
             serial.DiscardEvent(SerialSessionEventType.TerminationCharacterReceived);
             Assert.Throws<InvalidOperationException>(() => serial.WaitOnEvent(SerialSessionEventType.TerminationCharacterReceived, 0));
+        }
+    }
+
+    [Fact]
+    public void CustomHandlerInstalledTwiceIsGoneAfterItsUninstall()
+    {
+        using (PseudoTerminal terminal = new PseudoTerminal())
+        using (SerialSession serial = new SerialSession(terminal.Resource))
+        {
+            int anyCharacter = (int)SerialSessionEventType.AnyCharacterReceived, calls = 0;
+            VisaEventHandler handler = (sender, e) => calls++;
+            serial.InstallCustomEventHandler(anyCharacter, handler);
+            serial.InstallCustomEventHandler(anyCharacter, handler);
+            serial.UninstallCustomEventHandler(anyCharacter, handler);
+            ManualResetEvent handled = new ManualResetEvent(false);
+            serial.InstallCustomEventHandler(anyCharacter, (sender, e) => handled.Set());
+            serial.EnableEvent(SerialSessionEventType.AnyCharacterReceived, EventMechanism.Handler);
+            terminal.Send("y");
+            Assert.True(handled.WaitOne(2000));
+            Assert.Equal(0, calls);
         }
     }
 

@@ -150,6 +150,12 @@ namespace MELSAVEL.Bootloader.RS485.DSP
 
         public void ParseHexToMemory(DeviceInformation device, string filePath)
         {
+            if (this.currScriptType != ScriptType.Idle)
+            {
+                CompleteRunWorkCallback(ProcedureType.HexToMemory, BootloadResult.HasOthersProcessRunning);
+                return;
+            }
+
             memoryDictionary = null; // 為了確保burn code時，是有新import message的image檔
             totalMemorySize = 0;
             ShowMessageCallback("\r\nParse image file...\r\n");
@@ -499,6 +505,11 @@ namespace MELSAVEL.Bootloader.RS485.DSP
                     }
                 }
 
+                if (_dataReady == false)
+                {
+                    return false;
+                }
+
                 outcome = new MetaBlockContent();
                 outcome.MetaBlockVersion = string.Format("V{0:X2}.{1:X2}", _tmpArray[1], _tmpArray[0]);
                 outcome.SoftwareVersion = string.Format("V{0:X2}.{1:X2}", _tmpArray[10], _tmpArray[9]);
@@ -844,7 +855,7 @@ namespace MELSAVEL.Bootloader.RS485.DSP
             this.currScriptType = ScriptType.Idle;
             ChangeProcedureProgressCallback(ProcedureType.Upload, 0); // Clear progress
             ChangeUploadInformationCallback(0, 0); // Clear progress
-            CompleteRunWorkCallback(ProcedureType.Upload, recoveryState ? BootloadResult.Uploaded : BootloadResult.UploadFailed);
+            CompleteRunWorkCallback(ProcedureType.Upload, (recoveryState && isWorkFinish) ? BootloadResult.Uploaded : BootloadResult.UploadFailed);
         }
 
         private bool SerachMemoryBlock(Dictionary<long, MemoryBlockContent> memDict, long address, ref int dictIndex, out MemoryBlockContent memBlock)
