@@ -94,7 +94,7 @@ namespace NationalInstruments.Internal
         if (utcOffset >= TimeSpan.Zero)
           str = "+" + str;
       }
-      return string.Format((IFormatProvider) CultureInfo.InvariantCulture, "{0:D4}-{1:D2}-{2:D2}T{3:D2}:{4:D2}:{5:D2}{6}{7}", (object) precisionDateTime.Year, (object) precisionDateTime.Month, (object) precisionDateTime.Day, (object) precisionDateTime.Hour, (object) precisionDateTime.Minute, (object) precisionDateTime.Second, (object) PrecisionTimingFormatter.femptosecondsTicksToString(precisionDateTime.FractionalSecondTicks, (IFormatProvider) CultureInfo.InvariantCulture, int.MaxValue), (object) str);
+      return string.Format((IFormatProvider) CultureInfo.InvariantCulture, PrecisionTimingFormatter._isoRoundTripFormat, (object) precisionDateTime.Year, (object) precisionDateTime.Month, (object) precisionDateTime.Day, (object) precisionDateTime.Hour, (object) precisionDateTime.Minute, (object) precisionDateTime.Second, (object) PrecisionTimingFormatter.femptosecondsTicksToString(precisionDateTime.FractionalSecondTicks, (IFormatProvider) CultureInfo.InvariantCulture, int.MaxValue), (object) str);
     }
 
     public static string FormatTimeSpan(
@@ -109,7 +109,7 @@ namespace NationalInstruments.Internal
       string decimalSeparator = PrecisionTimingFormatter.getDecimalSeparator(formatProvider);
       if (PrecisionTimingFormatter._specialRegExpChars.Contains(decimalSeparator))
         decimalSeparator = "\\" + decimalSeparator;
-      Regex regex = new Regex(string.Format(formatProvider, "({0}\\d+)$", new object[1]
+      Regex regex = new Regex(string.Format(formatProvider, PrecisionTimingFormatter._stripDecimalPointPattern, new object[1]
       {
         (object) decimalSeparator
       }));
@@ -231,19 +231,19 @@ namespace NationalInstruments.Internal
       out ulong largeFractionalSecondTicks)
     {
       largeFractionalSecondTicks = 0UL;
-      Regex regex = new Regex(string.Format(formatProvider, "^(.+)(\\{0}\\d{1})$", new object[2]
+      Regex regex = new Regex(string.Format(formatProvider, PrecisionTimingFormatter._durationSeparatorPattern, new object[2]
       {
         (object) PrecisionTimingFormatter.getDecimalSeparator(formatProvider),
-        (object) "{8,}"
+        (object) PrecisionTimingFormatter._numberOfDigitsBeforeIntegerOverflow
       }));
       Match match = regex.Match(timeSpanString);
       if (!match.Success)
       {
         formatProvider = (IFormatProvider) CultureInfo.InvariantCulture;
-        regex = new Regex(string.Format(formatProvider, "^(.+)(\\{0}\\d{1})$", new object[2]
+        regex = new Regex(string.Format(formatProvider, PrecisionTimingFormatter._durationSeparatorPattern, new object[2]
         {
           (object) PrecisionTimingFormatter.getDecimalSeparator(formatProvider),
-          (object) "{8,}"
+          (object) PrecisionTimingFormatter._numberOfDigitsBeforeIntegerOverflow
         }));
         match = regex.Match(timeSpanString);
       }
