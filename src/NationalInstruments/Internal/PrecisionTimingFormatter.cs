@@ -13,8 +13,8 @@ namespace NationalInstruments.Internal
     private const string _numberOfDigitsBeforeIntegerOverflow = "{8,}";
     private const string _stripDecimalPointPattern = "({0}\\d+)$";
     private const string _specialRegExpChars = ".$^{[(|)*+?\\";
-    private static readonly PrecisionTimingFormatter.PreciseFloat _femptosecondsPerWholeSecond = new PrecisionTimingFormatter.PreciseFloat("0.0000000000000000000542101086242752217003726400434970855712890625", (IFormatProvider) CultureInfo.InvariantCulture);
-    private static readonly PrecisionTimingFormatter.PreciseFloat _minSecondsToFemptoSecondsRatio = new PrecisionTimingFormatter.PreciseFloat("18446744073709551616", (IFormatProvider) CultureInfo.InvariantCulture);
+    private static readonly PrecisionTimingFormatter.PreciseFloat _femptosecondsPerWholeSecond = new PrecisionTimingFormatter.PreciseFloat("0.0000000000000000000542101086242752217003726400434970855712890625", CultureInfo.InvariantCulture);
+    private static readonly PrecisionTimingFormatter.PreciseFloat _minSecondsToFemptoSecondsRatio = new PrecisionTimingFormatter.PreciseFloat("18446744073709551616", CultureInfo.InvariantCulture);
     private static readonly Regex _pdtRoundTripRegex = new Regex("^(\\d{4}\\-\\d{2}\\-\\d{2}T\\d{2}:\\d{2}:\\d{2})(\\.\\d{8,})(Z|(?:(?:\\+|\\-)\\d{2}:\\d{2}))?$");
     private static readonly Regex _formatStringSuperfluousMatchRegex = new Regex("[^%](f{8,})", RegexOptions.IgnoreCase);
 
@@ -34,12 +34,12 @@ namespace NationalInstruments.Internal
       ulong largeFractionalSecondTicks;
       PrecisionTimingFormatter.ExtractFractionalSecondsFromDateTimeString(dateTimeString, out str, out largeFractionalSecondTicks);
       PrecisionDateTime precisionDateTime = new PrecisionDateTime(DateTime.Parse(str, formatProvider, dateTimeStyles));
-      return (long) largeFractionalSecondTicks == 0L ? precisionDateTime : new PrecisionDateTime(precisionDateTime.WholeSeconds, largeFractionalSecondTicks, precisionDateTime.Kind);
+      return largeFractionalSecondTicks == 0UL ? precisionDateTime : new PrecisionDateTime(precisionDateTime.WholeSeconds, largeFractionalSecondTicks, precisionDateTime.Kind);
     }
 
     public static bool TryParseDateTime(string dateTimeString, out PrecisionDateTime precisionDateTime)
     {
-      return PrecisionTimingFormatter.TryParseDateTime(dateTimeString, (IFormatProvider) CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces, out precisionDateTime);
+      return PrecisionTimingFormatter.TryParseDateTime(dateTimeString, CultureInfo.CurrentCulture, DateTimeStyles.AllowWhiteSpaces, out precisionDateTime);
     }
 
     public static bool TryParseDateTime(
@@ -76,7 +76,7 @@ namespace NationalInstruments.Internal
         string value = match.Groups[2].Value;
         if (string.IsNullOrEmpty(value))
           return;
-        largeFractionalSecondTicks = PrecisionTimingFormatter.femptosecondsStringToTicks(value, (IFormatProvider) CultureInfo.InvariantCulture);
+        largeFractionalSecondTicks = PrecisionTimingFormatter.femptosecondsStringToTicks(value, CultureInfo.InvariantCulture);
       }
       else
         noFractionalSeconds = dateTimeString;
@@ -90,11 +90,11 @@ namespace NationalInstruments.Internal
       else if (precisionDateTime.Kind == DateTimeKind.Local)
       {
         TimeSpan utcOffset = TimeZoneInfo.Local.GetUtcOffset(precisionDateTime.ToDateTime());
-        str = utcOffset.Hours.ToString("00", (IFormatProvider) CultureInfo.InvariantCulture) + ":" + Math.Abs(utcOffset.Minutes).ToString("00", (IFormatProvider) CultureInfo.InvariantCulture);
+        str = utcOffset.Hours.ToString("00", CultureInfo.InvariantCulture) + ":" + Math.Abs(utcOffset.Minutes).ToString("00", CultureInfo.InvariantCulture);
         if (utcOffset >= TimeSpan.Zero)
           str = "+" + str;
       }
-      return string.Format((IFormatProvider) CultureInfo.InvariantCulture, PrecisionTimingFormatter._isoRoundTripFormat, (object) precisionDateTime.Year, (object) precisionDateTime.Month, (object) precisionDateTime.Day, (object) precisionDateTime.Hour, (object) precisionDateTime.Minute, (object) precisionDateTime.Second, (object) PrecisionTimingFormatter.femptosecondsTicksToString(precisionDateTime.FractionalSecondTicks, (IFormatProvider) CultureInfo.InvariantCulture, int.MaxValue), (object) str);
+      return string.Format(CultureInfo.InvariantCulture, PrecisionTimingFormatter._isoRoundTripFormat, precisionDateTime.Year, precisionDateTime.Month, precisionDateTime.Day, precisionDateTime.Hour, precisionDateTime.Minute, precisionDateTime.Second, PrecisionTimingFormatter.femptosecondsTicksToString(precisionDateTime.FractionalSecondTicks, CultureInfo.InvariantCulture, int.MaxValue), str);
     }
 
     public static string FormatTimeSpan(
@@ -111,7 +111,7 @@ namespace NationalInstruments.Internal
         decimalSeparator = "\\" + decimalSeparator;
       Regex regex = new Regex(string.Format(formatProvider, PrecisionTimingFormatter._stripDecimalPointPattern, new object[1]
       {
-        (object) decimalSeparator
+        decimalSeparator
       }));
       MatchCollection matchCollection = PrecisionTimingFormatter._formatStringSuperfluousMatchRegex.Matches(format);
       if (matchCollection.Count > 0)
@@ -157,7 +157,7 @@ namespace NationalInstruments.Internal
         Match match = regex.Match(empty);
         if (format == "c")
         {
-          string str = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, (IFormatProvider) CultureInfo.InvariantCulture, int.MaxValue);
+          string str = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, CultureInfo.InvariantCulture, int.MaxValue);
           if (match.Success)
           {
             if (str.Length < 8)
@@ -195,12 +195,12 @@ namespace NationalInstruments.Internal
       ulong largeFractionalSecondTicks;
       PrecisionTimingFormatter.ExtractFractionalSecondsFromTimeSpanString(timeSpanString, formatProvider, out str, out largeFractionalSecondTicks);
       PrecisionTimeSpan precisionTimeSpan = new PrecisionTimeSpan(TimeSpan.Parse(str, formatProvider));
-      return (long) largeFractionalSecondTicks == 0L ? precisionTimeSpan : new PrecisionTimeSpan(precisionTimeSpan.WholeSeconds, largeFractionalSecondTicks);
+      return largeFractionalSecondTicks == 0UL ? precisionTimeSpan : new PrecisionTimeSpan(precisionTimeSpan.WholeSeconds, largeFractionalSecondTicks);
     }
 
     public static bool TryParseTimeSpan(string timeSpanString, out PrecisionTimeSpan precisionTimeSpan)
     {
-      return PrecisionTimingFormatter.TryParseTimeSpan(timeSpanString, (IFormatProvider) CultureInfo.CurrentCulture, out precisionTimeSpan);
+      return PrecisionTimingFormatter.TryParseTimeSpan(timeSpanString, CultureInfo.CurrentCulture, out precisionTimeSpan);
     }
 
     public static bool TryParseTimeSpan(
@@ -233,17 +233,17 @@ namespace NationalInstruments.Internal
       largeFractionalSecondTicks = 0UL;
       Regex regex = new Regex(string.Format(formatProvider, PrecisionTimingFormatter._durationSeparatorPattern, new object[2]
       {
-        (object) PrecisionTimingFormatter.getDecimalSeparator(formatProvider),
-        (object) PrecisionTimingFormatter._numberOfDigitsBeforeIntegerOverflow
+        PrecisionTimingFormatter.getDecimalSeparator(formatProvider),
+        PrecisionTimingFormatter._numberOfDigitsBeforeIntegerOverflow
       }));
       Match match = regex.Match(timeSpanString);
       if (!match.Success)
       {
-        formatProvider = (IFormatProvider) CultureInfo.InvariantCulture;
+        formatProvider = CultureInfo.InvariantCulture;
         regex = new Regex(string.Format(formatProvider, PrecisionTimingFormatter._durationSeparatorPattern, new object[2]
         {
-          (object) PrecisionTimingFormatter.getDecimalSeparator(formatProvider),
-          (object) PrecisionTimingFormatter._numberOfDigitsBeforeIntegerOverflow
+          PrecisionTimingFormatter.getDecimalSeparator(formatProvider),
+          PrecisionTimingFormatter._numberOfDigitsBeforeIntegerOverflow
         }));
         match = regex.Match(timeSpanString);
       }
@@ -268,7 +268,7 @@ namespace NationalInstruments.Internal
       IFormatProvider formatProvider,
       int maxDecimalPlaces)
     {
-      if ((long) ticksToStringify == 0L)
+      if (ticksToStringify == 0UL)
         return PrecisionTimingFormatter.getDecimalSeparator(formatProvider) + "0";
       PrecisionTimingFormatter.PreciseFloat preciseFloat1 = new PrecisionTimingFormatter.PreciseFloat(ticksToStringify.ToString(formatProvider), formatProvider);
       PrecisionTimingFormatter.PreciseFloat preciseFloat2 = preciseFloat1.Multiply(PrecisionTimingFormatter._femptosecondsPerWholeSecond);
@@ -378,16 +378,16 @@ namespace NationalInstruments.Internal
         PrecisionTimingFormatter.PreciseFloat clone = new PrecisionTimingFormatter.PreciseFloat(this._formatProvider);
         clone._isPositive = this._isPositive;
         clone._decimalPointIndex = this._decimalPointIndex;
-        clone._digits.AddRange((IEnumerable<sbyte>) this._digits);
+        clone._digits.AddRange(this._digits);
         clone.numberFormat = this.numberFormat;
         return clone;
       }
 
       private void normalize()
       {
-        for (int index = this.Length - 1; index >= 0 && (int) this._digits[index] == 0; --index)
+        for (int index = this.Length - 1; index >= 0 && this._digits[index] == 0; --index)
           this._digits.RemoveAt(index);
-        while (this._decimalPointIndex < 0 && this.Length > 0 && (int) this._digits[0] == 0)
+        while (this._decimalPointIndex < 0 && this.Length > 0 && this._digits[0] == 0)
         {
           this._digits.RemoveAt(0);
           ++this._decimalPointIndex;
@@ -449,7 +449,7 @@ namespace NationalInstruments.Internal
             preciseFloat._digits.Add((sbyte) 0);
           for (int index1 = 0; index1 < a.Length; ++index1)
           {
-            int num2 = (int) a[index1] * (int) b[index] + num1;
+            int num2 = a[index1] * b[index] + num1;
             num1 = num2 / 10;
             int num3 = num2 % 10;
             preciseFloat._digits.Add((sbyte) num3);
@@ -506,17 +506,17 @@ namespace NationalInstruments.Internal
         int index;
         for (index = 0; index < b.Length; ++index)
         {
-          sbyte num2 = (sbyte) (((int) a[index] + (int) b[index] + (int) num1) % 10);
-          num1 = (sbyte) (((int) a[index] + (int) b[index] + (int) num1) / 10);
+          sbyte num2 = (sbyte) ((a[index] + b[index] + num1) % 10);
+          num1 = (sbyte) ((a[index] + b[index] + num1) / 10);
           preciseFloat1._digits.Add(num2);
         }
         for (int index1 = b.Length; index1 < a.Length; ++index1)
         {
-          sbyte num2 = (sbyte) (((int) a[index1] + (int) num1) % 10);
-          num1 = (sbyte) (((int) a[index1] + (int) num1) / 10);
+          sbyte num2 = (sbyte) ((a[index1] + num1) % 10);
+          num1 = (sbyte) ((a[index1] + num1) / 10);
           preciseFloat1._digits.Add(num2);
         }
-        if ((int) num1 > 0)
+        if (num1 > 0)
           preciseFloat1._digits.Add(num1);
         preciseFloat1._isPositive = a.Sign && b.Sign;
         preciseFloat1.normalize();
@@ -574,11 +574,11 @@ namespace NationalInstruments.Internal
         int index;
         for (index = 0; index < b.Length; ++index)
         {
-          sbyte num2 = (sbyte) ((int) a[index] - (int) b[index] - (int) num1);
-          if ((int) num2 < 0)
+          sbyte num2 = (sbyte) (a[index] - b[index] - num1);
+          if (num2 < 0)
           {
             num1 = (sbyte) 1;
-            num2 = (sbyte) (10 + (int) num2);
+            num2 = (sbyte) (10 + num2);
           }
           else
             num1 = (sbyte) 0;
@@ -586,11 +586,11 @@ namespace NationalInstruments.Internal
         }
         for (int index1 = b.Length; index1 < a.Length; ++index1)
         {
-          sbyte num2 = (sbyte) ((int) a[index1] - (int) num1);
-          if ((int) num2 < 0)
+          sbyte num2 = (sbyte) (a[index1] - num1);
+          if (num2 < 0)
           {
             num1 = (sbyte) 1;
-            num2 = (sbyte) (10 + (int) num2);
+            num2 = (sbyte) (10 + num2);
           }
           else
             num1 = (sbyte) 0;
@@ -602,7 +602,7 @@ namespace NationalInstruments.Internal
 
       public int CompareTo(PrecisionTimingFormatter.PreciseFloat preciseFloat)
       {
-        if (this.Equals((object) preciseFloat))
+        if (this.Equals(preciseFloat))
           return 0;
         if (this.Sign && !preciseFloat.Sign)
           return 1;
@@ -617,9 +617,9 @@ namespace NationalInstruments.Internal
           return -1;
         for (int index = this.Length - 1; index >= 0; --index)
         {
-          if ((int) this[index] > (int) preciseFloat[index])
+          if (this[index] > preciseFloat[index])
             return 1;
-          if ((int) this[index] < (int) preciseFloat[index])
+          if (this[index] < preciseFloat[index])
             return -1;
         }
         return 0;
@@ -665,7 +665,7 @@ namespace NationalInstruments.Internal
           stringBuilder.Append(this.numberFormat.NumberDecimalSeparator);
           while (index + this._decimalPointIndex + 1 < 0 && maxDecimalPlaces > 0)
           {
-            if (maxDecimalPlaces == 1 && index + this._decimalPointIndex + 1 == 0 && (int) this._digits[index] >= 5)
+            if (maxDecimalPlaces == 1 && index + this._decimalPointIndex + 1 == 0 && this._digits[index] >= 5)
               stringBuilder.Append('1');
             else
               stringBuilder.Append('0');
@@ -680,7 +680,7 @@ namespace NationalInstruments.Internal
             stringBuilder.Append(this.numberFormat.NumberDecimalSeparator);
             flag = true;
           }
-          stringBuilder.Append(this._digits[index1].ToString((IFormatProvider) CultureInfo.InvariantCulture));
+          stringBuilder.Append(this._digits[index1].ToString(CultureInfo.InvariantCulture));
           --maxDecimalPlaces;
         }
         if (this.Length == 0)
