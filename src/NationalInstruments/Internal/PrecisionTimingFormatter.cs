@@ -30,10 +30,10 @@ namespace NationalInstruments.Internal
       IFormatProvider formatProvider,
       DateTimeStyles dateTimeStyles)
     {
-      string str;
+      string noFractionalSeconds;
       ulong largeFractionalSecondTicks;
-      PrecisionTimingFormatter.ExtractFractionalSecondsFromDateTimeString(dateTimeString, out str, out largeFractionalSecondTicks);
-      PrecisionDateTime precisionDateTime = new PrecisionDateTime(DateTime.Parse(str, formatProvider, dateTimeStyles));
+      PrecisionTimingFormatter.ExtractFractionalSecondsFromDateTimeString(dateTimeString, out noFractionalSeconds, out largeFractionalSecondTicks);
+      PrecisionDateTime precisionDateTime = new PrecisionDateTime(DateTime.Parse(noFractionalSeconds, formatProvider, dateTimeStyles));
       return largeFractionalSecondTicks == 0UL ? precisionDateTime : new PrecisionDateTime(precisionDateTime.WholeSeconds, largeFractionalSecondTicks, precisionDateTime.Kind);
     }
 
@@ -49,11 +49,11 @@ namespace NationalInstruments.Internal
       out PrecisionDateTime precisionDateTime)
     {
       precisionDateTime = PrecisionDateTime.MinValue;
-      string str;
+      string noFractionalSeconds;
       ulong largeFractionalSecondTicks;
-      PrecisionTimingFormatter.ExtractFractionalSecondsFromDateTimeString(dateTimeString, out str, out largeFractionalSecondTicks);
+      PrecisionTimingFormatter.ExtractFractionalSecondsFromDateTimeString(dateTimeString, out noFractionalSeconds, out largeFractionalSecondTicks);
       DateTime result;
-      bool parsed = DateTime.TryParse(str, formatProvider, dateTimeStyles, out result);
+      bool parsed = DateTime.TryParse(noFractionalSeconds, formatProvider, dateTimeStyles, out result);
       if (parsed)
       {
         precisionDateTime = new PrecisionDateTime(result);
@@ -84,17 +84,17 @@ namespace NationalInstruments.Internal
 
     public static string FormatDateTimeRoundTrip(PrecisionDateTime precisionDateTime)
     {
-      string str = string.Empty;
+      string timeZoneSuffix = string.Empty;
       if (precisionDateTime.Kind == DateTimeKind.Utc)
-        str = "Z";
+        timeZoneSuffix = "Z";
       else if (precisionDateTime.Kind == DateTimeKind.Local)
       {
         TimeSpan utcOffset = TimeZoneInfo.Local.GetUtcOffset(precisionDateTime.ToDateTime());
-        str = utcOffset.Hours.ToString("00", CultureInfo.InvariantCulture) + ":" + Math.Abs(utcOffset.Minutes).ToString("00", CultureInfo.InvariantCulture);
+        timeZoneSuffix = utcOffset.Hours.ToString("00", CultureInfo.InvariantCulture) + ":" + Math.Abs(utcOffset.Minutes).ToString("00", CultureInfo.InvariantCulture);
         if (utcOffset >= TimeSpan.Zero)
-          str = "+" + str;
+          timeZoneSuffix = "+" + timeZoneSuffix;
       }
-      return string.Format(CultureInfo.InvariantCulture, PrecisionTimingFormatter._isoRoundTripFormat, precisionDateTime.Year, precisionDateTime.Month, precisionDateTime.Day, precisionDateTime.Hour, precisionDateTime.Minute, precisionDateTime.Second, PrecisionTimingFormatter.femptosecondsTicksToString(precisionDateTime.FractionalSecondTicks, CultureInfo.InvariantCulture, int.MaxValue), str);
+      return string.Format(CultureInfo.InvariantCulture, PrecisionTimingFormatter._isoRoundTripFormat, precisionDateTime.Year, precisionDateTime.Month, precisionDateTime.Day, precisionDateTime.Hour, precisionDateTime.Minute, precisionDateTime.Second, PrecisionTimingFormatter.femptosecondsTicksToString(precisionDateTime.FractionalSecondTicks, CultureInfo.InvariantCulture, int.MaxValue), timeZoneSuffix);
     }
 
     public static string FormatTimeSpan(
@@ -117,20 +117,20 @@ namespace NationalInstruments.Internal
       if (matchCollection.Count > 0)
       {
         List<string> stringList = new List<string>();
-        string str1 = format;
+        string remainingFormat = format;
         for (int index = 0; index < matchCollection.Count; ++index)
         {
-          string str2 = matchCollection[index].Groups[1].Value;
-          int num = str1.IndexOf(str2, StringComparison.OrdinalIgnoreCase);
-          if (num > 0)
+          string fractionFormat = matchCollection[index].Groups[1].Value;
+          int position = remainingFormat.IndexOf(fractionFormat, StringComparison.OrdinalIgnoreCase);
+          if (position > 0)
           {
-            stringList.Add(str1.Substring(0, num));
-            str1 = str1.Substring(num);
+            stringList.Add(remainingFormat.Substring(0, position));
+            remainingFormat = remainingFormat.Substring(position);
           }
-          stringList.Add(str2);
-          str1 = str1.Substring(str2.Length);
-          if (index == matchCollection.Count - 1 && str1.Length > 0)
-            stringList.Add(str1);
+          stringList.Add(fractionFormat);
+          remainingFormat = remainingFormat.Substring(fractionFormat.Length);
+          if (index == matchCollection.Count - 1 && remainingFormat.Length > 0)
+            stringList.Add(remainingFormat);
         }
         using (List<string>.Enumerator enumerator = stringList.GetEnumerator())
         {
@@ -157,15 +157,15 @@ namespace NationalInstruments.Internal
         Match match = regex.Match(empty);
         if (format == "c")
         {
-          string str = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, CultureInfo.InvariantCulture, int.MaxValue);
+          string fraction = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, CultureInfo.InvariantCulture, int.MaxValue);
           if (match.Success)
           {
-            if (str.Length < 8)
-              str = str.PadRight(8, '0');
-            empty = empty.Replace(match.Groups[1].Value, str);
+            if (fraction.Length < 8)
+              fraction = fraction.PadRight(8, '0');
+            empty = empty.Replace(match.Groups[1].Value, fraction);
           }
           else if (precisionTimeSpan.FractionalSecondTicks > 0UL)
-            empty += str;
+            empty += fraction;
         }
         else if (format == "g")
         {
@@ -176,13 +176,13 @@ namespace NationalInstruments.Internal
         }
         else if (format == "G")
         {
-          string str = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, int.MaxValue);
-          if (str.Length < 8)
-            str = str.PadRight(8, '0');
+          string fraction = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, int.MaxValue);
+          if (fraction.Length < 8)
+            fraction = fraction.PadRight(8, '0');
           if (match.Success)
-            empty = empty.Replace(match.Value, str);
+            empty = empty.Replace(match.Value, fraction);
           else if (precisionTimeSpan.FractionalSecondTicks > 0UL)
-            empty += str;
+            empty += fraction;
         }
       }
       return empty;
@@ -191,10 +191,10 @@ namespace NationalInstruments.Internal
     public static PrecisionTimeSpan ParseTimeSpan(string timeSpanString, IFormatProvider formatProvider)
     {
       formatProvider = PrecisionTimingFormatter.generateDefaultFormatProviderIfNecessary(formatProvider);
-      string str;
+      string noFractionalSeconds;
       ulong largeFractionalSecondTicks;
-      PrecisionTimingFormatter.ExtractFractionalSecondsFromTimeSpanString(timeSpanString, formatProvider, out str, out largeFractionalSecondTicks);
-      PrecisionTimeSpan precisionTimeSpan = new PrecisionTimeSpan(TimeSpan.Parse(str, formatProvider));
+      PrecisionTimingFormatter.ExtractFractionalSecondsFromTimeSpanString(timeSpanString, formatProvider, out noFractionalSeconds, out largeFractionalSecondTicks);
+      PrecisionTimeSpan precisionTimeSpan = new PrecisionTimeSpan(TimeSpan.Parse(noFractionalSeconds, formatProvider));
       return largeFractionalSecondTicks == 0UL ? precisionTimeSpan : new PrecisionTimeSpan(precisionTimeSpan.WholeSeconds, largeFractionalSecondTicks);
     }
 
@@ -210,11 +210,11 @@ namespace NationalInstruments.Internal
     {
       formatProvider = PrecisionTimingFormatter.generateDefaultFormatProviderIfNecessary(formatProvider);
       precisionTimeSpan = PrecisionTimeSpan.Zero;
-      string str;
+      string noFractionalSeconds;
       ulong largeFractionalSecondTicks;
-      PrecisionTimingFormatter.ExtractFractionalSecondsFromTimeSpanString(timeSpanString, formatProvider, out str, out largeFractionalSecondTicks);
+      PrecisionTimingFormatter.ExtractFractionalSecondsFromTimeSpanString(timeSpanString, formatProvider, out noFractionalSeconds, out largeFractionalSecondTicks);
       TimeSpan result;
-      bool parsed = TimeSpan.TryParse(str, formatProvider, out result);
+      bool parsed = TimeSpan.TryParse(noFractionalSeconds, formatProvider, out result);
       if (parsed)
       {
         precisionTimeSpan = new PrecisionTimeSpan(result);
@@ -247,20 +247,20 @@ namespace NationalInstruments.Internal
         }));
         match = regex.Match(timeSpanString);
       }
-      string str;
+      string fractionalSeconds;
       if (match.Success)
       {
         noFractionalSeconds = match.Groups[1].Value;
-        str = match.Groups[2].Value;
+        fractionalSeconds = match.Groups[2].Value;
       }
       else
       {
         noFractionalSeconds = timeSpanString;
-        str = string.Empty;
+        fractionalSeconds = string.Empty;
       }
-      if (string.IsNullOrEmpty(str))
+      if (string.IsNullOrEmpty(fractionalSeconds))
         return;
-      largeFractionalSecondTicks = PrecisionTimingFormatter.femptosecondsStringToTicks(str, formatProvider);
+      largeFractionalSecondTicks = PrecisionTimingFormatter.femptosecondsStringToTicks(fractionalSeconds, formatProvider);
     }
 
     private static string femptosecondsTicksToString(
@@ -270,15 +270,12 @@ namespace NationalInstruments.Internal
     {
       if (ticksToStringify == 0UL)
         return PrecisionTimingFormatter.getDecimalSeparator(formatProvider) + "0";
-      PrecisionTimingFormatter.PreciseFloat preciseFloat1 = new PrecisionTimingFormatter.PreciseFloat(ticksToStringify.ToString(formatProvider), formatProvider);
-      PrecisionTimingFormatter.PreciseFloat preciseFloat2 = preciseFloat1.Multiply(PrecisionTimingFormatter._femptosecondsPerWholeSecond);
-      return preciseFloat2.ToString(maxDecimalPlaces);
+      return new PrecisionTimingFormatter.PreciseFloat(ticksToStringify.ToString(formatProvider), formatProvider).Multiply(PrecisionTimingFormatter._femptosecondsPerWholeSecond).ToString(maxDecimalPlaces);
     }
 
     private static string getDecimalSeparator(IFormatProvider formatProvider)
     {
-      NumberFormatInfo numberFormat = PrecisionTimingFormatter.generateDefaultFormatProviderIfNecessary(formatProvider).NumberFormat;
-      return numberFormat.NumberDecimalSeparator;
+      return PrecisionTimingFormatter.generateDefaultFormatProviderIfNecessary(formatProvider).NumberFormat.NumberDecimalSeparator;
     }
 
     private static CultureInfo generateDefaultFormatProviderIfNecessary(IFormatProvider formatProvider)
@@ -293,13 +290,11 @@ namespace NationalInstruments.Internal
     {
       if (femptosecondsAsString.Length <= 16)
         return (ulong) (double.Parse(femptosecondsAsString, formatProvider) / 5.421010862427522E-20);
-      PrecisionTimingFormatter.PreciseFloat preciseFloat1 = new PrecisionTimingFormatter.PreciseFloat(femptosecondsAsString, formatProvider);
-      PrecisionTimingFormatter.PreciseFloat preciseFloat2 = preciseFloat1.Multiply(PrecisionTimingFormatter._minSecondsToFemptoSecondsRatio);
-      string str = preciseFloat2.ToString();
+      string wholeTicks = new PrecisionTimingFormatter.PreciseFloat(femptosecondsAsString, formatProvider).Multiply(PrecisionTimingFormatter._minSecondsToFemptoSecondsRatio).ToString();
       string decimalSeparator = PrecisionTimingFormatter.getDecimalSeparator(formatProvider);
-      if (str.Contains(decimalSeparator))
-        str = str.Substring(0, str.IndexOf(decimalSeparator, StringComparison.OrdinalIgnoreCase));
-      return string.IsNullOrEmpty(str) ? 0UL : ulong.Parse(str, formatProvider);
+      if (wholeTicks.Contains(decimalSeparator))
+        wholeTicks = wholeTicks.Substring(0, wholeTicks.IndexOf(decimalSeparator, StringComparison.OrdinalIgnoreCase));
+      return string.IsNullOrEmpty(wholeTicks) ? 0UL : ulong.Parse(wholeTicks, formatProvider);
     }
 
     private class PreciseFloat
@@ -411,7 +406,7 @@ namespace NationalInstruments.Internal
         this._isPositive = !this._isPositive;
       }
 
-      private PrecisionTimingFormatter.PreciseFloat flipSign()
+      private PrecisionTimingFormatter.PreciseFloat absoluteValue()
       {
         PrecisionTimingFormatter.PreciseFloat preciseFloat = this.Clone();
         preciseFloat._isPositive = true;
@@ -436,36 +431,36 @@ namespace NationalInstruments.Internal
           a = b;
           b = preciseFloat;
         }
-        PrecisionTimingFormatter.PreciseFloat value1 = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
+        PrecisionTimingFormatter.PreciseFloat product = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
         List<PrecisionTimingFormatter.PreciseFloat> floatList = new List<PrecisionTimingFormatter.PreciseFloat>();
-        value1._isPositive = a.Sign == b.Sign;
-        value1._decimalPointIndex = a._decimalPointIndex + b._decimalPointIndex;
+        product._isPositive = a.Sign == b.Sign;
+        product._decimalPointIndex = a._decimalPointIndex + b._decimalPointIndex;
         for (int index = 0; index < b.Length; ++index)
         {
           PrecisionTimingFormatter.PreciseFloat preciseFloat = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
-          preciseFloat._decimalPointIndex = value1._decimalPointIndex;
-          int num1 = 0;
+          preciseFloat._decimalPointIndex = product._decimalPointIndex;
+          int carry = 0;
           for (int index1 = 0; index1 < index; ++index1)
             preciseFloat._digits.Add((sbyte) 0);
           for (int index1 = 0; index1 < a.Length; ++index1)
           {
-            int num2 = a[index1] * b[index] + num1;
-            num1 = num2 / 10;
-            int num3 = num2 % 10;
-            preciseFloat._digits.Add((sbyte) num3);
+            int digitProduct = a[index1] * b[index] + carry;
+            carry = digitProduct / 10;
+            int digit = digitProduct % 10;
+            preciseFloat._digits.Add((sbyte) digit);
           }
-          while (num1 > 0)
+          while (carry > 0)
           {
-            int num2 = num1 % 10;
-            num1 /= 10;
-            preciseFloat._digits.Add((sbyte) num2);
+            int digit = carry % 10;
+            carry /= 10;
+            preciseFloat._digits.Add((sbyte) digit);
           }
           floatList.Add(preciseFloat);
         }
         foreach (PrecisionTimingFormatter.PreciseFloat preciseFloat in floatList)
-          value1 = value1.Add(preciseFloat);
-        value1.normalize();
-        return value1;
+          product = product.Add(preciseFloat);
+        product.normalize();
+        return product;
       }
 
       public PrecisionTimingFormatter.PreciseFloat Add(PrecisionTimingFormatter.PreciseFloat value)
@@ -494,33 +489,33 @@ namespace NationalInstruments.Internal
         }
         a.normalizeIndices(b);
         b.normalizeIndices(a);
-        PrecisionTimingFormatter.PreciseFloat preciseFloat1 = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
-        preciseFloat1._decimalPointIndex = a._decimalPointIndex;
+        PrecisionTimingFormatter.PreciseFloat sum = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
+        sum._decimalPointIndex = a._decimalPointIndex;
         if (b.Length > a.Length)
         {
-          PrecisionTimingFormatter.PreciseFloat preciseFloat2 = a;
+          PrecisionTimingFormatter.PreciseFloat swap = a;
           a = b;
-          b = preciseFloat2;
+          b = swap;
         }
-        sbyte num1 = 0;
+        sbyte carry = 0;
         int index;
         for (index = 0; index < b.Length; ++index)
         {
-          sbyte num2 = (sbyte) ((a[index] + b[index] + num1) % 10);
-          num1 = (sbyte) ((a[index] + b[index] + num1) / 10);
-          preciseFloat1._digits.Add(num2);
+          sbyte digit = (sbyte) ((a[index] + b[index] + carry) % 10);
+          carry = (sbyte) ((a[index] + b[index] + carry) / 10);
+          sum._digits.Add(digit);
         }
         for (int index1 = b.Length; index1 < a.Length; ++index1)
         {
-          sbyte num2 = (sbyte) ((a[index1] + num1) % 10);
-          num1 = (sbyte) ((a[index1] + num1) / 10);
-          preciseFloat1._digits.Add(num2);
+          sbyte digit = (sbyte) ((a[index1] + carry) % 10);
+          carry = (sbyte) ((a[index1] + carry) / 10);
+          sum._digits.Add(digit);
         }
-        if (num1 > 0)
-          preciseFloat1._digits.Add(num1);
-        preciseFloat1._isPositive = a.Sign && b.Sign;
-        preciseFloat1.normalize();
-        return preciseFloat1;
+        if (carry > 0)
+          sum._digits.Add(carry);
+        sum._isPositive = a.Sign && b.Sign;
+        sum.normalize();
+        return sum;
       }
 
       public static PrecisionTimingFormatter.PreciseFloat Subtract(
@@ -540,64 +535,64 @@ namespace NationalInstruments.Internal
         if (!a.Sign && b.Sign)
         {
           a.changeSign();
-          PrecisionTimingFormatter.PreciseFloat preciseFloat1 = PrecisionTimingFormatter.PreciseFloat.Add(a, b);
-          preciseFloat1.changeSign();
-          return preciseFloat1;
+          PrecisionTimingFormatter.PreciseFloat sum = PrecisionTimingFormatter.PreciseFloat.Add(a, b);
+          sum.changeSign();
+          return sum;
         }
-        PrecisionTimingFormatter.PreciseFloat preciseFloat2 = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
+        PrecisionTimingFormatter.PreciseFloat difference = new PrecisionTimingFormatter.PreciseFloat(formatProvider);
         a.normalizeIndices(b);
         b.normalizeIndices(a);
-        preciseFloat2._decimalPointIndex = a._decimalPointIndex;
-        bool flag = false;
+        difference._decimalPointIndex = a._decimalPointIndex;
+        bool swapped = false;
         if (b.Length > a.Length)
         {
-          PrecisionTimingFormatter.PreciseFloat preciseFloat3 = a;
+          PrecisionTimingFormatter.PreciseFloat swap = a;
           a = b;
-          b = preciseFloat3;
-          flag = true;
+          b = swap;
+          swapped = true;
         }
         else
         {
-          PrecisionTimingFormatter.PreciseFloat preciseFloat3 = a.flipSign();
-          PrecisionTimingFormatter.PreciseFloat preciseFloat4 = b.flipSign();
-          if (preciseFloat3 < preciseFloat4)
+          PrecisionTimingFormatter.PreciseFloat absoluteA = a.absoluteValue();
+          PrecisionTimingFormatter.PreciseFloat absoluteB = b.absoluteValue();
+          if (absoluteA < absoluteB)
           {
-            PrecisionTimingFormatter.PreciseFloat preciseFloat5 = a;
+            PrecisionTimingFormatter.PreciseFloat swap = a;
             a = b;
-            b = preciseFloat5;
-            flag = true;
+            b = swap;
+            swapped = true;
           }
-          else if (!(preciseFloat3 > preciseFloat4))
+          else if (!(absoluteA > absoluteB))
             return new PrecisionTimingFormatter.PreciseFloat(formatProvider);
         }
-        sbyte num1 = 0;
+        sbyte borrow = 0;
         int index;
         for (index = 0; index < b.Length; ++index)
         {
-          sbyte num2 = (sbyte) (a[index] - b[index] - num1);
-          if (num2 < 0)
+          sbyte digit = (sbyte) (a[index] - b[index] - borrow);
+          if (digit < 0)
           {
-            num1 = (sbyte) 1;
-            num2 = (sbyte) (10 + num2);
+            borrow = (sbyte) 1;
+            digit = (sbyte) (10 + digit);
           }
           else
-            num1 = (sbyte) 0;
-          preciseFloat2._digits.Add(num2);
+            borrow = (sbyte) 0;
+          difference._digits.Add(digit);
         }
         for (int index1 = b.Length; index1 < a.Length; ++index1)
         {
-          sbyte num2 = (sbyte) (a[index1] - num1);
-          if (num2 < 0)
+          sbyte digit = (sbyte) (a[index1] - borrow);
+          if (digit < 0)
           {
-            num1 = (sbyte) 1;
-            num2 = (sbyte) (10 + num2);
+            borrow = (sbyte) 1;
+            digit = (sbyte) (10 + digit);
           }
           else
-            num1 = (sbyte) 0;
-          preciseFloat2._digits.Add(num2);
+            borrow = (sbyte) 0;
+          difference._digits.Add(digit);
         }
-        preciseFloat2._isPositive = a.Sign && b.Sign ? !flag : flag;
-        return preciseFloat2;
+        difference._isPositive = a.Sign && b.Sign ? !swapped : swapped;
+        return difference;
       }
 
       public int CompareTo(PrecisionTimingFormatter.PreciseFloat preciseFloat)
@@ -610,10 +605,10 @@ namespace NationalInstruments.Internal
           return -1;
         this.normalizeIndices(preciseFloat);
         preciseFloat.normalizeIndices(this);
-        int num1 = this._decimalPointIndex + this._digits.Count - (preciseFloat._decimalPointIndex + preciseFloat._digits.Count);
-        if (num1 > 0)
+        int magnitudeDifference = this._decimalPointIndex + this._digits.Count - (preciseFloat._decimalPointIndex + preciseFloat._digits.Count);
+        if (magnitudeDifference > 0)
           return 1;
-        if (num1 < 0)
+        if (magnitudeDifference < 0)
           return -1;
         for (int index = this.Length - 1; index >= 0; --index)
         {
@@ -658,10 +653,10 @@ namespace NationalInstruments.Internal
         if (!this.Sign)
           stringBuilder.Append(this.numberFormat.NegativeSign);
         int index = this.Length - 1;
-        bool flag = false;
+        bool separatorAppended = false;
         if (index + this._decimalPointIndex + 1 < 0)
         {
-          flag = true;
+          separatorAppended = true;
           stringBuilder.Append(this.numberFormat.NumberDecimalSeparator);
           while (index + this._decimalPointIndex + 1 < 0 && maxDecimalPlaces > 0)
           {
@@ -675,10 +670,10 @@ namespace NationalInstruments.Internal
         }
         for (int index1 = this.Length - 1; index1 >= 0 && maxDecimalPlaces > 0; --index1)
         {
-          if (!flag && index1 + this._decimalPointIndex + 1 == 0)
+          if (!separatorAppended && index1 + this._decimalPointIndex + 1 == 0)
           {
             stringBuilder.Append(this.numberFormat.NumberDecimalSeparator);
-            flag = true;
+            separatorAppended = true;
           }
           stringBuilder.Append(this._digits[index1].ToString(CultureInfo.InvariantCulture));
           --maxDecimalPlaces;
