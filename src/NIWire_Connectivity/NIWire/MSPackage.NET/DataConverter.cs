@@ -485,25 +485,25 @@ namespace NationalInstruments
             {
                 return false;
             }
-            bool flag = false;
-            Type other = source.GetType();
-            if (((other == targetType) || ((source is IConvertibleType) && ((IConvertibleType)source).CanConvertTo(targetType))) || ConversionMap.HasEntry(other, targetType))
+            bool canConvert = false;
+            Type sourceType = source.GetType();
+            if (((sourceType == targetType) || ((source is IConvertibleType) && ((IConvertibleType)source).CanConvertTo(targetType))) || ConversionMap.HasEntry(sourceType, targetType))
             {
-                flag = true;
+                canConvert = true;
             }
             else if (targetType.IsArray)
             {
                 int rank = targetType.GetArrayRank();
                 if (rank == 1)
                 {
-                    flag = (!other.IsArray && CanConvertScalarTo1DArray(source, targetType)) || ((other.IsArray && (other.GetArrayRank() == 1)) && CanConvert1DArrayTo1DArray(source, targetType));
+                    canConvert = (!sourceType.IsArray && CanConvertScalarTo1DArray(source, targetType)) || ((sourceType.IsArray && (sourceType.GetArrayRank() == 1)) && CanConvert1DArrayTo1DArray(source, targetType));
                 }
                 else if (rank == 2)
                 {
-                    flag = (!other.IsArray && CanConvertScalarTo2DArray(source, targetType)) || ((other.IsArray && (other.GetArrayRank() == 1)) && CanConvert1DArrayTo2DArray(source, targetType)) || ((other.IsArray && (other.GetArrayRank() == 2)) && CanConvert2DArrayTo2DArray(source, targetType));
+                    canConvert = (!sourceType.IsArray && CanConvertScalarTo2DArray(source, targetType)) || ((sourceType.IsArray && (sourceType.GetArrayRank() == 1)) && CanConvert1DArrayTo2DArray(source, targetType)) || ((sourceType.IsArray && (sourceType.GetArrayRank() == 2)) && CanConvert2DArrayTo2DArray(source, targetType));
                 }
             }
-            return flag;
+            return canConvert;
         }
 
         public static bool CanConvert<TData>(object source)
@@ -518,19 +518,19 @@ namespace NationalInstruments
             {
                 return true;
             }
-            object source2 = null;
+            object firstNonNullElement = null;
             int index = 0;
             while (index < array.Length)
             {
                 object from = array.GetValue(index);
                 if (from != null)
                 {
-                    source2 = from;
+                    firstNonNullElement = from;
                     break;
                 }
                 index++;
             }
-            return ((source2 != null) && CanConvert(source2, targetArrayType.GetElementType()));
+            return ((firstNonNullElement != null) && CanConvert(firstNonNullElement, targetArrayType.GetElementType()));
         }
 
         private static bool CanConvert1DArrayTo2DArray(object source, Type targetArrayType)
@@ -540,19 +540,19 @@ namespace NationalInstruments
             {
                 return true;
             }
-            object source2 = null;
+            object firstNonNullElement = null;
             int index = 0;
             while (index < array.Length)
             {
                 object from = array.GetValue(index);
                 if (from != null)
                 {
-                    source2 = from;
+                    firstNonNullElement = from;
                     break;
                 }
                 index++;
             }
-            return ((source2 != null) && CanConvert(source2, targetArrayType.GetElementType()));
+            return ((firstNonNullElement != null) && CanConvert(firstNonNullElement, targetArrayType.GetElementType()));
         }
 
         private static bool CanConvert2DArrayTo2DArray(object source, Type targetArrayType)
@@ -562,26 +562,26 @@ namespace NationalInstruments
             {
                 return true;
             }
-            object source2 = null;
-            int num = array.GetLength(0);
-            int num2 = array.GetLength(1);
-            for (int i = 0; i < num; i++)
+            object firstNonNullElement = null;
+            int rows = array.GetLength(0);
+            int columns = array.GetLength(1);
+            for (int i = 0; i < rows; i++)
             {
-                for (int j = 0; j < num2; j++)
+                for (int j = 0; j < columns; j++)
                 {
-                    object obj3 = array.GetValue(i, j);
-                    if (obj3 != null)
+                    object element = array.GetValue(i, j);
+                    if (element != null)
                     {
-                        source2 = obj3;
+                        firstNonNullElement = element;
                         break;
                     }
                 }
-                if (source2 != null)
+                if (firstNonNullElement != null)
                 {
                     break;
                 }
             }
-            return ((source2 != null) && CanConvert(source2, targetArrayType.GetElementType()));
+            return ((firstNonNullElement != null) && CanConvert(firstNonNullElement, targetArrayType.GetElementType()));
         }
 
         private static bool CanConvertScalarTo1DArray(object source, Type targetArrayType)
@@ -609,10 +609,10 @@ namespace NationalInstruments
             {
                 return source;
             }
-            IConvertibleType type2 = source as IConvertibleType;
-            if ((type2 != null) && type2.CanConvertTo(targetType))
+            IConvertibleType convertible = source as IConvertibleType;
+            if ((convertible != null) && convertible.CanConvertTo(targetType))
             {
-                return type2.ConvertTo(targetType);
+                return convertible.ConvertTo(targetType);
             }
             if (ConversionMap.HasEntry(sourceType, targetType))
             {
@@ -658,74 +658,74 @@ namespace NationalInstruments
 
         public static TData Convert<TData>(DateTime sourceDateTime)
         {
-            object obj2;
+            object result;
             if (typeof(TData) == typeof(double))
             {
-                obj2 = ConvertFromDateTimeToDouble(sourceDateTime);
+                result = ConvertFromDateTimeToDouble(sourceDateTime);
             }
             else if (typeof(TData) == typeof(PrecisionDateTime))
             {
-                obj2 = ConvertFromDateTimeToPrecisionDateTime(sourceDateTime);
+                result = ConvertFromDateTimeToPrecisionDateTime(sourceDateTime);
             }
             else
             {
-                obj2 = Convert(sourceDateTime, typeof(TData));
+                result = Convert(sourceDateTime, typeof(TData));
             }
-            return (TData)obj2;
+            return (TData)result;
         }
 
         public static TData Convert<TData>(PrecisionDateTime sourcePrecisionDateTime)
         {
-            object obj2;
+            object result;
             if (typeof(TData) == typeof(double))
             {
-                obj2 = ConvertFromPrecisionDateTimeToDouble(sourcePrecisionDateTime);
+                result = ConvertFromPrecisionDateTimeToDouble(sourcePrecisionDateTime);
             }
             else if (typeof(TData) == typeof(DateTime))
             {
-                obj2 = ConvertFromPrecisionDateTimeToDateTime(sourcePrecisionDateTime);
+                result = ConvertFromPrecisionDateTimeToDateTime(sourcePrecisionDateTime);
             }
             else
             {
-                obj2 = Convert(sourcePrecisionDateTime, typeof(TData));
+                result = Convert(sourcePrecisionDateTime, typeof(TData));
             }
-            return (TData)obj2;
+            return (TData)result;
         }
 
         public static TData Convert<TData>(TimeSpan sourceTimeSpan)
         {
-            object obj2;
+            object result;
             if (typeof(TData) == typeof(double))
             {
-                obj2 = ConvertFromTimeSpanToDouble(sourceTimeSpan);
+                result = ConvertFromTimeSpanToDouble(sourceTimeSpan);
             }
             else if (typeof(TData) == typeof(PrecisionTimeSpan))
             {
-                obj2 = ConvertFromTimeSpanToPrecisionTimeSpan(sourceTimeSpan);
+                result = ConvertFromTimeSpanToPrecisionTimeSpan(sourceTimeSpan);
             }
             else
             {
-                obj2 = Convert(sourceTimeSpan, typeof(TData));
+                result = Convert(sourceTimeSpan, typeof(TData));
             }
-            return (TData)obj2;
+            return (TData)result;
         }
 
         public static TData Convert<TData>(PrecisionTimeSpan sourcePrecisionTimeSpan)
         {
-            object obj2;
+            object result;
             if (typeof(TData) == typeof(double))
             {
-                obj2 = ConvertFromPrecisionTimeSpanToDouble(sourcePrecisionTimeSpan);
+                result = ConvertFromPrecisionTimeSpanToDouble(sourcePrecisionTimeSpan);
             }
             else if (typeof(TData) == typeof(TimeSpan))
             {
-                obj2 = ConvertFromPrecisionTimeSpanToTimeSpan(sourcePrecisionTimeSpan);
+                result = ConvertFromPrecisionTimeSpanToTimeSpan(sourcePrecisionTimeSpan);
             }
             else
             {
-                obj2 = Convert(sourcePrecisionTimeSpan, typeof(TData));
+                result = Convert(sourcePrecisionTimeSpan, typeof(TData));
             }
-            return (TData)obj2;
+            return (TData)result;
         }
 
         private static object ConvertScalarTo1DArray(object source, Type targetArrayType)
@@ -748,24 +748,24 @@ namespace NationalInstruments
         {
             Array array = (Array)source;
             Type elementType = targetArrayType.GetElementType();
-            Array array2 = Array.CreateInstance(elementType, array.Length);
+            Array converted = Array.CreateInstance(elementType, array.Length);
             for (int i = 0; i < array.Length; i++)
             {
-                array2.SetValue(Convert(array.GetValue(i), elementType), i);
+                converted.SetValue(Convert(array.GetValue(i), elementType), i);
             }
-            return array2;
+            return converted;
         }
 
         private static object Convert1DArrayTo2DArray(object source, Type targetArrayType)
         {
             Array array = (Array)source;
             Type elementType = targetArrayType.GetElementType();
-            Array array2 = Array.CreateInstance(elementType, 1, array.Length);
+            Array converted = Array.CreateInstance(elementType, 1, array.Length);
             for (int i = 0; i < array.Length; i++)
             {
-                array2.SetValue(Convert(array.GetValue(i), elementType), new int[] { 0, i });
+                converted.SetValue(Convert(array.GetValue(i), elementType), new int[] { 0, i });
             }
-            return array2;
+            return converted;
         }
 
         private static object Convert2DArrayTo2DArray(object source, Type targetArrayType)
@@ -773,16 +773,16 @@ namespace NationalInstruments
             Array array = (Array)source;
             Type elementType = targetArrayType.GetElementType();
             int length = array.GetLength(0);
-            int num2 = array.GetLength(1);
-            Array array2 = Array.CreateInstance(elementType, new int[] { length, num2 });
+            int columns = array.GetLength(1);
+            Array converted = Array.CreateInstance(elementType, new int[] { length, columns });
             for (int i = 0; i < length; i++)
             {
-                for (int j = 0; j < num2; j++)
+                for (int j = 0; j < columns; j++)
                 {
-                    array2.SetValue(Convert(array.GetValue(i, j), elementType), new int[] { i, j });
+                    converted.SetValue(Convert(array.GetValue(i, j), elementType), new int[] { i, j });
                 }
             }
-            return array2;
+            return converted;
         }
 
         private static object ConvertFromColorHandler(object source, Type targetType)
