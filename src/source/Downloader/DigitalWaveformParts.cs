@@ -55,11 +55,11 @@ namespace NationalInstruments
 			{
 				throw Restricted.ExceptionBuilderBase.ArgumentNull("info");
 			}
-			_sampleIndex = info.GetInt32("SampleIndex");
-			_expectedSampleIndex = info.GetInt32("ExpectedSampleIndex");
-			_signalIndex = info.GetInt32("SignalIndex");
-			_actualState = (DigitalState)info.GetValue("ActualState", typeof(DigitalState));
-			_expectedState = (DigitalState)info.GetValue("ExpectedState", typeof(DigitalState));
+			_sampleIndex = info.GetInt32(SampleIndexKey);
+			_expectedSampleIndex = info.GetInt32(ExpectedSampleIndexKey);
+			_signalIndex = info.GetInt32(SignalIndexKey);
+			_actualState = (DigitalState)info.GetValue(ActualStateKey, typeof(DigitalState));
+			_expectedState = (DigitalState)info.GetValue(ExpectedStateKey, typeof(DigitalState));
 		}
 
 		[SecurityCritical]
@@ -69,11 +69,11 @@ namespace NationalInstruments
 			{
 				throw Restricted.ExceptionBuilderBase.ArgumentNull("info");
 			}
-			info.AddValue("SampleIndex", _sampleIndex);
-			info.AddValue("ExpectedSampleIndex", _expectedSampleIndex);
-			info.AddValue("SignalIndex", _signalIndex);
-			info.AddValue("ActualState", _actualState);
-			info.AddValue("ExpectedState", _expectedState);
+			info.AddValue(SampleIndexKey, _sampleIndex);
+			info.AddValue(ExpectedSampleIndexKey, _expectedSampleIndex);
+			info.AddValue(SignalIndexKey, _signalIndex);
+			info.AddValue(ActualStateKey, _actualState);
+			info.AddValue(ExpectedStateKey, _expectedState);
 		}
 
 		[SecurityCritical]
@@ -658,7 +658,7 @@ namespace NationalInstruments
 			{
 				throw Restricted.ExceptionBuilderBase.ArgumentNull("info");
 			}
-			_failures = (DigitalWaveformFailure[])info.GetValue("Failures", typeof(DigitalWaveformFailure[]));
+			_failures = (DigitalWaveformFailure[])info.GetValue(FailuresKey, typeof(DigitalWaveformFailure[]));
 		}
 
 		[SecurityCritical]
@@ -668,7 +668,7 @@ namespace NationalInstruments
 			{
 				throw Restricted.ExceptionBuilderBase.ArgumentNull("info");
 			}
-			info.AddValue("Failures", _failures);
+			info.AddValue(FailuresKey, _failures);
 		}
 
 		[SecurityCritical]
