@@ -39,7 +39,7 @@ namespace MELSAVEL.Bootloader.RS485.PIC32_2.Protocol
             buffer[TX_PACKET_ADDRESS_LOW_BYTE] = (byte)(cmd.Address & 0xFF);
             buffer[TX_PACKET_QUANTITY_HIGH_BYTE] = (byte)(cmd.Quantity >> 8);
             buffer[TX_PACKET_QUANTITY_LOW_BYTE] = (byte)(cmd.Quantity & 0xFF);
-            int crcValue = CRC16.Calculate(buffer, 8);
+            int crcValue = CRC16.Calculate(buffer, TX_PACKET_CRC_VALUE_LOW_BYTE);
             buffer[TX_PACKET_CRC_VALUE_LOW_BYTE] = (byte)(crcValue & 0xFF);
             buffer[TX_PACKET_CRC_VALUE_HIGH_BYTE] = (byte)(crcValue >> 8);
 
