@@ -123,7 +123,7 @@ namespace NationalInstruments.Internal
             get
             {
                 double milliseconds = FractionalSeconds + .00000005;
-                return ((int)(milliseconds * 1000));
+                return ((int)(milliseconds * MillisecondsPerSecond));
             }
         }
         
