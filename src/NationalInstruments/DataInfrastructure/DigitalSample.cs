@@ -220,7 +220,7 @@ namespace NationalInstruments.DataInfrastructure
         {
             ushort low = unchecked((ushort)parentIndex);
             ushort high = unchecked((ushort)stateIndex);
-            uint indexData = ((uint)high << 16) | low;
+            uint indexData = ((uint)high << StateIndexBitCount) | low;
 
             // now invert it so that the parent index is read as zero when index data is zero-filled
             indexData = ~indexData;
@@ -234,7 +234,7 @@ namespace NationalInstruments.DataInfrastructure
             // now uninvert it so that we can do our math properly
             indexData = ~indexData;
 
-            ushort parentIndex16 = isParentIndex ? unchecked((ushort)indexData) : unchecked((ushort)(indexData >> 16));
+            ushort parentIndex16 = isParentIndex ? unchecked((ushort)indexData) : unchecked((ushort)(indexData >> StateIndexBitCount));
 
             int parentIndex = (short)parentIndex16;
             return Math.Max(InvalidIndexValue, parentIndex);
