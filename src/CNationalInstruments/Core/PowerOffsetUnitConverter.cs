@@ -263,7 +263,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
             {
                 if (conversionValid && (Ops.Compare(delta, HelperZero) != 0))
                 {
-                    int sign = (int)Ops.Compare(delta, HelperZero);
+                    int sign = Ops.Compare(delta, HelperZero);
                     if (doAdd)
                         result = Ops.Add(value, delta);
                     else
@@ -272,7 +272,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                         sign = -sign;
                     }
 
-                    int cmp = (int)Ops.Compare(result, value);
+                    int cmp = Ops.Compare(result, value);
                     conversionValid = Math.Sign(sign) == Math.Sign(cmp);
                 }
                 else

@@ -657,7 +657,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 				// check to see if we can align the end of the scan range unless we would do this within the last range;
 				// the calculation for the division of _intervals requires that the last range have a non-zero gap.
 				int extension = Math.Max(0, index - lastSectionStart + length - _gapLength);
-				var result = (PatternImpl) Clone();
+				var result = Clone();
 				result._gapLength = _gapLength + extension;
 				result._rangeBeginningOverOverlapLength = _rangeBeginningOverOverlapLength + extension;
 
@@ -672,7 +672,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 				if (extensionLength != _gapLength || index != lastSectionStart + Interval || length > _gapLength)
 					return null;
 
-				var updating = (PatternImpl) Clone();
+				var updating = Clone();
 				updating.Scope = TraitScope.Cover(Scope, new TraitScope(index, length));
 				return updating;
 			}
@@ -753,7 +753,7 @@ namespace NationalInstruments.DataInfrastructure.Internal
 				if (!TryMergeSame(other))
 					return null;
 
-				PatternImpl updatedLeft = (PatternImpl) Clone();
+				PatternImpl updatedLeft = Clone();
 				if (other.Scope.StartIndex < updatedLeft.Scope.StartIndex)
 					updatedLeft._rangeBeginningOverOverlapLength = other._rangeBeginningOverOverlapLength;
 				updatedLeft.Scope = TraitScope.Cover(updatedLeft.Scope, other.Scope);

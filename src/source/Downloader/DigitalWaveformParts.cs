@@ -216,7 +216,7 @@ namespace NationalInstruments
 					break;
 				case DigitalState.ForceUp:
 				case DigitalState.CompareHigh:
-					busValue |= (long)(1L << i);
+					busValue |= 1L << i;
 					break;
 				}
 			}

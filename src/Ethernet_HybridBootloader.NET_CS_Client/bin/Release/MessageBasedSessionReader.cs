@@ -276,7 +276,7 @@ namespace NationalInstruments.VisaNS
             if (count < buffer.Length)
             {
                 int[] tempBuffer = new int[count];
-                int sizeInBytes = (int)(count * sizeof(Int32));
+                int sizeInBytes = count * sizeof(Int32);
                 Buffer.BlockCopy(buffer,0,tempBuffer,0,sizeInBytes);
                 return tempBuffer;
             }
@@ -297,7 +297,7 @@ namespace NationalInstruments.VisaNS
             if (count < buffer.Length)
             {
                 int[] tempBuffer = new int[count];
-                int sizeInBytes = (int)(count * sizeof(Int32));
+                int sizeInBytes = count * sizeof(Int32);
                 Buffer.BlockCopy(buffer,0,tempBuffer,0,sizeInBytes);
                 return tempBuffer;
             }
@@ -318,7 +318,7 @@ namespace NationalInstruments.VisaNS
             if (count < buffer.Length)
             {
                 double[] tempBuffer = new double[count];
-                int sizeInBytes = (int)(count * sizeof(Double));
+                int sizeInBytes = count * sizeof(Double);
                 Buffer.BlockCopy(buffer,0,tempBuffer,0,sizeInBytes);
                 return tempBuffer;
             }
@@ -340,7 +340,7 @@ namespace NationalInstruments.VisaNS
             if (count < buffer.Length)
             {
                 double[] tempBuffer = new double[count];
-                int sizeInBytes = (int)(count * sizeof(Double));
+                int sizeInBytes = count * sizeof(Double);
                 Buffer.BlockCopy(buffer, 0, tempBuffer, 0, sizeInBytes);
                 return tempBuffer;
             }
@@ -402,7 +402,7 @@ namespace NationalInstruments.VisaNS
             if (count < buffer.Length)
             {
                 short[] tempBuffer = new short[count];
-                int sizeInBytes = (int)(count * sizeof(Int16));
+                int sizeInBytes = count * sizeof(Int16);
                 Buffer.BlockCopy(buffer, 0, tempBuffer, 0, sizeInBytes);
                 return tempBuffer;
             }
@@ -424,7 +424,7 @@ namespace NationalInstruments.VisaNS
             if (count < buffer.Length)
             {
                 ushort[] tempBuffer = new ushort[count];
-                int sizeInBytes = (int)(count * sizeof(UInt16));
+                int sizeInBytes = count * sizeof(UInt16);
                 Buffer.BlockCopy(buffer, 0, tempBuffer, 0, sizeInBytes);
                 return tempBuffer;
             }
@@ -446,7 +446,7 @@ namespace NationalInstruments.VisaNS
             if (count < buffer.Length)
             {
                 uint[] tempBuffer = new uint[count];
-                int sizeInBytes = (int)(count * sizeof(UInt32));
+                int sizeInBytes = count * sizeof(UInt32);
                 Buffer.BlockCopy(buffer, 0, tempBuffer, 0, sizeInBytes);
                 return tempBuffer;
             }
@@ -468,7 +468,7 @@ namespace NationalInstruments.VisaNS
             if (count < buffer.Length)
             {
                 float[] tempBuffer = new float[count];
-                int sizeInBytes = (int)(count * sizeof(Single));
+                int sizeInBytes = count * sizeof(Single);
                 Buffer.BlockCopy(buffer, 0, tempBuffer, 0, sizeInBytes);
                 return tempBuffer;
             }

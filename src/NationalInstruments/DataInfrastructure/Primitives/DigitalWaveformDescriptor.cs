@@ -46,7 +46,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
             if (IsTimingSeparate(value, decomposeOption))
             {
                 // create intervals
-                timeBuffer = SequenceBufferPool.CreateIntervalBuffer((int)value.Samples.Count, Unit.None, 0, 1);
+                timeBuffer = SequenceBufferPool.CreateIntervalBuffer(value.Samples.Count, Unit.None, 0, 1);
                 timeBuffer.Traits.Add(IndexBufferTrait.Instance);
                 var timing = value.IsPrecisionTimingInitialized ?
                     (object)value.PrecisionTiming : value.Timing;

@@ -407,7 +407,7 @@ namespace NationalInstruments.VisaNS {
 				return;
 			}
 			
-			GpibInterfaceEventType eventType = (GpibInterfaceEventType)args.EventType;
+			GpibInterfaceEventType eventType = args.EventType;
 			switch (eventType) {
 				case GpibInterfaceEventType.Trigger:
 					OnTrigger((GpibInterfaceTriggerEventArgs)args);
