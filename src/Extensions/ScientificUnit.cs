@@ -975,9 +975,7 @@ namespace NationalInstruments.DataInfrastructure
                 return null;
 
             var factor = thisCompositeScale - otherCompositeScale;
-            IUnitConverter<TData> converter2 = PowerOffsetUnitConverter.Create<TData>(thisUnit, otherUnit, factor);
-
-            return converter2;
+            return PowerOffsetUnitConverter.Create<TData>(thisUnit, otherUnit, factor);
         }
 
         private static void ExtractScaleAndPowers(ReadOnlyCollection<ScientificUnit> units, out RationalInt32 scale, out RationalInt32[] powers)

@@ -85,9 +85,7 @@ namespace NationalInstruments.Internal
 
 		private static PrecisionDateTime ConvertValueFromDouble(double value)
 		{
-			PrecisionDateTime retVal = new PrecisionDateTime(value);
-
-			return retVal;
+			return new PrecisionDateTime(value);
 		}
 		private static PrecisionDateTime ConvertValueFromDateTime(System.DateTime value)
 		{

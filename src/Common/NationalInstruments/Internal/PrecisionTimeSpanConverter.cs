@@ -84,9 +84,7 @@ namespace NationalInstruments.Internal
 
 		private static PrecisionTimeSpan ConvertValueFromDouble(double value)
 		{
-			PrecisionTimeSpan retVal = new PrecisionTimeSpan(value);
-
-			return retVal;
+			return new PrecisionTimeSpan(value);
 		}
 		private static PrecisionTimeSpan ConvertValueFromTimeSpan(System.TimeSpan value)
 		{

@@ -387,8 +387,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>The modified value.</returns>
         public bool Not(bool value)
         {
-			var result = !value;
-			return result;
+			return !value;
 		}
 
         /// <summary>
@@ -399,8 +398,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>The result of the operation.</returns>
         public bool And(bool left, bool right)
         {
-            var result = left && right;
-            return result;
+            return left && right;
         }
 
         /// <summary>
@@ -411,8 +409,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>The result of the operation.</returns>
         public bool Or(bool left, bool right)
         {
-			var result = left || right;
-			return result;
+			return left || right;
 		}
 
 		/// <summary>
@@ -423,8 +420,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 		/// <returns>The result of the operation.</returns>
 		public bool Xor(bool left, bool right)
 		{
-			var result = (left != right);
-			return result;
+			return (left != right);
 		}
 
 		#endregion Bitwise
@@ -439,8 +435,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 		/// <returns>The sum of left and right.</returns>
 		public bool Add(bool value, bool offset)
 		{
-			var result = value ^ offset;
-			return result;
+			return value ^ offset;
 		}
 
 		#endregion Addition
@@ -455,8 +450,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 		/// <returns>The difference between left and right.</returns>
 		public bool Subtract(bool value, bool offset)
 		{
-			var result = value ^ offset;
-			return result;
+			return value ^ offset;
 		}
 
 		/// <summary>
@@ -466,8 +460,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 		/// <param name="right">The right operand.</param>
 		public bool Difference(bool left, bool right)
 		{
-			var result = left ^ right;
-			return result;
+			return left ^ right;
 		}
 
 		#endregion Subtraction
@@ -482,8 +475,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 		/// <returns>The product of left and right.</returns>
 		public bool Multiply(bool value, bool factor)
 		{
-			var result = value && factor;
-			return result;
+			return value && factor;
 		}
 
 		#endregion Multiplication

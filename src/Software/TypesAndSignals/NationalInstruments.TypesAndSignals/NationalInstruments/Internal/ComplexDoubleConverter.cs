@@ -75,9 +75,7 @@ namespace NationalInstruments.Internal
             string dataReal;
             string dataImaginary;
             ConversionUtility.Separate(convertedString, listSeparator, out dataReal, out dataImaginary);
-            ComplexDouble complexData = new ComplexDouble(Double.Parse(dataReal, culture), Double.Parse(dataImaginary, culture));
-
-            return complexData;
+            return new ComplexDouble(Double.Parse(dataReal, culture), Double.Parse(dataImaginary, culture));
         }
 		
 		private static string ConvertValueToString(CultureInfo culture, ComplexDouble complexData)

@@ -75,9 +75,7 @@ namespace NationalInstruments.Internal
             string dataReal;
             string dataImaginary;
             ConversionUtility.Separate(convertedString, listSeparator, out dataReal, out dataImaginary);
-            ComplexInt16 complexData = new ComplexInt16(Int16.Parse(dataReal, culture), Int16.Parse(dataImaginary, culture));
-
-            return complexData;
+            return new ComplexInt16(Int16.Parse(dataReal, culture), Int16.Parse(dataImaginary, culture));
         }
 		
 		private static string ConvertValueToString(CultureInfo culture, ComplexInt16 complexData)

@@ -75,9 +75,7 @@ namespace NationalInstruments.Internal
             string dataReal;
             string dataImaginary;
             ConversionUtility.Separate(convertedString, listSeparator, out dataReal, out dataImaginary);
-            ComplexSingle complexData = new ComplexSingle(Single.Parse(dataReal, culture), Single.Parse(dataImaginary, culture));
-
-            return complexData;
+            return new ComplexSingle(Single.Parse(dataReal, culture), Single.Parse(dataImaginary, culture));
         }
 		
 		private static string ConvertValueToString(CultureInfo culture, ComplexSingle complexData)
