@@ -65,7 +65,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
             Func<object> factoryCtor = factoryCtorMaker.Make(typeof(TData));
             if (factoryCtor == null || scope.IsEmptyScope)
                 return Enumerable.Empty<Trait>();
-            IFactory<TData> factory = DalneLix.AssertType<IFactory<TData>>(factoryCtor());
+            IFactory<TData> factory = Validation.AssertType<IFactory<TData>>(factoryCtor());
             return factory.Create(buffer, scope, invalidSamples);
         }
 
@@ -86,7 +86,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
             Func<object> factoryCtor = factoryCtorMaker.Make(typeof(TData));
             if (factoryCtor == null)
                 return null;
-            IFactory<TData> factory = DalneLix.AssertType<IFactory<TData>>(factoryCtor());
+            IFactory<TData> factory = Validation.AssertType<IFactory<TData>>(factoryCtor());
             return factory.Aggregate(buffer, traits);
         }
 

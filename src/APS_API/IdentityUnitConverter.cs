@@ -27,7 +27,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// </exception>
         public IdentityUnitConverter(Unit unit)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(unit, "unit"));
+            Validation.NotNull(Validation.GuardParam(unit, "unit"));
             _unit = unit;
         }
 

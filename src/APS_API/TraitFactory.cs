@@ -72,13 +72,13 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <param name="invalidSamples">A sorted list of sample indices that indicate samples to be excluded in the computation of the trait.</param>
         public IEnumerable<Trait> Create<TData>(Buffer<TData> buffer, TraitScope scope, IList<int> invalidSamples)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(buffer, "buffer"));
-            DalneLix.NotNull(DalneLix.GuardParam(invalidSamples, "invalidSamples"));
+            Validation.NotNull(Validation.GuardParam(buffer, "buffer"));
+            Validation.NotNull(Validation.GuardParam(invalidSamples, "invalidSamples"));
 
             if (scope.IsBufferScope)
                 scope = new TraitScope(0, buffer.Size);
             else
-                DalneLix.GuardParam(scope, "scope").IsRangeScope();
+                Validation.GuardParam(scope, "scope").IsRangeScope();
 
             return CreateCore(buffer, scope, invalidSamples);
         }
@@ -97,8 +97,8 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// </remarks>
         public Trait Aggregate<TData>(Buffer<TData> buffer, params Trait[] traits)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(buffer, "buffer"));
-            DalneLix.NoNullElements(DalneLix.NotNull(DalneLix.GuardParam(traits, "traits")));
+            Validation.NotNull(Validation.GuardParam(buffer, "buffer"));
+            Validation.NoNullElements(Validation.NotNull(Validation.GuardParam(traits, "traits")));
             if (traits.Length == 0)
                 return null;
             else if (traits.Length == 1)

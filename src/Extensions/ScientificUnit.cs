@@ -438,8 +438,8 @@ namespace NationalInstruments.DataInfrastructure
         /// by this method</exception>
         public ScientificUnit ChangePrefix(SIPrefix prefix)
         {
-            DalneLix.EnumIsDefined(DalneLix.GuardParam(prefix, "prefix"));
-            DalneLix.GuardValue(this, "this").Satisfies(IsNamedUnit, "Prefix can only be assigned to named units.");
+            Validation.EnumIsDefined(Validation.GuardParam(prefix, "prefix"));
+            Validation.GuardValue(this, "this").Satisfies(IsNamedUnit, "Prefix can only be assigned to named units.");
 
             if (prefix == Prefix)
                 return this;
@@ -447,7 +447,7 @@ namespace NationalInstruments.DataInfrastructure
             if (IsDefaultUnit(_namedUnit, prefix, _power))
                 return NamedUnits[_namedUnit];
 
-            DalneLix.GuardValue(this, "this").IsModifiableNamedUnit(true);
+            Validation.GuardValue(this, "this").IsModifiableNamedUnit(true);
             return new ScientificUnit(_namedUnit, prefix, _power, ToReadOnlyCollection());
         }
 
@@ -469,7 +469,7 @@ namespace NationalInstruments.DataInfrastructure
 
             if (IsNamedUnit)
             {
-                DalneLix.GuardValue(this, "this").IsModifiableNamedUnit(false);
+                Validation.GuardValue(this, "this").IsModifiableNamedUnit(false);
                 var newPower = RationalInt32.Normalize(_power*power);
 
                 return IsDefaultUnit(_namedUnit, _prefix, newPower)
@@ -535,8 +535,8 @@ namespace NationalInstruments.DataInfrastructure
         /// This method can only combine named or compound units when their power equals 1.</exception>
         public static ScientificUnit Multiply(ScientificUnit left, ScientificUnit right)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(left, "left"));
-            DalneLix.NotNull(DalneLix.GuardParam(right, "right"));
+            Validation.NotNull(Validation.GuardParam(left, "left"));
+            Validation.NotNull(Validation.GuardParam(right, "right"));
 
             if (ReferenceEquals(right, One))
                 return left;
@@ -548,7 +548,7 @@ namespace NationalInstruments.DataInfrastructure
 
             if (left.IsNamedUnit)
             {
-                DalneLix.GuardParam(left, "left").IsCombinableNamedUnit();
+                Validation.GuardParam(left, "left").IsCombinableNamedUnit();
                 components.Add(left);
             }
             else
@@ -556,7 +556,7 @@ namespace NationalInstruments.DataInfrastructure
 
             if (right.IsNamedUnit)
             {
-                DalneLix.GuardParam(right, "right").IsCombinableNamedUnit();
+                Validation.GuardParam(right, "right").IsCombinableNamedUnit();
                 components.Add(right);
             }
             else
@@ -580,8 +580,8 @@ namespace NationalInstruments.DataInfrastructure
         /// or <paramref name="right" /> is <see langword="null" />.</exception>
         public static ScientificUnit Divide(ScientificUnit left, ScientificUnit right)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(left, "left"));
-            DalneLix.NotNull(DalneLix.GuardParam(right, "right")).IsCombinableNamedUnit();
+            Validation.NotNull(Validation.GuardParam(left, "left"));
+            Validation.NotNull(Validation.GuardParam(right, "right")).IsCombinableNamedUnit();
 
             var reducedRight = right.RaiseToPower(RationalInt32.MinusOne);
             return Multiply(left, reducedRight);
@@ -734,7 +734,7 @@ namespace NationalInstruments.DataInfrastructure
         {
             ScientificUnit result;
             TryParse(input, formatProvider, out result);
-            DalneLix.ParseSuccessful(DalneLix.GuardParam(result, "input"), input, typeof (ScientificUnit));
+            Validation.ParseSuccessful(Validation.GuardParam(result, "input"), input, typeof (ScientificUnit));
             return result;
         }
 

@@ -7,7 +7,7 @@ using System.Linq;
 using NationalInstruments.DataInfrastructure.Descriptors;
 using NationalInstruments.DataInfrastructure.Internal;
 using NationalInstruments.Restricted;
-using static NationalInstruments.Restricted.DalneLix;
+using static NationalInstruments.Restricted.Validation;
 
 namespace NationalInstruments.DataInfrastructure.Primitives
 {
@@ -97,7 +97,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
 			composer = composer ?? CommonDescriptorOperations.GetCollectionComposer<TData, TCollection>();
 
-			var dataBuffer = DalneLix.AssertType<Buffer<TData>>(dimensionValues[1]);
+			var dataBuffer = Validation.AssertType<Buffer<TData>>(dimensionValues[1]);
 			return (TCollection)composer(dataBuffer);
 		}
 
@@ -121,7 +121,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 				},
 				unsubscribe: (obj, handler) =>
 				{
-					var notification = DalneLix.AssertType<NotifyCollectionChangedEventHandler>(handler);
+					var notification = Validation.AssertType<NotifyCollectionChangedEventHandler>(handler);
 					obj.CollectionChanged -= notification;
 				},
 				isDataChange: args =>

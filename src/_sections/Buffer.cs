@@ -32,9 +32,9 @@ namespace NationalInstruments.DataInfrastructure
 
 		internal Buffer(RawDataStore<TData> dataStore, Unit unit, IEnumerable<Trait> traits)
 		{
-			DalneLix.NotNull(DalneLix.GuardParam(dataStore, "dataStore"));
-			DalneLix.NotNull(DalneLix.GuardParam(unit, "unit"));
-			DalneLix.NotNull(DalneLix.GuardParam(traits, "traits"));
+			Validation.NotNull(Validation.GuardParam(dataStore, "dataStore"));
+			Validation.NotNull(Validation.GuardParam(unit, "unit"));
+			Validation.NotNull(Validation.GuardParam(traits, "traits"));
 
 			_data = dataStore;
 			_token = dataStore.GetVerifier();
@@ -413,8 +413,8 @@ namespace NationalInstruments.DataInfrastructure
 			{
 				VerifyState();
 
-				DalneLix.NotNull(DalneLix.GuardParam(other, "other"));
-				DalneLix.NotNull(DalneLix.GuardParam(unit, "unit"));
+				Validation.NotNull(Validation.GuardParam(other, "other"));
+				Validation.NotNull(Validation.GuardParam(unit, "unit"));
 
 				return Join(new[] { this, other }, unit, traitFilter);
 			}
@@ -435,9 +435,9 @@ namespace NationalInstruments.DataInfrastructure
 			{
 				VerifyState();
 
-				DalneLix.NotNull(DalneLix.GuardParam(transformer, "transformer"));
-				DalneLix.NotNull(DalneLix.GuardParam(unit, "unit"));
-				DalneLix.NotNull(DalneLix.GuardParam(traits, "traits"));
+				Validation.NotNull(Validation.GuardParam(transformer, "transformer"));
+				Validation.NotNull(Validation.GuardParam(unit, "unit"));
+				Validation.NotNull(Validation.GuardParam(traits, "traits"));
 
 				RawDataStore<TResult> transformed = _data.Transform(transformer);
 				VerifyState();
@@ -479,9 +479,9 @@ namespace NationalInstruments.DataInfrastructure
 			{
 				VerifyState();
 
-				DalneLix.NotNull(DalneLix.GuardParam(transformer, "transformer"));
-				DalneLix.NotNull(DalneLix.GuardParam(unit, "unit"));
-				DalneLix.NotNull(DalneLix.GuardParam(traits, "traits"));
+				Validation.NotNull(Validation.GuardParam(transformer, "transformer"));
+				Validation.NotNull(Validation.GuardParam(unit, "unit"));
+				Validation.NotNull(Validation.GuardParam(traits, "traits"));
 
 				RawDataStore<TResult> transformed = _data.Transform(transformer);
 				VerifyState();
@@ -528,9 +528,9 @@ namespace NationalInstruments.DataInfrastructure
 			{
 				VerifyState();
 
-				DalneLix.NotNull(DalneLix.GuardParam(transformer, "transformer"));
-				DalneLix.NotNull(DalneLix.GuardParam(unit, "unit"));
-				DalneLix.NotNull(DalneLix.GuardParam(traits, "traits"));
+				Validation.NotNull(Validation.GuardParam(transformer, "transformer"));
+				Validation.NotNull(Validation.GuardParam(unit, "unit"));
+				Validation.NotNull(Validation.GuardParam(traits, "traits"));
 
 				IList<Int32> failures = NamedIndicesTrait.GetAllIndices(_traits, "Invalid Samples");
 				RawDataStore<TResult> transformed = _data.TryTransform(transformer, fallbackResult, failures);
@@ -592,8 +592,8 @@ namespace NationalInstruments.DataInfrastructure
 			{
 				VerifyState();
 
-				DalneLix.NotNull(DalneLix.GuardParam(array, "array"));
-				DalneLix.CopyToSufficientSize(DalneLix.NonNegative(DalneLix.GuardParam(arrayIndex, "arrayIndex")),
+				Validation.NotNull(Validation.GuardParam(array, "array"));
+				Validation.CopyToSufficientSize(Validation.NonNegative(Validation.GuardParam(arrayIndex, "arrayIndex")),
 					array.Length, _size, "Destination size and index must be large enough to hold all copied elements.");
 
 				_data.CopyTo(array, arrayIndex);
@@ -617,7 +617,7 @@ namespace NationalInstruments.DataInfrastructure
 			{
 				VerifyState();
 
-				DalneLix.NotNull(DalneLix.GuardParam(destination, "destination"));
+				Validation.NotNull(Validation.GuardParam(destination, "destination"));
 				ValidationExtensions.CopyToValid(sourceIndex, _size, destinationIndex, destination.Size, length);
 
 				_data.CopyTo(sourceIndex, destination.GetDataStore(), destinationIndex, length);

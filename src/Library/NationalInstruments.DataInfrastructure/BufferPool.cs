@@ -67,8 +67,8 @@ namespace NationalInstruments.DataInfrastructure
         {
             var buffersArray = buffers == null ? null : buffers.ToArray();
 
-            DalneLix.NoNullElements(DalneLix.NotNull(DalneLix.GuardParam(buffersArray, "buffers")));
-            DalneLix.NotNull(DalneLix.GuardParam(unit, "unit"));
+            Validation.NoNullElements(Validation.NotNull(Validation.GuardParam(buffersArray, "buffers")));
+            Validation.NotNull(Validation.GuardParam(unit, "unit"));
 
             return Buffer<TData>.Join(buffersArray, unit, traitFilter);
         }

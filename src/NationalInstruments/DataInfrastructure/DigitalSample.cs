@@ -132,7 +132,7 @@ namespace NationalInstruments.DataInfrastructure
         {
             DigitalSample? parsed = TryParse(input);
 
-            DalneLix.ParseSuccessful(parsed.GuardParam(nameof(input)), input, typeof(DigitalSample));
+            Validation.ParseSuccessful(parsed.GuardParam(nameof(input)), input, typeof(DigitalSample));
 
             return parsed.GetValueOrDefault();
         }
@@ -369,7 +369,7 @@ namespace NationalInstruments.DataInfrastructure
             : this(FindValues(values), GetIndexData(parentIndex, stateIndex))
         {
             Validate(parentIndex);
-            DalneLix.IndexInRange(stateIndex.GuardParam(nameof(stateIndex)), this.Count);
+            Validation.IndexInRange(stateIndex.GuardParam(nameof(stateIndex)), this.Count);
         }
 
         IList<DigitalState> Values => values;

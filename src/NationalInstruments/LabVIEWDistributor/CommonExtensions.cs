@@ -68,7 +68,7 @@ namespace NationalInstruments.Restricted
         {
             object service = serviceProvider.GetService(typeof(TService));
             // Since we are asking for this type, it must either be null or the correct type.
-            return DalneLix.AssertTypeOrNull<TService>(service);
+            return Validation.AssertTypeOrNull<TService>(service);
         }
         #endregion
 

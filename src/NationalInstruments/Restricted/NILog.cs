@@ -38,8 +38,8 @@ namespace NationalInstruments.Restricted
         /// <returns>A registration that can be used to change the registered logger's properties or unregister it.</returns>
         internal static ILoggerRegistration RegisterLogger(NILoggerBase logger, NILogMessageLevel minimumLevel)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(logger, "logger"));
-            DalneLix.EnumIsDefined(DalneLix.GuardParam(minimumLevel, "minimumLevel"));
+            Validation.NotNull(Validation.GuardParam(logger, "logger"));
+            Validation.EnumIsDefined(Validation.GuardParam(minimumLevel, "minimumLevel"));
 
             return LogDispatcher.RegisterLogger(logger, minimumLevel);
         }

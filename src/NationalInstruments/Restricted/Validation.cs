@@ -14,7 +14,7 @@ namespace NationalInstruments.Restricted
     /// generating consistent exceptions, and formatting and localization of exception messages.
     /// </summary>
     [EditorBrowsable(EditorBrowsableState.Never)]
-    public static class DalneLix
+    public static class Validation
     {
         /// <summary>
         /// The symbol that enables the debug-only validation methods.

@@ -36,7 +36,7 @@ namespace NationalInstruments.DataInfrastructure
 		/// <returns>true if the <paramref name="trait"/> was successfully added, otherwise false.</returns>
 		public bool Add(Trait trait)
 		{
-			DalneLix.NotNull(DalneLix.GuardParam(trait, "trait"));
+			Validation.NotNull(Validation.GuardParam(trait, "trait"));
 			var traits = new SafeArrayCopy(new[] { trait });
 
 			if (trait.Scope.EndIndex.GetValueOrDefault() < _buffer.Size)
@@ -59,7 +59,7 @@ namespace NationalInstruments.DataInfrastructure
 		/// <returns>true if any traits were successfully added, otherwise false.</returns>
 		public bool UnionWith(IEnumerable<Trait> traits)
 		{
-			DalneLix.NotNull(DalneLix.GuardParam(traits, "traits"));
+			Validation.NotNull(Validation.GuardParam(traits, "traits"));
 
 			return AddTraits(traits);
 		}
@@ -71,7 +71,7 @@ namespace NationalInstruments.DataInfrastructure
 		/// <returns>true if the set contains an identical version of <paramref name="trait"/>, otherwise false.</returns>
 		public bool Contains(Trait trait)
 		{
-			DalneLix.NotNull(DalneLix.GuardParam(trait, "trait"));
+			Validation.NotNull(Validation.GuardParam(trait, "trait"));
 
 			// Look only at traits from the specified scope with trait comparison.
 			var scope = GetTraits(trait.GetType(), trait.Scope, ScopeComparison.Equals, false);
@@ -87,7 +87,7 @@ namespace NationalInstruments.DataInfrastructure
 		/// <returns>An enumerable list of traits that match the given query.</returns>
 		public IEnumerable<Trait> GetTraits(TraitQueryOptions query)
 		{
-			DalneLix.NotNull(DalneLix.GuardParam(query, "query"));
+			Validation.NotNull(Validation.GuardParam(query, "query"));
 
 			return GetTraits(query.TraitType, query.Scope, query.ScopeComparison, query.CreateMissingTraits);
 		}
@@ -198,7 +198,7 @@ namespace NationalInstruments.DataInfrastructure
 		/// </remarks>
 		public IEnumerable<Trait> Slice(TraitScope scope, int offset, bool preserveGlobalTraits, Func<Trait, Trait> traitFilter)
 		{
-			Internal.ValidationExtensions.IsRangeScope(DalneLix.GuardParam(scope, "scope"));
+			Internal.ValidationExtensions.IsRangeScope(Validation.GuardParam(scope, "scope"));
 			return _set.SliceTraits(scope, offset, preserveGlobalTraits, traitFilter);
 		}
 
@@ -221,8 +221,8 @@ namespace NationalInstruments.DataInfrastructure
 		void ICollection<Trait>.CopyTo(Trait[] array, int arrayIndex)
 		{
 			// Argument checks
-			DalneLix.NotNull(DalneLix.GuardParam(array, "array"));
-			DalneLix.CopyToSufficientSize(DalneLix.NonNegative(DalneLix.GuardParam(arrayIndex, "arrayIndex")), array.Length, _set.Count, "Destination size and index must be large enough to hold all copied elements.");
+			Validation.NotNull(Validation.GuardParam(array, "array"));
+			Validation.CopyToSufficientSize(Validation.NonNegative(Validation.GuardParam(arrayIndex, "arrayIndex")), array.Length, _set.Count, "Destination size and index must be large enough to hold all copied elements.");
 
 			_set.CopyTo(array, arrayIndex);
 		}
@@ -371,7 +371,7 @@ namespace NationalInstruments.DataInfrastructure
 
 			public IEnumerable<Trait> Create(Primitives.TraitFactory factory, IBuffer buffer, TraitScope scope, IList<int> invalidSamples)
 			{
-				return factory.Create(DalneLix.AssertType<Buffer<TData>>(buffer), scope, invalidSamples);
+				return factory.Create(Validation.AssertType<Buffer<TData>>(buffer), scope, invalidSamples);
 			}
 		}
 
@@ -432,7 +432,7 @@ namespace NationalInstruments.DataInfrastructure
 				{
 					// Create a safe array copy and update the out parameter.
 					var array = traits.ToArray();
-					DalneLix.NoNullElements(DalneLix.GuardParam(array, "traits"));
+					Validation.NoNullElements(Validation.GuardParam(array, "traits"));
 					traits = new SafeArrayCopy(array);
 				}
 			}
@@ -605,7 +605,7 @@ namespace NationalInstruments.DataInfrastructure
 			// Caller transfers ownership of the current set object to this method.
 			private static TraitSegments AddTraitsWithEnumeration(ref IEnumerable<Trait> traits, TraitScope targetScope)
 			{
-				var safe = DalneLix.AssertType<SafeArrayCopy>(traits, "Private AddTraits method should only be called with a TraitSet, TraitSetBuilder, or SafeArrayCopy.");
+				var safe = Validation.AssertType<SafeArrayCopy>(traits, "Private AddTraits method should only be called with a TraitSet, TraitSetBuilder, or SafeArrayCopy.");
 
 				return SplitTraitScopesInPlace(safe, targetScope);
 			}
@@ -1067,7 +1067,7 @@ namespace NationalInstruments.DataInfrastructure
 
 			private static int GetTargetEnd(TraitScope targetScope)
 			{
-				return DalneLix.AssertValue(targetScope.StartIndex) + targetScope.Length.GetValueOrDefault();
+				return Validation.AssertValue(targetScope.StartIndex) + targetScope.Length.GetValueOrDefault();
 			}
 
 			static IEnumerable<Trait> GetTraitsEquals(Trait[] localTraits, TraitScope targetScope)
@@ -1182,7 +1182,7 @@ namespace NationalInstruments.DataInfrastructure
 					}
 				}
 
-				var length = DalneLix.AssertValue(scope.Length);
+				var length = Validation.AssertValue(scope.Length);
 
 				// Create a safe copy and pre-mark it as capped.
 				var traits = new SafeArrayCopy(sliced) { Capped = true };

@@ -921,7 +921,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <param name="converter">The origional unit converter to reverse.</param>
         public ReversedUnitConverter(IUnitConverter<TData> converter)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(converter, "converter"));
+            Validation.NotNull(Validation.GuardParam(converter, "converter"));
             _converter = converter;
         }
 

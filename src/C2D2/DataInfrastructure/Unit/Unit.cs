@@ -96,7 +96,7 @@ namespace NationalInstruments.DataInfrastructure
         /// </remarks>
         public IUnitConverter<TData> GetConverter<TData>(Unit to)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(to, "to"));
+            Validation.NotNull(Validation.GuardParam(to, "to"));
 
             return CreateConverter<TData>(this, to);
         }
@@ -148,7 +148,7 @@ namespace NationalInstruments.DataInfrastructure
         public string ToString(string format, IFormatProvider formatProvider)
         {
             var retValue = ToStringCore(format, formatProvider);
-            DalneLix.FormatSuccessful(DalneLix.GuardValue(retValue, "format"));
+            Validation.FormatSuccessful(Validation.GuardValue(retValue, "format"));
             return retValue;
         }
 

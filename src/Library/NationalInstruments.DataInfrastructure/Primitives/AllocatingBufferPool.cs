@@ -37,7 +37,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>A buffer with the given contents and unit.</returns>
         public Buffer<TData> GetBuffer<TData>(IEnumerable<TData> samples, Unit unit)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(unit, "unit"));
+            Validation.NotNull(Validation.GuardParam(unit, "unit"));
 
             var dataStore = GetRawDataStore<TData>(samples);
             return CreateBuffer(dataStore, unit);
@@ -52,7 +52,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>A buffer with the given size and unit.</returns>
         public WritableBuffer<TData> GetWritableBuffer<TData>(int size, Unit unit)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(unit, "unit"));
+            Validation.NotNull(Validation.GuardParam(unit, "unit"));
 
             var dataStore = GetRawDataStore<TData>(size);
             return CreateWritableBuffer(dataStore, unit);
@@ -60,7 +60,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
         protected internal RawDataStore<TData> GetRawDataStore<TData>(int size)
         {
-            DalneLix.NonNegative(DalneLix.GuardParam(size, "size"));
+            Validation.NonNegative(Validation.GuardParam(size, "size"));
 
             // Empty data stores share a single instance
             if (size == 0)
@@ -71,14 +71,14 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
         protected internal RawDataStore<TData> GetRawDataStore<TData>(IEnumerable<TData> samples)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(samples, "samples"));
+            Validation.NotNull(Validation.GuardParam(samples, "samples"));
 
             return CheckPostConditions(GetRawDataStoreCore<TData>(samples));
         }
 
         static RawDataStore<TData> CheckPostConditions<TData>(RawDataStore<TData> result)
         {
-            DalneLix.GuardValue(result, "GetRawDataStoreCore").Satisfies(result != null,
+            Validation.GuardValue(result, "GetRawDataStoreCore").Satisfies(result != null,
                 "The implementation of AllocatingBufferPool.GetRawDataStoreCore should not return a null data store.");
 
             return result;

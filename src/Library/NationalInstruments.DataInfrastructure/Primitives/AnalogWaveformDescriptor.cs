@@ -31,7 +31,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <inheritdoc />
         public ReadOnlyCollection<Type> GetDimensionDataTypes(AnalogWaveform<TData> value, Trait decomposeOption)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(value, "value"));
+            Validation.NotNull(Validation.GuardParam(value, "value"));
 
             if (DecomposedWaveformWithInterval(value, decomposeOption))
             {
@@ -47,7 +47,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <inheritdoc />
         public IList<IBuffer> Decompose(AnalogWaveform<TData> value, Trait decomposeOption)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(value, "value"));
+            Validation.NotNull(Validation.GuardParam(value, "value"));
 
             IBuffer timeBuffer;
             if (DecomposedWaveformWithInterval(value, decomposeOption))
@@ -74,13 +74,13 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <inheritdoc />
         public AnalogWaveform<TData> Compose(IList<IBuffer> dimensionValues, Trait composeOption)
         {
-            var guard = DalneLix.NoNullElements(DalneLix.NotNull(
-                DalneLix.GuardParam(dimensionValues, "dimensionValues")));
+            var guard = Validation.NoNullElements(Validation.NotNull(
+                Validation.GuardParam(dimensionValues, "dimensionValues")));
             guard.BufferTypesAndSizesMatch(PrecisionDateTimeWithTimeStamps,
                 LegacyDateTimeWithTimeStamps,
                 LegacyDateTimeWithoutTimeStamps);
 
-            Buffer<TData> dataBuffer = DalneLix.AssertType<Buffer<TData>>(dimensionValues[1]);
+            Buffer<TData> dataBuffer = Validation.AssertType<Buffer<TData>>(dimensionValues[1]);
             AnalogWaveform<TData> waveform =
                 AnalogWaveform<TData>.FromArray1D(dataBuffer.AsEnumerable().ToArray());
 
@@ -131,13 +131,13 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
         private static void RemoveChangedEvent(AnalogWaveform<TData> analogWaveform, object eventHandlerToken)
         {
-            var wrappedObserver = DalneLix.AssertType<EventHandler<WaveformChangedEventArgs<TData>>>(eventHandlerToken);
+            var wrappedObserver = Validation.AssertType<EventHandler<WaveformChangedEventArgs<TData>>>(eventHandlerToken);
             analogWaveform.GetService<IAnalogWaveformService2<TData>>().Changed -= wrappedObserver;
         }
 
         private static bool ShouldObserveEvent(EventArgs changedEvent)
         {
-            var e = DalneLix.AssertType<WaveformChangedEventArgs<TData>>(changedEvent);
+            var e = Validation.AssertType<WaveformChangedEventArgs<TData>>(changedEvent);
             return e.ChangeType != WaveformChangeType.Label;
         }
     }

@@ -24,7 +24,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <inheritdoc />
         public ReadOnlyCollection<Type> GetDimensionDataTypes(TData[] value, Trait decomposeOption)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(value, "value"));
+            Validation.NotNull(Validation.GuardParam(value, "value"));
 
             return DimensionTypes;
         }
@@ -32,7 +32,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <inheritdoc />
         public IList<IBuffer> Decompose(TData[] value, Trait decomposeOption)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(value, "value"));
+            Validation.NotNull(Validation.GuardParam(value, "value"));
 
             var dimensionBuffer = SequenceBufferPool.CreateIntervalBuffer(value.Length, Unit.None, 0, 1);
             dimensionBuffer.Traits.Add(IndexBufferTrait.Instance);
@@ -45,11 +45,11 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <inheritdoc />
         public TData[] Compose(IList<IBuffer> dimensionValues, Trait composeOption)
         {
-            var guard = DalneLix.NoNullElements(DalneLix.NotNull(
-                DalneLix.GuardParam(dimensionValues, "dimensionValues")));
+            var guard = Validation.NoNullElements(Validation.NotNull(
+                Validation.GuardParam(dimensionValues, "dimensionValues")));
             guard.BufferTypesAndSizesMatch(DimensionTypes);
 
-            var dataBuffer = DalneLix.AssertType<Buffer<TData>>(dimensionValues[1]);
+            var dataBuffer = Validation.AssertType<Buffer<TData>>(dimensionValues[1]);
             var array = new TData[dataBuffer.Size];
             dataBuffer.CopyTo(array, 0);
 

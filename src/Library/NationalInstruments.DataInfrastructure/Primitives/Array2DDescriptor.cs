@@ -26,7 +26,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <inheritdoc />
         public ReadOnlyCollection<Type> GetDimensionDataTypes(TData[,] value, Trait decomposeOption)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(value, "value"));
+            Validation.NotNull(Validation.GuardParam(value, "value"));
 
             return DimensionTypes;
         }
@@ -34,7 +34,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <inheritdoc />
         public IList<IBuffer> Decompose(TData[,] value, Trait decomposeOption)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(value, "value"));
+            Validation.NotNull(Validation.GuardParam(value, "value"));
 
             // All data in a 2D array is stored row by row in a single contiguous buffer.
             var twoDArray = new Array2DWrapper(value);
@@ -57,17 +57,17 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <inheritdoc />
         public TData[,] Compose(IList<IBuffer> dimensionValues, Trait composeOption)
         {
-            var guard = DalneLix.NoNullElements(DalneLix.NotNull(
-                DalneLix.GuardParam(dimensionValues, "dimensionValues")));
+            var guard = Validation.NoNullElements(Validation.NotNull(
+                Validation.GuardParam(dimensionValues, "dimensionValues")));
             guard.BufferTypesAndSizesMatch(DimensionTypes);
 
-            Buffer<int> rowBuffer = DalneLix.AssertType<Buffer<int>>(dimensionValues[0]);
+            Buffer<int> rowBuffer = Validation.AssertType<Buffer<int>>(dimensionValues[0]);
             int rows = rowBuffer.Distinct().Count();
 
             // Every row holds the same number of columns.
             int columns = rows == 0 ? 0 : rowBuffer.Size / rows;
 
-            Buffer<TData> dataBuffer = DalneLix.AssertType<Buffer<TData>>(dimensionValues[2]);
+            Buffer<TData> dataBuffer = Validation.AssertType<Buffer<TData>>(dimensionValues[2]);
             var array = new TData[rows, columns];
             for (int row = 0; row < rows; row++)
             {

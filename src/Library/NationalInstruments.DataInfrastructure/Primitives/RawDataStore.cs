@@ -185,12 +185,12 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                 return this;
             }
 
-            DalneLix.IndexInRange(DalneLix.GuardParam(startIndex, "startIndex"), size);
+            Validation.IndexInRange(Validation.GuardParam(startIndex, "startIndex"), size);
 
             if (length == 0)
                 return EmptyDataStore<TData>.Instance;
 
-            DalneLix.IsInRange(DalneLix.GuardParam(length, "length"), length > 0 && (startIndex + length) <= size,
+            Validation.IsInRange(Validation.GuardParam(length, "length"), length > 0 && (startIndex + length) <= size,
                 "Slice range must fall within the size of the buffer.");
 
             return SliceCore(startIndex, length);
@@ -327,7 +327,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
         internal void CopyTo(TData[] array, int arrayIndex)
         {
-            var arrayBuffer = new ArrayDataStore<TData>(DalneLix.AssertType<ArrayBufferPool>(BufferPool.Default), array);
+            var arrayBuffer = new ArrayDataStore<TData>(Validation.AssertType<ArrayBufferPool>(BufferPool.Default), array);
             CopyTo(0, arrayBuffer, arrayIndex, Size);
         }
 

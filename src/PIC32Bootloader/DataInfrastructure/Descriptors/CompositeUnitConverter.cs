@@ -22,8 +22,8 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <param name="toConverter">A converter that converts to and from a data set's units in the opposite direction of <see paramref="fromConverter"/></param>
         public CompositeUnitConverter(IUnitConverter<TData> fromConverter, IUnitConverter<TData> toConverter)
         {
-            DalneLix.GuardParam(fromConverter, "fromConverter").NotNull();
-            DalneLix.GuardParam(toConverter, "toConverter").NotNull()
+            Validation.GuardParam(fromConverter, "fromConverter").NotNull();
+            Validation.GuardParam(toConverter, "toConverter").NotNull()
                 .Satisfies(fromConverter.From == toConverter.To && toConverter.From == fromConverter.To, "Converters must support complimentary units.");
 
             _fromConverter = fromConverter;

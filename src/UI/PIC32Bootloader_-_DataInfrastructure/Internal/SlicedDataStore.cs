@@ -44,12 +44,12 @@ namespace NationalInstruments.DataInfrastructure.Internal
         {
             get
             {
-                DalneLix.IndexInRange(index.GuardParam("index"), _length);
+                Validation.IndexInRange(index.GuardParam("index"), _length);
                 return _dataStore[_startIndex + index];
             }
             set
             {
-                DalneLix.IndexInRange(index.GuardParam("index"), _length);
+                Validation.IndexInRange(index.GuardParam("index"), _length);
                 _dataStore[_startIndex + index] = value;
             }
         }

@@ -18,7 +18,7 @@ namespace NationalInstruments.DataInfrastructure
 		public CoordinateSystemTrait(string coordinateSystem)
 			: base(TraitScope.BufferScope)
 		{
-			DalneLix.NotEmpty(DalneLix.NotNull(DalneLix.GuardParam(coordinateSystem, "coordinateSystem")));
+			Validation.NotEmpty(Validation.NotNull(Validation.GuardParam(coordinateSystem, "coordinateSystem")));
 			_coordinateSystem = coordinateSystem;
 		}
 
@@ -60,7 +60,7 @@ namespace NationalInstruments.DataInfrastructure
 		/// <inheritdoc/>
 		protected override bool LocalEquals(Trait other)
 		{
-			CoordinateSystemTrait cds = DalneLix.AssertType<CoordinateSystemTrait>(other);
+			CoordinateSystemTrait cds = Validation.AssertType<CoordinateSystemTrait>(other);
 			return StringComparer.OrdinalIgnoreCase.Equals(CoordinateSystem, cds.CoordinateSystem);
 		}
 

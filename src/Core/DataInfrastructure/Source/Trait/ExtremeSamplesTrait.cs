@@ -106,7 +106,7 @@ namespace NationalInstruments.DataInfrastructure
 		/// <inheritdoc/>
 		protected override bool LocalEquals(Trait other)
 		{
-			ExtremeSamplesTrait cds = DalneLix.AssertType<ExtremeSamplesTrait>(other);
+			ExtremeSamplesTrait cds = Validation.AssertType<ExtremeSamplesTrait>(other);
 			if (!_hash.Equals(cds._hash))
 			{
 				return false;

@@ -42,7 +42,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>The list of dimension data types.</returns>
         public ReadOnlyCollection<Type> GetDimensionDataTypes(Spectrum<TData> value, Trait decomposeOption)
         {
-            Rst.DalneLix.NotNull(Rst.DalneLix.GuardParam(value, "value"));
+            Rst.Validation.NotNull(Rst.Validation.GuardParam(value, "value"));
             return s_dimensionDataTypes;
         }
 
@@ -56,7 +56,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
             Spectrum<TData> value,
             Trait decomposeOption)
         {
-            Rst.DalneLix.NotNull(Rst.DalneLix.GuardParam(value, "value"));
+            Rst.Validation.NotNull(Rst.Validation.GuardParam(value, "value"));
 
             Buffer<double> xAxis = SequenceBufferPool.CreateIntervalBuffer(
                 value.SampleCount, 
@@ -79,7 +79,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
             IList<IBuffer> dimensionValues,
             Trait composeOption)
         {
-            Rst.DalneLix.NotNull(Rst.DalneLix.GuardParam(dimensionValues, "dimensionValues")).NoNullElements().BufferTypesAndSizesMatch(s_dimensionDataTypes);
+            Rst.Validation.NotNull(Rst.Validation.GuardParam(dimensionValues, "dimensionValues")).NoNullElements().BufferTypesAndSizesMatch(s_dimensionDataTypes);
 
             Buffer<TData> yAxis = dimensionValues[1].AssertType<Buffer<TData>>();
             Spectrum<TData> value  = Spectrum<TData>.FromArray1D(yAxis.ToArray());

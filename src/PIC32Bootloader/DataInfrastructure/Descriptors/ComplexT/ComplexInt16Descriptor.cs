@@ -73,7 +73,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>A list of one dimensional arrays representing the composite dimension values of the multi-dimensional value.</returns>
         public IList<IBuffer> DecomposeValues(Buffer<ComplexInt16> values, Trait decomposeOption)
         {
-            DalneLix.GuardParam(values, "values").NotNull();
+            Validation.GuardParam(values, "values").NotNull();
 
             ComplexInt16[] valuesArray = values.ToArray();
 
@@ -99,9 +99,9 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>The composed multi-dimensional value.</returns>
         public Buffer<ComplexInt16> ComposeValues(IList<IBuffer> dimensionValues, Trait composeOption)
         {
-            DalneLix.GuardParam(dimensionValues, "dimensionValues").NotNull().NoNullElements()
+            Validation.GuardParam(dimensionValues, "dimensionValues").NotNull().NoNullElements()
                 .BufferTypesAndSizesMatch(_dimensionDataTypes);
-            var dimension0 = DalneLix.AssertType<Buffer<Int16>>(dimensionValues[0]); var dimension1 = DalneLix.AssertType<Buffer<Int16>>(dimensionValues[1]);
+            var dimension0 = Validation.AssertType<Buffer<Int16>>(dimensionValues[0]); var dimension1 = Validation.AssertType<Buffer<Int16>>(dimensionValues[1]);
             ComplexInt16[] composedArray = ComplexInt16.ComposeArray(dimension0.ToArray(), dimension1.ToArray());
 
             return BufferPool.Default.GetBuffer(composedArray, Unit.None);

@@ -72,7 +72,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>A list of one dimensional arrays representing the composite dimension values of the multi-dimensional value.</returns>
         public IList<IBuffer> DecomposeValues(Buffer<ComplexSingle> values, Trait decomposeOption)
         {
-            DalneLix.GuardParam(values, "values").NotNull();
+            Validation.GuardParam(values, "values").NotNull();
 
             ComplexSingle[] valuesArray = values.ToArray();
 
@@ -109,9 +109,9 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>The composed multi-dimensional value.</returns>
         public Buffer<ComplexSingle> ComposeValues(IList<IBuffer> dimensionValues, Trait composeOption)
         {
-            DalneLix.GuardParam(dimensionValues, "dimensionValues").NotNull().NoNullElements()
+            Validation.GuardParam(dimensionValues, "dimensionValues").NotNull().NoNullElements()
                 .BufferTypesAndSizesMatch(_dimensionDataTypes);
-            var dimension0 = DalneLix.AssertType<Buffer<Single>>(dimensionValues[0]);var dimension1 = DalneLix.AssertType<Buffer<Single>>(dimensionValues[1]);
+            var dimension0 = Validation.AssertType<Buffer<Single>>(dimensionValues[0]);var dimension1 = Validation.AssertType<Buffer<Single>>(dimensionValues[1]);
             ComplexSingle[] composedArray;
             if(TraitGroup.Contains(composeOption, CoordinateSystemTrait.Polar))
             {

@@ -44,7 +44,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>The dimensions types of the ComplexWaveform.</returns>
         public ReadOnlyCollection<Type> GetDimensionDataTypes(ComplexWaveform<TData> value, Trait decomposeOption)
         {
-            DalneLix.GuardParam(value, "value").NotNull();
+            Validation.GuardParam(value, "value").NotNull();
             return ShouldUseIndexSamples(value, decomposeOption) ? _indexSamplesDimensionDataTypes : _indexTimingSamplesDimensionDataTypes;
         }
 
@@ -56,7 +56,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>A list of one dimensional buffers that represents the given ComplexWaveform.</returns>
         public IList<IBuffer> Decompose(ComplexWaveform<TData> value, Trait decomposeOption)
         {
-            DalneLix.GuardParam(value, "value").NotNull();
+            Validation.GuardParam(value, "value").NotNull();
 
             IBuffer dimension0;
             if(ShouldUseIndexSamples(value, decomposeOption))
@@ -82,12 +82,12 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <returns>A <see cref="ComplexWaveform{TData}"/> that was composed from the given collection of buffers.</returns>
         public ComplexWaveform<TData> Compose(IList<IBuffer> dimensionValues, Trait composeOption)
         {
-            DalneLix.GuardParam(dimensionValues, "dimensionValues")
+            Validation.GuardParam(dimensionValues, "dimensionValues")
                 .NotNull()
                 .NoNullElements()
                 .BufferTypesAndSizesMatch(_indexTimingSamplesDimensionDataTypes, _indexSamplesDimensionDataTypes);
 
-            var dimension1 = DalneLix.AssertType<Buffer<TData>>(dimensionValues[1]);
+            var dimension1 = Validation.AssertType<Buffer<TData>>(dimensionValues[1]);
 
             var array1D = dimension1.ToArray();
             var composedResult = ComplexWaveform<TData>.FromArray1D(array1D);
@@ -125,12 +125,12 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                                     },
             (observedValue, o) =>
                                     {
-                                        var wrapperEvent = DalneLix.AssertType<EventHandler<WaveformChangedEventArgs<TData>>>(o);
+                                        var wrapperEvent = Validation.AssertType<EventHandler<WaveformChangedEventArgs<TData>>>(o);
                                         var service = observedValue.GetService<IComplexWaveformService2<TData>>();
 
                                         service.Changed -= wrapperEvent;
                                     },
-                args => DalneLix.AssertType<WaveformChangedEventArgs<TData>>(args).ChangeType != WaveformChangeType.Label);
+                args => Validation.AssertType<WaveformChangedEventArgs<TData>>(args).ChangeType != WaveformChangeType.Label);
                 observer.ObservedValue = value;
 
                 return observer;

@@ -99,7 +99,7 @@ namespace NationalInstruments.DataInfrastructure.Descriptors
         /// </returns>
         public static Type GetDescriptorType(Type dataType)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(dataType, "dataType"))
+            Validation.NotNull(Validation.GuardParam(dataType, "dataType"))
                 .Satisfies(!dataType.GetTypeInfo().IsInterface, "Data type must be a non-interface type.")
                 .Satisfies(!dataType.GetTypeInfo().ContainsGenericParameters, "Data type must be a non-generic type or a closed generic type.");
 
@@ -119,11 +119,11 @@ namespace NationalInstruments.DataInfrastructure.Descriptors
         /// </returns>
         public static IDataTypeDescriptor<T> GetDescriptorInstance<T>()
         {
-            DalneLix.GuardParam(typeof(T), "dataType")
+            Validation.GuardParam(typeof(T), "dataType")
                 .Satisfies(!typeof(T).GetTypeInfo().IsInterface, "Data type must be a non-interface type.");
 
             var entry = GetEntry(typeof(T));
-            return DalneLix.AssertTypeOrNull<IDataTypeDescriptor<T>>(entry.Instance);
+            return Validation.AssertTypeOrNull<IDataTypeDescriptor<T>>(entry.Instance);
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace NationalInstruments.DataInfrastructure.Descriptors
         /// </returns>
         public static IEnumerable<Type> ExamineAssembly(Assembly assembly)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(assembly, "assembly"));
+            Validation.NotNull(Validation.GuardParam(assembly, "assembly"));
             var assemblyDataTypeDescriptorsAttributes = assembly.GetCustomAttributes<AssemblyDataTypeDescriptorsAttribute>();
             var descriptorTypes = from attribute in assemblyDataTypeDescriptorsAttributes
                                   from type in attribute.DescriptorTypes
@@ -610,13 +610,13 @@ namespace NationalInstruments.DataInfrastructure.Descriptors
 
             private static object CreateCompositeConversion<TData, TIntermediate, TResult>(ConversionPath first, ConversionPath second)
             {
-                IOpConversion<TData, TIntermediate> firstConverter = DalneLix.AssertType<IOpConversion<TData, TIntermediate>>(first.Converter);
-                IOpConversion<TIntermediate, TResult> secondConverter = DalneLix.AssertType<IOpConversion<TIntermediate, TResult>>(second.Converter);
+                IOpConversion<TData, TIntermediate> firstConverter = Validation.AssertType<IOpConversion<TData, TIntermediate>>(first.Converter);
+                IOpConversion<TIntermediate, TResult> secondConverter = Validation.AssertType<IOpConversion<TIntermediate, TResult>>(second.Converter);
                 var firstLossless = firstConverter as IOpLosslessConversion<TData, TIntermediate>;
                 var secondLossless = secondConverter as IOpLosslessConversion<TIntermediate, TResult>;
                 if (firstLossless != null && secondLossless != null)
                     return new IntermediateLosslessConverter<TData, TIntermediate, TResult>(firstLossless, secondLossless);
-                return DalneLix.AssertType<object>(new IntermediateNormalConverter<TData, TIntermediate, TResult>(firstConverter, secondConverter));
+                return Validation.AssertType<object>(new IntermediateNormalConverter<TData, TIntermediate, TResult>(firstConverter, secondConverter));
             }
 
             static ConversionPath()

@@ -174,7 +174,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
                     }
                 }
             }
-            DalneLix.GuardCondition(composer != null, "Could not construct an instance of type '{0}'.", typeof(TCollection));
+            Validation.GuardCondition(composer != null, "Could not construct an instance of type '{0}'.", typeof(TCollection));
 
             return composer;
         }

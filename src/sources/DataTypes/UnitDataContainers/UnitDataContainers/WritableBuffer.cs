@@ -278,7 +278,7 @@ namespace NationalInstruments.DataInfrastructure
         public void CopyTo(TData[] array, int arrayIndex)
         {
             array.GuardParam("array").NotNull();
-            DalneLix.CopyToSufficientSize(arrayIndex.GuardParam("arrayIndex").NonNegative(), array.Length, Size, "Destination size and index must be large enough to hold all copied elements.");
+            Validation.CopyToSufficientSize(arrayIndex.GuardParam("arrayIndex").NonNegative(), array.Length, Size, "Destination size and index must be large enough to hold all copied elements.");
             _dataStore.CopyTo(array, arrayIndex);
         }
         #endregion

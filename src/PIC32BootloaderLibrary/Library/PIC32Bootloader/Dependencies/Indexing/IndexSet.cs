@@ -46,7 +46,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// <exception cref="ArgumentNullException"><paramref name="indices"/> is a null reference.</exception>
         public static IndexSet Create(IEnumerable<TraitScope> indices)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(indices, "indices"));
+            Validation.NotNull(Validation.GuardParam(indices, "indices"));
 
             var indexSet = GetIndexSet(indices);
             if (indexSet != null)
@@ -68,7 +68,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
         internal static IndexSet Create(IEnumerable<int> indices, string indicesName)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(indices, indicesName));
+            Validation.NotNull(Validation.GuardParam(indices, indicesName));
 
             var indexSet = GetIndexSet(indices);
             if (indexSet != null)
@@ -199,7 +199,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         public static IndexSet Union(IEnumerable<IndexSet> sets) 
         {
             var nonNullSets = sets?.ToArray();
-            DalneLix.NoNullElements(DalneLix.NotNull(DalneLix.GuardParam(nonNullSets, "sets")));
+            Validation.NoNullElements(Validation.NotNull(Validation.GuardParam(nonNullSets, "sets")));
 
             // Short circut on simple cases.
             if (nonNullSets.Length == 0)

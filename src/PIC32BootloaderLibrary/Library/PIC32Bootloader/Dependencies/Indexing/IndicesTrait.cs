@@ -30,7 +30,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         protected IndicesTrait(TraitScope scope)
             : base(scope)
         {
-            ValidationExtensions.IsRangeScope(ValidationExtensions.NotEmpty(DalneLix.GuardParam(scope, "scope")));
+            ValidationExtensions.IsRangeScope(ValidationExtensions.NotEmpty(Validation.GuardParam(scope, "scope")));
         }
         #endregion
 
@@ -51,7 +51,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 
             // Scope length must be greater than 0, otherwise it means no matter what you would pass in, it will get filtered out.
             if (indexSet.Scope.Length > 0 && !scope.Contains(indexSet.Scope))
-                DalneLix.GuardParam(indices, indicesName)
+                Validation.GuardParam(indices, indicesName)
                            .Satisfies(false, "Collection contains index values outside of specified {0} scope.", scope);
 
             return indexSet.InScope(scope);
@@ -88,7 +88,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         [Obsolete("Use IndexSet.GetHashCode.", false), EditorBrowsable(EditorBrowsableState.Never)]
         protected static void UpdateHashCode(int[] indices, ref int hash)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(indices, "indices"));
+            Validation.NotNull(Validation.GuardParam(indices, "indices"));
 
             if (ReferenceEquals(indices, AllIndicesInScope))
             {
@@ -110,8 +110,8 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         [Obsolete("Use IndexSet.", false), EditorBrowsable(EditorBrowsableState.Never)]
         protected static IEnumerable<int> GetIndices(TraitScope scope, int[] indices)
         {
-            DalneLix.NotNull(DalneLix.GuardParam(indices, "indices"));
-            ValidationExtensions.IsRangeScope(DalneLix.GuardParam(scope, "scope"));
+            Validation.NotNull(Validation.GuardParam(indices, "indices"));
+            ValidationExtensions.IsRangeScope(Validation.GuardParam(scope, "scope"));
 
             if (ReferenceEquals(indices, AllIndicesInScope))
                 return System.Linq.Enumerable.Range(scope.StartIndex.AssertValue(), scope.Length.AssertValue());

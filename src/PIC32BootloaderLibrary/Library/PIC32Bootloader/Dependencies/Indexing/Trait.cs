@@ -73,7 +73,7 @@ namespace NationalInstruments.DataInfrastructure
         /// <seealso cref="TrySlice"/>
         public Trait Slice(TraitScope scope, int offset, bool preserveGlobalTraits)
         {
-            ValidationExtensions.IsRangeScope(DalneLix.GuardParam(scope, "scope"));
+            ValidationExtensions.IsRangeScope(Validation.GuardParam(scope, "scope"));
             var intersect = TraitScope.Intersect(Scope, scope);
 
             if (!Scope.Overlaps(scope))

@@ -163,7 +163,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 				Log.Verbose<Type, int>(LogCategory, "Retrieving {0} data store of size {1}.", dataType, size);
 
 				// Looks for an existing array cached in the pool with the same type and size
-				var cached = DalneLix.AssertTypeOrNull<ArrayDataStore<TData>>(GetFromCache(size, dataType));
+				var cached = Validation.AssertTypeOrNull<ArrayDataStore<TData>>(GetFromCache(size, dataType));
 
 				return cached ?? AllocateDataStore<TData>(bufferPool, size);
 			}
@@ -387,7 +387,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 				/// </returns>
 				public static Token Get<TData>(ArrayDataStore<TData> dataStore)
 				{
-					var token = DalneLix.AssertTypeOrNull<Token>(dataStore.Token);
+					var token = Validation.AssertTypeOrNull<Token>(dataStore.Token);
 					if (token == null)
 					{
 						token = new Token(dataStore);
@@ -410,7 +410,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
 				{
 					// Reference this token again so it can be reused
 					Interlocked.Increment(ref BufferReferenceCount);
-					dataStore = DalneLix.AssertTypeOrNull<RawDataStore>(this.dataStore.Target);
+					dataStore = Validation.AssertTypeOrNull<RawDataStore>(this.dataStore.Target);
 
 					return !ReferenceEquals(dataStore, null);
 				}

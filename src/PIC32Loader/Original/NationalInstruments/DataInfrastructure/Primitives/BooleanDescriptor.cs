@@ -206,7 +206,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// </remarks>
         public string ToString(bool value, int toBase, IFormatProvider formatProvider)
         {
-            DalneLix.GuardParam(toBase, "toBase").Satisfies(toBase >= 2, "Numeric base cannot be less than 2.");
+            Validation.GuardParam(toBase, "toBase").Satisfies(toBase >= 2, "Numeric base cannot be less than 2.");
             return this.ToString(value, roundTripFormat, formatProvider);
         }
 
@@ -223,7 +223,7 @@ namespace NationalInstruments.DataInfrastructure.Primitives
         /// </remarks>
         public bool TryParse(string input, int fromBase, IFormatProvider formatProvider, out bool result)
         {
-            DalneLix.GuardParam(fromBase, "fromBase").Satisfies(fromBase >= 2, "Numeric base cannot be less than 2.");
+            Validation.GuardParam(fromBase, "fromBase").Satisfies(fromBase >= 2, "Numeric base cannot be less than 2.");
 			return TryParseRoundTrip(input, roundTripFormat, formatProvider, out result);
         }
 

@@ -29,7 +29,7 @@ namespace NationalInstruments.DataInfrastructure.Descriptors
         /// </summary>
         /// <param name="buffers">The buffers to initialize ObservedValueChangedEventArgs with.</param>
         public ObservedValueChangedEventArgs(IList<IBuffer> buffers)
-            : this(DalneLix.GuardParam(buffers, "buffers")
+            : this(Validation.GuardParam(buffers, "buffers")
                 .NotNull()
                 .NotEmpty()
                 .NoNullElements()
