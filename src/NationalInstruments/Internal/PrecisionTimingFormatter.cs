@@ -105,7 +105,7 @@ namespace NationalInstruments.Internal
       if (string.IsNullOrEmpty(format) || "t".OrdinalEqual(format))
         format = "c";
       formatProvider = PrecisionTimingFormatter.generateDefaultFormatProviderIfNecessary(formatProvider);
-      string empty = string.Empty;
+      string formatted = string.Empty;
       string decimalSeparator = PrecisionTimingFormatter.getDecimalSeparator(formatProvider);
       if (PrecisionTimingFormatter._specialRegExpChars.Contains(decimalSeparator))
         decimalSeparator = "\\" + decimalSeparator;
@@ -139,22 +139,22 @@ namespace NationalInstruments.Internal
             string s = enumerator.Current;
             if (s.IndexOf("f", StringComparison.OrdinalIgnoreCase) == 0 && s.Length > "fffffff".Length)
             {
-              string str2 = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, s.Length);
-              if (str2.Contains(PrecisionTimingFormatter.getDecimalSeparator(formatProvider)))
-                str2 = str2.Substring(str2.IndexOf(PrecisionTimingFormatter.getDecimalSeparator(formatProvider), StringComparison.OrdinalIgnoreCase) + PrecisionTimingFormatter.getDecimalSeparator(formatProvider).Length);
-              if (str2.Length < s.Length)
-                str2 = str2.PadRight(s.Length, '0');
-              empty += str2;
+              string fraction = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, s.Length);
+              if (fraction.Contains(PrecisionTimingFormatter.getDecimalSeparator(formatProvider)))
+                fraction = fraction.Substring(fraction.IndexOf(PrecisionTimingFormatter.getDecimalSeparator(formatProvider), StringComparison.OrdinalIgnoreCase) + PrecisionTimingFormatter.getDecimalSeparator(formatProvider).Length);
+              if (fraction.Length < s.Length)
+                fraction = fraction.PadRight(s.Length, '0');
+              formatted += fraction;
             }
             else
-              empty += precisionTimeSpan.ToTimeSpan().ToString(s, formatProvider);
+              formatted += precisionTimeSpan.ToTimeSpan().ToString(s, formatProvider);
           }
         }
       }
       else
       {
-        empty = precisionTimeSpan.ToTimeSpan().ToString(format, formatProvider);
-        Match match = regex.Match(empty);
+        formatted = precisionTimeSpan.ToTimeSpan().ToString(format, formatProvider);
+        Match match = regex.Match(formatted);
         if (format == "c")
         {
           string fraction = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, CultureInfo.InvariantCulture, int.MaxValue);
@@ -162,17 +162,17 @@ namespace NationalInstruments.Internal
           {
             if (fraction.Length < 8)
               fraction = fraction.PadRight(8, '0');
-            empty = empty.Replace(match.Groups[1].Value, fraction);
+            formatted = formatted.Replace(match.Groups[1].Value, fraction);
           }
           else if (precisionTimeSpan.FractionalSecondTicks > 0UL)
-            empty += fraction;
+            formatted += fraction;
         }
         else if (format == "g")
         {
           if (match.Success)
-            empty = empty.Replace(match.Groups[1].Value, PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, int.MaxValue));
+            formatted = formatted.Replace(match.Groups[1].Value, PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, int.MaxValue));
           else if (precisionTimeSpan.FractionalSecondTicks > 0UL)
-            empty += PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, int.MaxValue);
+            formatted += PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, int.MaxValue);
         }
         else if (format == "G")
         {
@@ -180,12 +180,12 @@ namespace NationalInstruments.Internal
           if (fraction.Length < 8)
             fraction = fraction.PadRight(8, '0');
           if (match.Success)
-            empty = empty.Replace(match.Value, fraction);
+            formatted = formatted.Replace(match.Value, fraction);
           else if (precisionTimeSpan.FractionalSecondTicks > 0UL)
-            empty += fraction;
+            formatted += fraction;
         }
       }
-      return empty;
+      return formatted;
     }
 
     public static PrecisionTimeSpan ParseTimeSpan(string timeSpanString, IFormatProvider formatProvider)
