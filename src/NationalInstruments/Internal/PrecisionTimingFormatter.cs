@@ -140,8 +140,9 @@ namespace NationalInstruments.Internal
             if (s.IndexOf("f", StringComparison.OrdinalIgnoreCase) == 0 && s.Length > "fffffff".Length)
             {
               string fraction = PrecisionTimingFormatter.femptosecondsTicksToString(precisionTimeSpan.FractionalSecondTicks, formatProvider, s.Length);
-              if (fraction.Contains(PrecisionTimingFormatter.getDecimalSeparator(formatProvider)))
-                fraction = fraction.Substring(fraction.IndexOf(PrecisionTimingFormatter.getDecimalSeparator(formatProvider), StringComparison.OrdinalIgnoreCase) + PrecisionTimingFormatter.getDecimalSeparator(formatProvider).Length);
+              string separator = PrecisionTimingFormatter.getDecimalSeparator(formatProvider);
+              if (fraction.Contains(separator))
+                fraction = fraction.Substring(fraction.IndexOf(separator, StringComparison.OrdinalIgnoreCase) + separator.Length);
               if (fraction.Length < s.Length)
                 fraction = fraction.PadRight(s.Length, '0');
               formatted += fraction;
