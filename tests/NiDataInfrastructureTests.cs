@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using NationalInstruments;
 using NationalInstruments.DataInfrastructure;
 using NationalInstruments.DataInfrastructure.Descriptors;
@@ -53,6 +54,16 @@ namespace Tests
             Assert.Equal(new PrecisionTimeSpan(1.5), ((IOpSubtraction<PrecisionDateTime, PrecisionTimeSpan>)time).Difference(later, start));
             var format = (IOpFormat<PrecisionDateTime>)time;
             Assert.Equal(later, format.Parse(format.ToString(later, format.RoundTripFormat, CultureInfo.InvariantCulture), format.RoundTripFormat, CultureInfo.InvariantCulture));
+        }
+
+        [Fact]
+        public void TwoBuffersJoinedEachWayAtOnceDoNotDeadlock()
+        {
+            var first = BufferPool.Default.GetBuffer(new[] { 1, 2 }, Unit.None);
+            var second = BufferPool.Default.GetBuffer(new[] { 3 }, Unit.None);
+            var firstWithSecond = Task.Run(() => { for (var i = 0; i < 20000; i++) first.Join(second, Unit.None); });
+            var secondWithFirst = Task.Run(() => { for (var i = 0; i < 20000; i++) second.Join(first, Unit.None); });
+            Assert.True(Task.WaitAll(new[] { firstWithSecond, secondWithFirst }, TimeSpan.FromSeconds(60)));
         }
 
         [Fact]

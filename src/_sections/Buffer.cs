@@ -415,9 +415,9 @@ namespace NationalInstruments.DataInfrastructure
 
 				Validation.NotNull(Validation.GuardParam(other, "other"));
 				Validation.NotNull(Validation.GuardParam(unit, "unit"));
-
-				return Join(new[] { this, other }, unit, traitFilter);
 			}
+			// The static Join locks each buffer's store in turn; holding this store's lock across it would deadlock with other.Join(this).
+			return Join(new[] { this, other }, unit, traitFilter);
 		}
 
 		/// <summary>
